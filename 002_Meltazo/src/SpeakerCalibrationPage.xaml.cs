@@ -26,10 +26,6 @@ namespace Meltazo
             /// <summary>
             /// The delegate to update the attributes in GUI when testing.
             /// </summary>
-            private delegate void TestRoundUpdateImageDelegate(uint SpeakerIndex);
-            private delegate void changeButtonHighlightToDownDelegate(Object thisSender);
-            private delegate void changeButtonHighlightToNormalDelegate(Object thisSender);
-            private delegate void changeButtonHighlightToOverDelegate(Object thisSender);
             private delegate void changeImageDelegate();
             #endregion Event Handler
         }

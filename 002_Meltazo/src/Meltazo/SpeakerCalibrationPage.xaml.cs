@@ -4,8 +4,6 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows.Input;
 using System.Windows.Media.Animation;
-using CTMFPlay;
-using CTSndCrd;
 using System.Windows.Threading;
 using EQSpectrumAnalyzer;
 using System.Windows.Forms;

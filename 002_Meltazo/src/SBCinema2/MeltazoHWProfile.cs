@@ -5,15 +5,6 @@ using System.Windows.Media;
 
 namespace Meltazo
 {
-    public enum MeltazoHWProfileStatusID
-    {
-        ProfileSelectedChanged = 1,
-        ProfileAvatarChanged,
-        ProfileDetailChanged,
-    }
-
-    public delegate void MeltazoHWProfileStatusChangedEventHandler<MeltazoHWProfileStatusID>(object sender, MeltazoHWProfileStatusID AID, int AProfileIndex);
-
 
     /// <summary>
     /// Control for SBX Profile Slot

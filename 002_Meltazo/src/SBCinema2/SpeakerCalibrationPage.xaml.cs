@@ -11,7 +11,6 @@ using System.Windows.Media.Animation;
 using System.Windows.Automation;
 using System.Windows.Automation.Peers;
 using WinForm = System.Windows.Forms;
-using Ctm;
 using System.Windows.Threading;
 using Microsoft.Win32;
 using System.Timers;

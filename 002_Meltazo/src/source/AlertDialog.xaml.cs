@@ -6,7 +6,6 @@ using System.Windows.Threading;
 using System.Threading;
 
 using EQSpectrumAnalyzer;
-using CTMFPlay;
 
 namespace Meltazo
 {

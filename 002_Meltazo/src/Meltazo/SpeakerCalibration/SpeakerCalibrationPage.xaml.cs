@@ -8,7 +8,6 @@ using System.Windows.Media.Imaging;
 using System.Drawing.Imaging;
 using System.Windows.Interop;
 using Microsoft.Win32;
-using EQGraph;
 
 namespace Meltazo
 {

@@ -2,12 +2,10 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using CMovingBandForSBCinema2;
 using System.Threading;
 using System.Data.OleDb;
 using System.Windows.Media.Animation;
 using System.Windows.Controls.Primitives;
-using CDolbyMaster;
 using System.Windows.Threading;
 
 namespace Meltazo

@@ -1106,7 +1106,7 @@ namespace Meltazo
             return strRetVal;
         }
 
-        private void SetRunAtStartup(bool bEnable)
+        public void SetRunAtStartup(bool bEnable)
         {
             if (bEnable)
                 MeltazoUtil.SetCurrentUserRegistryKey("", RegKeyDoNotRunAtStartup, "0");
@@ -2168,7 +2168,7 @@ namespace Meltazo
             }
         }
 
-        private void ShowRestoreDefault()
+        public void ShowRestoreDefault()
         {
             string ADoubleCheckMsg = ProductInfo.GetMeltazoProductID() == MeltazoProductID.SW20 
                 ? String.Format(GetResourceString("resStrConfirmToRestoreWithProfile"),CTAudLib.AdapterName)
@@ -2885,7 +2885,7 @@ namespace Meltazo
                 MeltazoUtil.SetCurrentUserRegistryKey("", RegKeyEnableEQ, "0");
         }
 
-        private bool GetIsOnTopmost()
+        public bool GetIsOnTopmost()
         {
             bool bRetVal = false;
 
@@ -2905,7 +2905,7 @@ namespace Meltazo
             return bRetVal;
         }
 
-        private void SetIsTopmost(bool bEnable)
+        public void SetIsTopmost(bool bEnable)
         {
             miIsTopmost.IsChecked = bEnable;
             this.Topmost = bEnable;

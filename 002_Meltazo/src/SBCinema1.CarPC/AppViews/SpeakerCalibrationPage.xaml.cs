@@ -9,7 +9,6 @@ namespace Meltazo
     using System.Globalization;
     using System.Text;
     using Microsoft.Win32; 
-     using SBCinema2;
      
 
     public partial class SpeakerCalibrationPage : Page

@@ -1,6 +1,5 @@
 namespace Meltazo
 {
-	using ctmfplay;
 	using System;
 	using System.Runtime.Remoting;
 	using System.Runtime.CompilerServices;

@@ -1,4 +1,3 @@
-using CinemaApplication;
 using System;
 using System.Windows;
 using System.Windows.Controls;
@@ -7,10 +6,8 @@ using System.Windows.Media;
 using CTSoundCore;
 using System.Collections.Generic;
 using System.ComponentModel;
-using CTSound;
 using System.Collections;
 using EQSpectrumAnalyzer;
-using Gml.Common;
 using System.Windows.Media.Effects;
 
 namespace Meltazo

@@ -6,7 +6,7 @@ using System.Windows.Media;
 using System.Threading;
 using CTSoundCore;
 using System.Windows.Media.Animation;
-using THXEffectControl;
+using static Meltazo.THXEffectControl;
 using System.Windows.Threading;
 
 namespace Meltazo

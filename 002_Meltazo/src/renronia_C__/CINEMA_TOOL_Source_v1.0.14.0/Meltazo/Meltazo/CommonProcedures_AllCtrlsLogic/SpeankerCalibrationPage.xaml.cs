@@ -4,10 +4,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Threading;
-using SparkGroup;
-using CTSndCr;
 using EQSpectrumAnalyzer;
-using CTMFPlay;
 
 namespace Meltazo
 {
