@@ -444,7 +444,10 @@ namespace Meltazo
             btnSubstractRRLevel = AddCell(GridSpeakerCalibrationData, new Image(), "btnSubstractRRLevel", 8, 7);
 
             lblDistanceUnit = AddChild(gridDragMove, new Label(), "lblDistanceUnit");
-            cboxDistanceType = AddChild(gridDragMove, new ComboBox(), "cboxDistanceType");
+            cboxDistanceType = AddChild(gridDragMove, new ComboBox { IsEditable = true, IsReadOnly = true }, "cboxDistanceType");
+            cboxDistanceType.Items.Add(new ComboBoxItem { Content = MeltazoUtil.GetResourceString("resStrDistanceInMeter") });
+            cboxDistanceType.Items.Add(new ComboBoxItem { Content = MeltazoUtil.GetResourceString("resStrDistanceInFeet") });
+            cboxDistanceType.SelectedIndex = 0;
 
             GridSpeakerConfigurationAndCalibration = AddChild(gridDragMove, new Grid(), "GridSpeakerConfigurationAndCalibration");
             btnSpeakerConfigurationAndCalibration = AddChild(GridSpeakerConfigurationAndCalibration, new Image(), "btnSpeakerConfigurationAndCalibration");
@@ -465,6 +468,45 @@ namespace Meltazo
             MouseLeave += Page_MouseLeave;
             cboxSelectSpeaker.SelectionChanged += cboxSelectSpeaker_SelectionChanged;
             sliderFreq.ValueChanged += sliderFreq_ValueChanged;
+            Unloaded += Page_Unloaded;
+            cboxPick.SelectionChanged += cboxPick_SelectionChanged;
+            lblTest.MouseDown += lblTest_MouseDown;
+            lblTest.MouseEnter += lblTest_MouseEnter;
+            lblTest.MouseLeave += lblTest_MouseLeave;
+            lblTest.MouseUp += lblTest_MouseUp;
+            imgPlayPauseForSpeakerCalibration.MouseDown += imgPlayPauseForSpeakerCalibration_MouseDown;
+            imgPlayPauseForSpeakerCalibration.MouseEnter += imgPlayPauseForSpeakerCalibration_MouseEnter;
+            imgPlayPauseForSpeakerCalibration.MouseLeave += imgPlayPauseForSpeakerCalibration_MouseLeave;
+            imgPlayPauseForSpeakerCalibration.MouseUp += imgPlayPauseForSpeakerCalibration_MouseUp;
+            GridSpeakerCalibrationData.MouseLeftButtonDown += GridSpeakerCalibrationData_MouseLeftButtonDown;
+            lblFLDistance.TextChanged += lblFLDistance_TextChanged;
+            lblFRDistance.TextChanged += lblFRDistance_TextChanged;
+            lblFCtrDistance.TextChanged += lblFCtrDistance_TextChanged;
+            lblSLDistance.TextChanged += lblSLDistance_TextChanged;
+            lblSRDistance.TextChanged += lblSRDistance_TextChanged;
+            lblRLDistance.TextChanged += lblRLDistance_TextChanged;
+            lblRRDistance.TextChanged += lblRRDistance_TextChanged;
+            lblFLLevel.TextChanged += lblFLLevel_TextChanged;
+            lblFRLevel.TextChanged += lblFRLevel_TextChanged;
+            lblFCtrLevel.TextChanged += lblFCtrLevel_TextChanged;
+            lblSLLevel.TextChanged += lblSLLevel_TextChanged;
+            lblSRLevel.TextChanged += lblSRLevel_TextChanged;
+            lblRLLevel.TextChanged += lblRLLevel_TextChanged;
+            lblRRLevel.TextChanged += lblRRLevel_TextChanged;
+            lblWooferLevel.TextChanged += lblWooferLevel_TextChanged;
+            cboxDistanceType.AddHandler(TextBoxBase.TextChangedEvent, new TextChangedEventHandler(cboxDistanceType_TextChanged));
+            ckSpeakerConfigurationAndCalibration.MouseDown += ckSpeakerConfigurationAndCalibration_MouseDown;
+            ckSpeakerConfigurationAndCalibration.MouseEnter += ckSpeakerConfigurationAndCalibration_MouseEnter;
+            ckSpeakerConfigurationAndCalibration.MouseLeave += ckSpeakerConfigurationAndCalibration_MouseLeave;
+            ckSpeakerConfigurationAndCalibration.MouseUp += ckSpeakerConfigurationAndCalibration_MouseUp;
+            ckBassRedirection.Checked += ckBassRedirection_Checked;
+            ckBassRedirection.Unchecked += ckBassRedirection_Unchecked;
+            ckSubwooferGain.Checked += ckSubwooferGain_Checked;
+            ckSubwooferGain.Unchecked += ckSubwooferGain_Unchecked;
+            lblClose.MouseDown += lblClose_MouseDown;
+            lblClose.MouseEnter += lblClose_MouseEnter;
+            lblClose.MouseLeave += lblClose_MouseLeave;
+            lblClose.MouseUp += lblClose_MouseUp;
         }
         #endregion
 
@@ -959,11 +1001,6 @@ namespace Meltazo
 
 
         private void btnPlayControlForAllSpeaker_Click(object sender, RoutedEventArgs e)
-        {
-
-        }
-
-        private void cboxSelectSpeaker_TextChanged(object sender, RoutedEventArgs e)
         {
 
         }
