@@ -1674,7 +1674,7 @@ namespace Meltazo
                     btnMode.Content = GetResourceString("resStrModeDVD");
                     break;
                 case CTSoundCore._etContext.CONTEXT_KARAOKE:
-                    btnMode.Content = GetResourceString("KARAOKE");
+                    btnMode.Content = GetResourceString("resStrModeKaraoke");
                     break;
                 case CTSoundCore._etContext.CONTEXT_THX:
                     btnMode.Content = GetResourceString("resStrModeTruStudio");
@@ -2358,7 +2358,7 @@ namespace Meltazo
                 }
 
                 Ani.Completed += new EventHandler(OnAnimationToMiniViewCompleted);
-                Ani.Begin();
+                Ani.Begin(this);
         }
 
         private void BtnNormalView_Click(object sender, RoutedEventArgs e)
@@ -2375,7 +2375,7 @@ namespace Meltazo
                 MiniviewSelectionPage.SetFirstTimeProperty(MiniSelectionPage, false);
             }
 
-            Ani.Begin();
+            Ani.Begin(this);
         }
 
         private void OnAnimationToMainViewCompleted(object sender, EventArgs e)
@@ -2951,7 +2951,7 @@ namespace Meltazo
             else if (GetCurrentProfileIndex() == 2)
                 imgGame.Source = MeltazoUtil.GetResourceImageBrush("ImageGameSelected");
             else if (GetCurrentProfileIndex() == 3)
-                imgVoice.Source = MeltazoUtil.GetResourceImageBrush("ImageVoicSelected");
+                imgVoice.Source = MeltazoUtil.GetResourceImageBrush("ImageVoiceSelected");
             else if (GetCurrentProfileIndex() == 4)
                 imgCustom.Source = MeltazoUtil.GetResourceImageBrush("ImageCustomSelected");
 

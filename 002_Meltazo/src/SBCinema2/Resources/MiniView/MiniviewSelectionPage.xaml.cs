@@ -287,7 +287,7 @@ namespace Meltazo
         private void DefaultToSelect()
         {
             changePage = (Storyboard)FindResource("PageToSelectionBackApollo");
-            changePage.Begin();
+            changePage.Begin(this);
         }
 
         private void GetTHXOnOffStatus()
@@ -433,7 +433,7 @@ namespace Meltazo
             }
 
             changePage = (Storyboard)FindResource("SelectionToPageApollo");
-            changePage.Begin();
+            changePage.Begin(this);
         }
 
         private void ChangedOneButtonColor()
@@ -512,19 +512,19 @@ namespace Meltazo
             }
 
             changePage = (Storyboard)FindResource("PageToSelectionApollo");
-            changePage.Begin();
+            changePage.Begin(this);
         }
 
         private void BtnSelectionMiniTHX_Checked(object sender, RoutedEventArgs e)
         {
             changePage = (Storyboard)FindResource("THXFeatureOpen");
-            changePage.Begin();
+            changePage.Begin(this);
         }
 
         private void BtnSelectionMiniTHX_Unchecked(object sender, RoutedEventArgs e)
         {
             changePage = (Storyboard)FindResource("THXFeatureClose");
-            changePage.Begin();
+            changePage.Begin(this);
         }
 
         private void THXFeatureItem_Button_Click(object sender, RoutedEventArgs e)
