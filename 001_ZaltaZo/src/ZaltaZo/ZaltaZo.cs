@@ -56,17 +56,26 @@ internal static unsafe partial class Module1
     [SuppressUnmanagedCodeSecurity]
     public static extern int MFStartup(uint version, uint flags);
 
-    [MethodImpl(MethodImplOptions.Unmanaged)]
-    [SuppressUnmanagedCodeSecurity]
-    private static extern int CWinApp_InitInstance(CWinApp* app);
+    private static int CWinApp_InitInstance(CWinApp* app)
+    {
+        return 1;
+    }
 
-    [MethodImpl(MethodImplOptions.Unmanaged)]
-    [SuppressUnmanagedCodeSecurity]
-    private static extern int CWnd_Default(CWnd* wnd);
+    private static int CWnd_Default(CWnd* wnd)
+    {
+        return (int)DefWindowProcW(wnd->m_hWnd, s_lastSentMsg.message, s_lastSentMsg.wParam, s_lastSentMsg.lParam);
+    }
 
-    [MethodImpl(MethodImplOptions.Unmanaged)]
-    [SuppressUnmanagedCodeSecurity]
-    private static extern int CWnd_WindowProc(CWnd* wnd, uint message, uint wParam, int lParam);
+    // The message map (CPlayerWnd: ON_WM_SIZE), else the default procedure
+    private static int CWnd_WindowProc(CWnd* wnd, uint message, uint wParam, int lParam)
+    {
+        if (message != WM_SIZE)
+        {
+            return CWnd_Default(wnd);
+        }
+        PlayerWndOnSize((CPlayerWnd*)wnd, wParam, lParam & 0xFFFF, (lParam >> 16) & 0xFFFF);
+        return 0;
+    }
 
     internal static int AppInitInstance(CZaltaZoApp* app)
     {
