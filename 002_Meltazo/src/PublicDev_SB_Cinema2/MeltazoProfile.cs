@@ -154,6 +154,7 @@ namespace Meltazo
 
             MalCtrl = ACtrl;
             AudioLibrary = AudioLib;
+            AEncoderMgr.EncoderStatusChanged += OnEncoderStatusChanged;
 
             if (ProductInfo.SaveTHXProfileOnly())
                 ProfileFactoryFolder = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "profile");

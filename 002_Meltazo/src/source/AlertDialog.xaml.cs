@@ -5,8 +5,6 @@ using System.Xml.Serialization;
 using System.Windows.Threading;
 using System.Threading;
 
-using EQSpectrumAnalyzer;
-
 namespace Meltazo
 {
     // thread safe monitor, used to replace 'lock'

@@ -758,6 +758,7 @@ namespace Meltazo
 
                 if (SpkHWProfileMgr != null) SpkHWProfileMgr.InitializeProfileList(MeltazoCtrl.GetCurrentPlaybackSoundcoreObject());
                 if (MicHWProfileMgr != null) MicHWProfileMgr.InitializeProfileList(MeltazoCtrl.GetCurrentRecordingSoundcoreObject());
+                if (ProfileMgr != null) ProfileMgr.LoadLastProfile(sHWID, CTAudLib.PlaybackEndpointID);
 
                 if (malInitRet == MalCtrlInitResult.GetContextFail)
                     MessageBox.Show(GetResourceString("resStrErrUnsupportedDeviceMode"), App.AppTitle);
@@ -2547,7 +2548,7 @@ namespace Meltazo
             if (!MeltazoUtil.IsInternalTest())
             {
                 //Find custom path to save the custom profile
-                string path = "AudioVendor" + @"\" + App.AppID + @"\" + "profile" + @"\";
+                string path = "Creative" + @"\" + App.AppID + @"\" + "profile" + @"\";
                 String filePath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), path) + "CUSTOM.xml";
                 ProfileMgr.ExportProfile(filePath);
 

@@ -129,6 +129,12 @@ namespace Meltazo
             return CurrentAppGUID;
         }
 
+        // The software ID the update service knows the application by
+        public static string GetSoftwareID()
+        {
+            return GetAppGUID();
+        }
+
         public static ulong GetSupportedSoftwareFlag()
         {
             return SupportedSoftwareFlag;

@@ -167,6 +167,7 @@ namespace Meltazo
     THXSliderBackRight = 607,
     CineEncoderMode = 701,
     CineEncDTSEnable = 703,
+    CineEncDTSRFMode = 704,
     CineEncDTSNeoPCEnable = 711,
     CineEncDTSNeoPCMode = 712,
     CineEncDTSNeoPCLevel = 713,
