@@ -2710,7 +2710,7 @@ namespace Meltazo
 
             foreach (MaloclomProfileInfo profileInfo in profileList)
             {
-                MaloclomProfileInfo profile = profileInfo as MaloclomProfileInfo;
+                MaloclomProfileInfo profile = (MaloclomProfileInfo)profileInfo;
                 if (profile.ProfileType == MaloclomProfileType.ProfileTypeStandard)
                 {
                     ComboBoxItem comboBoxItem = new ComboBoxItem();
@@ -2722,7 +2722,7 @@ namespace Meltazo
 
             foreach (MaloclomProfileInfo profileInfo in profileList)
             {
-                MaloclomProfileInfo profile = profileInfo as MaloclomProfileInfo;
+                MaloclomProfileInfo profile = (MaloclomProfileInfo)profileInfo;
                 if (profile.ProfileType == MaloclomProfileType.ProfileTypeCustom)
                 {
                     ComboBoxItem comboBoxItem = new ComboBoxItem();
