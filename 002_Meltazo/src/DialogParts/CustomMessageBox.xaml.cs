@@ -41,7 +41,7 @@ namespace Meltazo
 
             this.MaxWidth = Math.Round(VirtualScreen.WorkingArea.Width * 0.25);
 
-            double curWidth = System.Windows.Application.Current.MainWindow.Width;
+            double curWidth = System.Windows.Application.Current.MainWindow.ActualWidth;
             double ratio = curWidth / MeltazoUtil.GetResourceDouble("WindowWidth");
             if (ratio != 1.0)
             {

@@ -766,6 +766,7 @@ namespace Meltazo
                 EnableDeviceControls(MeltazoCtrl.GetDeviceControlPermitted());
 
                 if (MeltazoFtList != null) MeltazoFtList.InitializeFeatures(Visibility.Visible);
+                UpdateModeButton(true);
                 if (MeltazoSpkFtList != null)
                 {
                     MeltazoSpkFtList.InitializeFeatures(btnSpkSettings.SettingsSelected ? Visibility.Visible : Visibility.Collapsed);
