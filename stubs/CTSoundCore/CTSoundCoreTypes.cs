@@ -53,6 +53,7 @@ namespace CTSoundCore
         ETF_ScoutMode,
         ETF_HWProfile,
         ETF_DeviceControl,
+        ETF_Karaoke,
         // the same effects as an SBX device names them for its hardware profiles
         ETFEATUREVSSHRD = 0x100,
         ETFEATURECRYSTALIZER,

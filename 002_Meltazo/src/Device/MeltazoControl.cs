@@ -46,7 +46,8 @@ namespace Meltazo
             { _etFeature.ETF_Advanced, Range(MeltazoControlID.AdvBitMatch, 4) },
             { _etFeature.ETF_ScoutMode, new[] { MeltazoControlID.ScoutModeOnOff } },
             { _etFeature.ETF_HWProfile, Range(MeltazoControlID.ProfileNum, 6, MeltazoControlID.ProfileAvatarID, 3) },
-            { _etFeature.ETF_DeviceControl, new[] { MeltazoControlID.DeviceControlPermissionState } }
+            { _etFeature.ETF_DeviceControl, new[] { MeltazoControlID.DeviceControlPermissionState } },
+            { _etFeature.ETF_Karaoke, Range(MeltazoControlID.THXSliderFrontLeft, 7) }
         };
 
         // Runs of consecutive IDs, given as first ID and count

@@ -1,12 +1,12 @@
 namespace Meltazo
 {
     /// <summary>
-    /// CrystalVoice demo: plays the CrystalVoice demo clip
+    /// CrystalVoice: what the CrystalVoice voice features offer
     /// </summary>
     public class CrystalVoiceDemoPage : MeltazoDemoPage
     {
         public CrystalVoiceDemoPage(CTAudioLibrary AAudioLib)
-            : base("resStrFtCrystalVoice", "resStrDemoCrystalVoiceText", AAudioLib, "CrystalVoiceDemo.wmv")
+            : base("resStrFtCrystalVoice", "resStrDemoCrystalVoiceText", null, null)
         {
         }
     }

@@ -105,7 +105,7 @@ namespace Meltazo
             if (ARow.Initialize != null) ARow.Initialize();
             ARow.Update();
             if (ARow.EnableID != MeltazoControlID.Invalid)
-                MeltazoUtil.UpdateFeatureValue(ARow.EnableID, ARow.Ctrl);
+                ARow.Ctrl.IsEnabled = MeltazoUtil.UpdateFeatureValue(ARow.EnableID, ARow.Ctrl);
         }
 
         #region Rows
@@ -240,8 +240,10 @@ namespace Meltazo
                         string APresetName = Util.ConvertToUnicodeString(APresetList[i].presetInfo.presetName);
                         if (APresetList[i].presetInfo.presetType == etPresetType.ePresetType_Standard)
                         {
-                            if (AID == MeltazoControlID.EqualizerActivePreset) APresetName = MeltazoUtil.GetEqualizerFactoryPresetName(APresetID);
+                            // the microphone equalizer's one factory preset is Flat, numbered as the equalizer's
+                            if (AID == MeltazoControlID.EqualizerActivePreset || AID == MeltazoControlID.MicEqActivePreset) APresetName = MeltazoUtil.GetEqualizerFactoryPresetName(APresetID);
                             else if (AID == MeltazoControlID.MicVoiceFXActivePreset) APresetName = MeltazoUtil.GetVoiceFXFactoryPresetName(APresetID);
+                            else if (AID == MeltazoControlID.EAX3ActivePreset) APresetName = MeltazoUtil.GetEAXFactoryPresetName(APresetID);
                         }
                         if (APresetID != 0) AddChoiceItem(AItems, (uint)APresetID, APresetName);
                     }

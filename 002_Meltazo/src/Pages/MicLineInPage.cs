@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Windows;
 using System.Windows.Controls;
 
 namespace Meltazo
@@ -12,6 +13,7 @@ namespace Meltazo
         private CTAudioLibrary AudioLib;
         private RecordingEndpointChangedNotify RecordingEndpointChanged;
         private ComboBox cboxRecDevice = new ComboBox();
+        private CheckBox ckboxWindowsDefault = new CheckBox() { IsEnabled = false, Margin = new Thickness(5, 4, 0, 4) };
 
         public MicLineInPage(MeltazoControl ACtrl, CTAudioLibrary AAudioLib, RecordingEndpointChangedNotify ARecordingEndpointChanged)
             : base(ACtrl, MeltazoGroupID.MicrophoneLineIn)
@@ -20,6 +22,8 @@ namespace Meltazo
             RecordingEndpointChanged = ARecordingEndpointChanged;
             cboxRecDevice.SelectionChanged += new SelectionChangedEventHandler(cboxRecDevice_SelectionChanged);
             spnlPage.Children.Add(TitledRow("resStrRecordingDevice", cboxRecDevice));
+            ckboxWindowsDefault.SetResourceReference(ContentControl.ContentProperty, ControlTitleKey(MeltazoControlID.MicWindowsDefault));
+            spnlPage.Children.Add(ckboxWindowsDefault);
 
             AddCheckBox(MeltazoControlID.MicMasterOnOff);
             AddCheckBox(MeltazoControlID.MicVoiceFXEnable);
@@ -37,7 +41,6 @@ namespace Meltazo
             AddEnumChoice(MeltazoControlID.MicLineMic1Config, typeof(etLineMicConfig));
             AddEnumChoice(MeltazoControlID.MicLineMic2Config, typeof(etLineMicConfig));
             AddEnumChoice(MeltazoControlID.MicVIPSourceSelect, typeof(etVIPInputSource));
-            AddCheckBox(MeltazoControlID.MicWindowsDefault);
         }
 
         // The page starts nothing that keeps running and registers no callback of its own
@@ -73,6 +76,14 @@ namespace Meltazo
                 }
             }
             bUpdateUI = false;
+            UpdatePageFeature(MeltazoControlID.MicWindowsDefault);
+        }
+
+        // MicWindowsDefault is no device parameter: MainWindow sends it when the Windows default recording device changes
+        protected override void UpdatePageFeature(MeltazoControlID AID)
+        {
+            if (AID == MeltazoControlID.MicWindowsDefault) ckboxWindowsDefault.IsChecked = (AudioLib.RecordingEndpointID == AudioLib.WindowsRecordingEndpointID);
+            else base.UpdatePageFeature(AID);
         }
 
         private void cboxRecDevice_SelectionChanged(object sender, SelectionChangedEventArgs e)

@@ -1,12 +1,11 @@
 using System;
-using System.Windows;
 using System.Windows.Controls;
 
 namespace Meltazo
 {
     /// <summary>
-    /// Mixer: a volume slider per playback and recording device of the adapter (built by CTAudioMixerMgr),
-    /// the recording input of the device (retask) and its direct monitoring
+    /// Mixer: a volume slider per playback and recording device of the adapter (built by CTAudioMixerMgr;
+    /// a recording device's slider retasks its input), and the device's direct monitoring
     /// </summary>
     public class MixerPage : MeltazoFeaturePage
     {
@@ -23,12 +22,6 @@ namespace Meltazo
             MixerMgr = new CTAudioMixerMgr(AudioLib, ControlChangeCallback, Guid.NewGuid());
             MixerMgr.RegisterAudioMixerVolumeCallback(new AudioLibAVolumeCallbackHandle(OnMixerVolumeCallback));
             spnlPage.Children.Add(wpnlMixer);
-
-            Button btnRetask = new Button() { HorizontalAlignment = HorizontalAlignment.Left, Padding = new Thickness(8, 2, 8, 2) };
-            btnRetask.SetResourceReference(ContentControl.ContentProperty, "resStrSelect");
-            btnRetask.Click += new RoutedEventHandler(btnRetask_Click);
-            AddRow(MeltazoControlID.MixerMultiplexInput, MeltazoControlID.MixerEnumMultiplexInputs, MeltazoControlID.Invalid,
-                   TitledRow(ControlTitleKey(MeltazoControlID.MixerMultiplexInput), btnRetask), btnRetask, null, delegate { });
             for (MeltazoControlID AID = MeltazoControlID.MixerDirectMonitorLineIn1Enable; AID <= MeltazoControlID.MixerDirectMonitorFPAux1Enable; AID++)
                 AddCheckBox(AID);
         }
@@ -43,7 +36,10 @@ namespace Meltazo
             wpnlMixer.Children.Clear();
             MixerMgr.InitializeMixerControls(AudioLib.AdapterName);
             for (int i = 0; i < MixerMgr.AudioMixerCtrlDataList.Count; i++)
+            {
+                MixerMgr.AudioMixerCtrlDataList[i].MixerSlider.MalCtrl = MalCtrl;   // its listening and its retask go through the device
                 wpnlMixer.Children.Add(MixerMgr.AudioMixerCtrlDataList[i].MixerSlider);
+            }
 
             base.InitializePage();
         }
@@ -52,16 +48,6 @@ namespace Meltazo
         {
             if (AID == MeltazoControlID.MixerUpdate) InitializePage();
             else base.UpdatePageFeature(AID);
-        }
-
-        private void btnRetask_Click(object sender, RoutedEventArgs e)
-        {
-            RetaskDialog dlgRetask = new RetaskDialog();
-            dlgRetask.Owner = Application.Current.MainWindow;
-
-            uint uiInputID;
-            if (dlgRetask.ShowGetRestaskID(MalCtrl, out uiInputID))
-                MalCtrl.SetParamInt(MeltazoControlID.MixerMultiplexInput, uiInputID);
         }
 
         #region Callback

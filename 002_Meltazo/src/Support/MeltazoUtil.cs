@@ -118,17 +118,17 @@ namespace Meltazo
             return (ASpeakerConfig & SpkCfgBuiltIn) != 0;
         }
 
-        // Name of a speaker configuration; "" for one the panel does not offer.
+        // Name of a speaker configuration as the device reports it (the speaker bits twice, e.g. 5.1 = 0x3F03F); "" for one the panel does not offer.
         public static string GetSpeakerConfigStr(uint ASpeakerConfig)
         {
             if ((ASpeakerConfig & SpkCfgHeadphone) != 0) return GetResourceString("resStrHeadphones");
             if (IsBuildInSpeakers(ASpeakerConfig)) return GetResourceString("resStrBuildInSpeakers");
             switch (ASpeakerConfig)
             {
-                case 0x3: return GetResourceString("resStrStereo");         // FL FR
-                case 0x33: return GetResourceString("resStrQuadraphonic");  // FL FR RL RR
-                case 0x3F: return GetResourceString("resStr51Surround");    // FL FR FC LF RL RR
-                case 0x63F: return GetResourceString("resStr71Surround");   // FL FR FC LF RL RR SL SR
+                case 0x3003: return GetResourceString("resStrStereo");         // FL FR
+                case 0x33033: return GetResourceString("resStrQuadraphonic");  // FL FR RL RR
+                case 0x3F03F: return GetResourceString("resStr51Surround");    // FL FR FC LF RL RR
+                case 0x63F63F: return GetResourceString("resStr71Surround");   // FL FR FC LF RL RR SL SR
                 default: return "";
             }
         }

@@ -21,6 +21,10 @@ namespace Meltazo
             "resStrVoiceFXRobot", "resStrVoiceFXMarine", "resStrVoiceFXEmo", "resStrVoiceFXUnstable",
             "resStrVoiceFXFromUpNorth", "resStrVoiceFXDeepVoice", "resStrVoiceFXMunchkin", "resStrVoiceFXDemon" };
 
+        // In the order of etPresetEAX3
+        private static readonly string[] EAXPresetKeys = { "", "resStrEAXAmphitheater", "resStrEAXJazzClub", "resStrEAXOperaHall",
+            "resStrEAXOrchestraPit", "resStrEAXRecitalHall", "resStrEAXRoyalHall", "resStrEAXStoneHall", "resStrEAXTheater" };
+
         // In the order of etMultiplexInputs
         private static readonly string[] MultiplexInputKeys = { "resStrInputRearMic", "resStrInputFrontAux",
             "resStrInputFrontMic", "resStrInputRearLineIn", "resStrInputMic", "resStrInputLineIn", "resStrInputAux" };
@@ -171,6 +175,11 @@ namespace Meltazo
         public static string GetVoiceFXFactoryPresetName(int APresetID)
         {
             return GetNameFromKeys(VoiceFXPresetKeys, APresetID);
+        }
+
+        public static string GetEAXFactoryPresetName(int APresetID)
+        {
+            return GetNameFromKeys(EAXPresetKeys, APresetID);
         }
 
         public static string GetMultiplexInputsName(uint AMultiplexInput)

@@ -98,7 +98,7 @@ namespace Meltazo
             InitializeControls();
             UpdateControls();
             // Leave the selection to Encoder Mode 
-            rbtnCineEncoder.IsChecked = true;
+            (gridCineEncoder.Visibility == Visibility.Visible ? rbtnCineEncoder : rbtnCineDecoder).IsChecked = true;
         }
 
         private void InitializeControls()
@@ -496,7 +496,7 @@ namespace Meltazo
                 gridCineDecoder.Visibility != Visibility.Visible)
             {
                 // Only one part exists
-                int nTopBottom = (int)((this.Height - gridCineEncoder.ActualHeight - gridCineDecoder.ActualHeight) / 2);
+                int nTopBottom = (int)((this.ActualHeight - gridCineEncoder.ActualHeight - gridCineDecoder.ActualHeight) / 2);
                 gridCineMain.Margin = new Thickness(0, nTopBottom, 0, nTopBottom);
             }
         }
