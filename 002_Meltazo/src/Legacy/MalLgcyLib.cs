@@ -151,7 +151,7 @@ namespace Meltazo
         public static UInt32 GetSupportedProducts(UInt64 ASupportedSoftwareFlag, UInt64 AReserved1, UInt64 AReserved2, UInt64 AReserved3,
                                                   ref MeltazoLegacy.CTPRODUCTIDINFOCOLLECTION AProductIDInfoList)
         {
-            return MeltazoLegacy.CTGetSupportedProducts(ASupportedSoftwareFlag, AReserved1, AReserved2, AReserved3, ref AProductIDInfoList);
+            return CTGetPdtLibrary.CTGetSupportedProducts(ASupportedSoftwareFlag, AReserved1, AReserved2, AReserved3, ref AProductIDInfoList);
         }
 
         #endregion

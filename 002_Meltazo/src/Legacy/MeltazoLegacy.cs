@@ -8,7 +8,6 @@ namespace Meltazo
         public const UInt32 S_OK = 0;
         public const UInt32 S_FALSE = 1;
         private const String DLL_CTAUDENDPOINT = @"CTAudEndpoint.dll";
-        private const String DLL_CTGETPDT = @"CTGetPdt.dll";
 
         // Encoding subtypes (IEC 61937) as Guid.ToString() gives them
         public const String CTAUDENCODING_DolbyDigitalLive = "00000092-0000-0010-8000-00aa00389b71";
@@ -357,9 +356,5 @@ namespace Meltazo
         public static extern CTAUDENDPOINTRESULT CSCTUnregisterAudioEndpointMonitoringChangeCallback(IntPtr hCallback);
 
         #endregion
-
-        [DllImport(DLL_CTGETPDT, CharSet = CharSet.Unicode)]
-        public static extern UInt32 CTGetSupportedProducts(UInt64 ddwSupportedSoftwareFlag, UInt64 ddwReserved1, UInt64 ddwReserved2, UInt64 ddwReserved3,
-            ref CTPRODUCTIDINFOCOLLECTION pCTProductIDInfoCollection);
     }
 }

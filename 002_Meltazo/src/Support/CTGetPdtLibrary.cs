@@ -20,7 +20,11 @@ namespace Meltazo
         public const UInt64 CTSSF_SBCinema2ControlPanel = 0x0000000000000100;
         public const UInt64 CTSSF_All = 0xFFFFFFFFFFFFFFFF;
 
-        // Frees the product list that MalLgcyLib.GetSupportedProducts filled
+        // The products of the given control panels that are installed, and the release of that list
+        [DllImport(DLL_CTGETPDT, CharSet = CharSet.Unicode)]
+        public static extern UInt32 CTGetSupportedProducts(UInt64 ddwSupportedSoftwareFlag, UInt64 ddwReserved1, UInt64 ddwReserved2, UInt64 ddwReserved3,
+            ref MeltazoLegacy.CTPRODUCTIDINFOCOLLECTION pCTProductIDInfoCollection);
+
         [DllImport(DLL_CTGETPDT, CharSet = CharSet.Unicode)]
         public static extern Int32 CTReleaseSupportedProducts(
             ref MeltazoLegacy.CTPRODUCTIDINFOCOLLECTION pCTProductIdInfoCollection);
