@@ -302,7 +302,7 @@ namespace Meltazo
             bdrOuter.Child = gridDragMove;
 
             gridTesting = AddChild(gridDragMove, new Grid(), "gridTesting");
-            CanvasSpeakerMoving = AddChild(gridTesting, new Canvas(), "CanvasSpeakerMoving");
+            CanvasSpeakerMoving = AddChild(gridTesting, new Canvas { Width = 350, Height = 260 }, "CanvasSpeakerMoving");
             imgSpeakerHighlightFL = AddChild(CanvasSpeakerMoving, new Image(), "imgSpeakerHighlightFL");
             imgSpeakerHighlightFR = AddChild(CanvasSpeakerMoving, new Image(), "imgSpeakerHighlightFR");
             imgSpeakerHighlightCenter = AddChild(CanvasSpeakerMoving, new Image(), "imgSpeakerHighlightCenter");
@@ -333,12 +333,12 @@ namespace Meltazo
             btnTest = AddChild(GridTest, new Image(), "btnTest");
             lblTest = AddChild(GridTest, new Label(), "lblTest");
 
-            GridPlayPauseForSpeakerCalibration = AddChild(gridDragMove, new Grid(), "GridPlayPauseForSpeakerCalibration");
+            GridPlayPauseForSpeakerCalibration = AddChild(gridDragMove, new Grid { Visibility = Visibility.Hidden }, "GridPlayPauseForSpeakerCalibration");
             btnPlayPauseForSpeakerCalibration = AddChild(GridPlayPauseForSpeakerCalibration, new Image(), "btnPlayPauseForSpeakerCalibration");
             imgPlayPauseForSpeakerCalibration = AddChild(GridPlayPauseForSpeakerCalibration, new Label(), "imgPlayPauseForSpeakerCalibration");
 
-            rdbSelectedSpeaker = AddChild(gridDragMove, new RadioButton(), "rdbSelectedSpeaker");
-            rdbAllSpeaker = AddChild(gridDragMove, new RadioButton(), "rdbAllSpeaker");
+            rdbSelectedSpeaker = AddChild(gridDragMove, new RadioButton { Visibility = Visibility.Hidden }, "rdbSelectedSpeaker");
+            rdbAllSpeaker = AddChild(gridDragMove, new RadioButton { Visibility = Visibility.Hidden }, "rdbAllSpeaker");
 
             gridWoofer = AddChild(gridTesting, new Grid(), "gridWoofer");
             gridFL = AddChild(gridTesting, new Grid(), "gridFL");
@@ -349,7 +349,7 @@ namespace Meltazo
             gridRL = AddChild(gridTesting, new Grid(), "gridRL");
             gridRR = AddChild(gridTesting, new Grid(), "gridRR");
 
-            GridSpeakerCalibrationData = AddChild(gridDragMove, new Grid(), "GridSpeakerCalibrationData");
+            GridSpeakerCalibrationData = AddChild(gridDragMove, new Grid { Visibility = Visibility.Hidden }, "GridSpeakerCalibrationData");
             for (int i = 0; i < 8; ++i)
             {
                 GridSpeakerCalibrationData.ColumnDefinitions.Add(new ColumnDefinition());
@@ -443,8 +443,17 @@ namespace Meltazo
             btnAddRRLevel = AddCell(GridSpeakerCalibrationData, new Image(), "btnAddRRLevel", 8, 6);
             btnSubstractRRLevel = AddCell(GridSpeakerCalibrationData, new Image(), "btnSubstractRRLevel", 8, 7);
 
-            lblDistanceUnit = AddChild(gridDragMove, new Label(), "lblDistanceUnit");
-            cboxDistanceType = AddChild(gridDragMove, new ComboBox { IsEditable = true, IsReadOnly = true }, "cboxDistanceType");
+            // The plus and minus buttons show their images from the start, so that they can be pressed
+            foreach (UIElement AChild in GridSpeakerCalibrationData.Children)
+            {
+                Image AButton = AChild as Image;
+                if (AButton == null) continue;
+                AButton.Width = AButton.Height = 16;
+                AButton.SetResourceReference(Image.SourceProperty, AButton.Name.StartsWith("btnAdd") ? "ImageButtonPlusNormal" : "ImageButtonMinusNormal");
+            }
+
+            lblDistanceUnit = AddChild(gridDragMove, new Label { Visibility = Visibility.Hidden }, "lblDistanceUnit");
+            cboxDistanceType = AddChild(gridDragMove, new ComboBox { IsEditable = true, IsReadOnly = true, Visibility = Visibility.Hidden }, "cboxDistanceType");
             cboxDistanceType.Items.Add(new ComboBoxItem { Content = MeltazoUtil.GetResourceString("resStrDistanceInMeter") });
             cboxDistanceType.Items.Add(new ComboBoxItem { Content = MeltazoUtil.GetResourceString("resStrDistanceInFeet") });
             cboxDistanceType.SelectedIndex = 0;
@@ -460,6 +469,17 @@ namespace Meltazo
             GridClose = AddChild(gridDragMove, new Grid(), "GridClose");
             btnClose = AddChild(GridClose, new Image(), "btnClose");
             lblClose = AddChild(GridClose, new Label(), "lblClose");
+
+            // One row for each setting in the order added (CallStereoSpeaker and CallHeadphone move txtPick and cboxPick by these rows), beside the speakers
+            gridDragMove.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Auto });
+            gridDragMove.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Auto });
+            for (int i = 1; i < gridDragMove.Children.Count; ++i)
+            {
+                gridDragMove.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
+                Grid.SetRow(gridDragMove.Children[i], i - 1);
+                Grid.SetColumn(gridDragMove.Children[i], 1);
+            }
+            Grid.SetRowSpan(gridTesting, gridDragMove.RowDefinitions.Count);
 
             Content = gridSettingMain;
 

@@ -125,10 +125,10 @@ namespace Meltazo
             if (IsBuildInSpeakers(ASpeakerConfig)) return GetResourceString("resStrBuildInSpeakers");
             switch (ASpeakerConfig)
             {
-                case 0x3: return GetResourceString("resStrStereo");         // FL FR
-                case 0x33: return GetResourceString("resStrQuadraphonic");  // FL FR RL RR
-                case 0x3F: return GetResourceString("resStr51Surround");    // FL FR FC LF RL RR
-                case 0x63F: return GetResourceString("resStr71Surround");   // FL FR FC LF RL RR SL SR
+                case 0x3003: return GetResourceString("resStrStereo");         // FL FR
+                case 0x33033: return GetResourceString("resStrQuadraphonic");  // FL FR RL RR
+                case 0x3F03F: return GetResourceString("resStr51Surround");    // FL FR FC LF RL RR
+                case 0x63F63F: return GetResourceString("resStr71Surround");   // FL FR FC LF RL RR SL SR
                 default: return "";
             }
         }
