@@ -1494,7 +1494,7 @@ namespace Meltazo
                         break;
                 }
             }
-            else if (ProductInfo.GetMeltazoProductID() == MeltazoProductID.SBC2)
+            else if (ProductInfo.GetMeltazoProductID() == MeltazoProductID.SBC2 || ProductInfo.GetMeltazoProductID() == MeltazoProductID.Meltazo)
             {
                 switch (GroupID)
                 {
