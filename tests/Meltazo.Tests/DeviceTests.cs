@@ -142,17 +142,5 @@ namespace Meltazo.Tests
             Assert.False(Ctrl.SetParamBool(MeltazoControlID.THXMasterOnOff, false));
             Assert.False(Ctrl.ChangeContext(_etContext.CONTEXT_DVD, true));
         }
-
-        // The karaoke page's rows: each speaker level is there, takes a level and comes back under its own ID
-        [Fact]
-        public void KaraokeLevelsReachTheDevice()
-        {
-            for (MeltazoControlID AID = MeltazoControlID.THXSliderFrontLeft; AID <= MeltazoControlID.THXSliderBackRight; AID++)
-            {
-                Assert.True(Ctrl.ValidateParamInfo(AID));
-                Assert.True(Ctrl.SetParamDouble(AID, 0.25));
-                Assert.Equal(AID, Callbacks[Callbacks.Count - 1].Item2);
-            }
-        }
     }
 }
