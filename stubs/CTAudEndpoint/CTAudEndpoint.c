@@ -3,24 +3,8 @@
    channels, the Windows default and each application's last selected endpoint, volume and mute, the output volume
    of each input, the device format, the S/PDIF encoders and the global monitoring of an input. Every registered
    callback is called when a value changes, whatever event context made the change. Strings are UTF-16. */
-#include <stdint.h>
-#include <stdlib.h>
-#include <string.h>
+#include "../Native.h"
 
-#ifdef _WIN32
-#include <objbase.h>
-#define EXPORT(type) __declspec(dllexport) type __stdcall
-#define PROC __stdcall
-#define STRALLOC CoTaskMemAlloc  /* the marshaller frees the strings it takes out of a caller's struct */
-#define STRFREE CoTaskMemFree
-#else
-#define EXPORT(type) type
-#define PROC
-#define STRALLOC malloc
-#define STRFREE free
-#endif
-
-typedef uint16_t WCHAR16;
 typedef struct { uint32_t d1; uint16_t d2, d3; uint8_t d4[8]; } CTGUID;
 
 enum { Success = 0, OperationFailed, InvalidParameter, NotFound, Cancelled, FormatNotSupported, DeviceInUse };
@@ -95,22 +79,6 @@ typedef struct { int kind, endpoint, output, part; void *proc; int32_t user; } C
 static CALLBACK_SLOT Callbacks[64];
 
 /* Helpers */
-
-static int StrEqual(const WCHAR16 *a, const WCHAR16 *b)
-{
-    if (!a || !b) return 0;
-    while (*a && *a == *b) { a++; b++; }
-    return *a == *b;
-}
-
-static WCHAR16 *StrDup(const WCHAR16 *s)
-{
-    size_t n = 0;
-    while (s[n]) n++;
-    WCHAR16 *d = STRALLOC((n + 1) * sizeof(WCHAR16));
-    memcpy(d, s, (n + 1) * sizeof(WCHAR16));
-    return d;
-}
 
 static int FindEndpoint(const WCHAR16 *id)
 {

@@ -1,15 +1,7 @@
 /* Stand-in for CTLoadRs.dll, Creative's resource language loader (declared in CTLoadRsLibrary).
    The software ships one resource language, so the selector has nothing to offer: it reports that the
    language did not change. */
-#include <stdint.h>
-
-#ifdef _WIN32
-#define EXPORT(type) __declspec(dllexport) type __stdcall
-#else
-#define EXPORT(type) type
-#endif
-
-typedef uint16_t WCHAR16;
+#include "../Native.h"
 
 #define S_OK 0
 #define E_INVALIDARG ((int32_t)0x80070057)

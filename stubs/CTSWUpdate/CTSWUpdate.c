@@ -1,17 +1,7 @@
 /* Stand-in for CTSWUpdate.dll, Creative's software update client (declared in CTSWUpdateLibrary).
    No update server can be reached: a check finds no update and activating the updater has nothing to run.
    The automatic check setting of each application is kept in memory; it is on until an application turns it off. */
-#include <stdint.h>
-#include <stdlib.h>
-#include <string.h>
-
-#ifdef _WIN32
-#define EXPORT(type) __declspec(dllexport) type __stdcall
-#else
-#define EXPORT(type) type
-#endif
-
-typedef uint16_t WCHAR16;
+#include "../Native.h"
 
 #define S_OK 0
 #define E_INVALIDARG ((int32_t)0x80070057)
@@ -20,23 +10,13 @@ typedef uint16_t WCHAR16;
 
 static struct { WCHAR16 *appID; int32_t autoCheckOff; } Apps[MAX_APPS];
 
-static int StrEqual(const WCHAR16 *a, const WCHAR16 *b)
-{
-    if (!a || !b) return 0;
-    while (*a && *a == *b) { a++; b++; }
-    return *a == *b;
-}
-
 static int FindApp(const WCHAR16 *appID, int create)
 {
     for (int i = 0; i < MAX_APPS; i++)
         if (StrEqual(Apps[i].appID, appID)) return i;
     for (int i = 0; create && i < MAX_APPS; i++)
         if (!Apps[i].appID) {
-            size_t n = 0;
-            while (appID[n]) n++;
-            Apps[i].appID = malloc((n + 1) * sizeof(WCHAR16));
-            memcpy(Apps[i].appID, appID, (n + 1) * sizeof(WCHAR16));
+            Apps[i].appID = StrDup(appID);
             return i;
         }
     return -1;

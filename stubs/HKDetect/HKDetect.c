@@ -1,17 +1,7 @@
 /* Stand-in for HKDetect.dll, Creative's hot key service (declared in HKDetectLibrary, called by HotKeyMgr).
    Keeps the hot keys of each endpoint in memory: a task's key is bound, replaced or unbound, and a key
    that another task or endpoint holds already is not registered. No key is watched: the service raises no events. */
-#include <stdint.h>
-#include <stdlib.h>
-#include <string.h>
-
-#ifdef _WIN32
-#define EXPORT(type) __declspec(dllexport) type __stdcall
-#else
-#define EXPORT(type) type
-#endif
-
-typedef uint16_t WCHAR16;
+#include "../Native.h"
 
 typedef struct {
     uint32_t nTaskID, nRunTimeUniqueTaskID, nModifiers, nVirtKey, nEnableKey, nRegisterResult;
@@ -29,22 +19,6 @@ typedef struct { uint32_t dwCount; CTHOTKEY *pArray; } CTHOTKEYCOLLECTION;
 
 static CTHOTKEY HotKeys[MAX_HOTKEYS];     /* a slot is free when szEPID is NULL */
 static uint32_t NextUniqueTaskID = 1;
-
-static int StrEqual(const WCHAR16 *a, const WCHAR16 *b)
-{
-    if (!a || !b) return 0;
-    while (*a && *a == *b) { a++; b++; }
-    return *a == *b;
-}
-
-static WCHAR16 *StrDup(const WCHAR16 *s)
-{
-    size_t n = 0;
-    while (s[n]) n++;
-    WCHAR16 *d = malloc((n + 1) * sizeof(WCHAR16));
-    memcpy(d, s, (n + 1) * sizeof(WCHAR16));
-    return d;
-}
 
 static CTHOTKEY *Find(const WCHAR16 *endpointID, uint32_t taskID)
 {
@@ -83,7 +57,7 @@ EXPORT(int32_t) CTGetHotkey(const WCHAR16 *endpointID, CTHOTKEYCOLLECTION *colle
 EXPORT(int32_t) CTReleaseHKInfo(CTHOTKEYCOLLECTION *collection)
 {
     if (!collection) return E_INVALIDARG;
-    for (uint32_t i = 0; i < collection->dwCount; i++) free(collection->pArray[i].szEPID);
+    for (uint32_t i = 0; i < collection->dwCount; i++) STRFREE(collection->pArray[i].szEPID);
     free(collection->pArray);
     collection->pArray = NULL;
     collection->dwCount = 0;
@@ -120,7 +94,7 @@ EXPORT(int32_t) CTUnbindHotkey(const WCHAR16 *endpointID, uint32_t taskID)
 {
     CTHOTKEY *bound = Find(endpointID, taskID);
     if (!bound) return S_FALSE;
-    free(bound->szEPID);
+    STRFREE(bound->szEPID);
     memset(bound, 0, sizeof(*bound));
     return S_OK;
 }

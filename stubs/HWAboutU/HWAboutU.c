@@ -1,13 +1,6 @@
 /* Stand-in for HWAboutU.DLL, Creative's about box (declared in CTHWAboutLibrary). There is no window
    here: an about box is created, "shown" (the modal call returns at once, as if closed) and deleted. */
-#include <stdint.h>
-#include <stdlib.h>
-
-#ifdef _WIN32
-#define EXPORT(type) __declspec(dllexport) type __stdcall
-#else
-#define EXPORT(type) type
-#endif
+#include "../Native.h"
 
 enum { FUNC_HKWNDABOUTBOX_NEW = 1, FUNC_HKWNDABOUTBOX_DELETE, FUNC_HKWNDABOUTBOX_SHOWABOUTBOX };
 
