@@ -68,14 +68,9 @@ namespace CTSoundCore
         ETFEATUREUBM
     }
 
+    // The device reports the source by number (MixerEnumDirectMonitorSource)
     public enum _etDirectMonitorInputSource : uint
     {
-        DMIS_LineIn1 = 0,
-        DMIS_LineIn2,
-        DMIS_Mic1,
-        DMIS_Mic2,
-        DMIS_FPMic1,
-        DMIS_FPAux1
     }
 
     // Value kinds first (Bool to Preset); the others have no value of their own

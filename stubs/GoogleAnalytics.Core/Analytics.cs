@@ -1,4 +1,4 @@
-// Stands in for the GoogleAnalytics.Core analytics service: sends nothing, each tracker keeps the hits it is given.
+// Stands in for the GoogleAnalytics.Core analytics service: sends nothing and keeps nothing.
 using System;
 using System.Collections.Generic;
 
@@ -6,14 +6,13 @@ namespace GoogleAnalytics.Core
 {
     public struct Dimensions
     {
+        private readonly int Width, Height;     // compared when the screen resolution is set
+
         public Dimensions(int AWidth, int AHeight)
         {
             Width = AWidth;
             Height = AHeight;
         }
-
-        public int Width { get; }
-        public int Height { get; }
     }
 
     public class PlatformInfoProvider
@@ -54,16 +53,12 @@ namespace GoogleAnalytics.Core
         public string AppName { get; set; }
         public string AppVersion { get; set; }
 
-        public List<string> Hits { get; } = new List<string>();
-
         public void SendEvent(string ACategory, string AAction, string ALabel, long AValue)
         {
-            Hits.Add(String.Join("\t", "event", ACategory, AAction, ALabel, AValue));
         }
 
         public void SendView(string AScreenName)
         {
-            Hits.Add(String.Join("\t", "view", AScreenName));
         }
     }
 

@@ -71,6 +71,7 @@ namespace Meltazo
             btnSpkRL.Tag = (uint)Definitions.HTMOS2_LSF_RL;
             btnSpkRR.Tag = (uint)Definitions.HTMOS2_LSF_RR;
             btnSpkBC.Tag = (uint)Definitions.HTMOS2_LSF_BC;
+            btnPlayDemo.Tag = DSP_EFFECT_DEMO;
 
             TestFileFolder = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, @"WmaFile");
            
@@ -825,6 +826,7 @@ namespace Meltazo
                     try
                     {
                         uint speaker = (uint)btn.Tag;
+                        if (speaker == DSP_EFFECT_DEMO) { StartPlayOnlyDemoMusic(); return; }
                         SetSpeakerTestStatus(SpeakerTestStatusID.SpeakerTestReady);
                         TestOneSpeaker(speaker);
                     }

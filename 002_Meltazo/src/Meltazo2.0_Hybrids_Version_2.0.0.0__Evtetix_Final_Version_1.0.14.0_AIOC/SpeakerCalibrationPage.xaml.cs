@@ -448,7 +448,6 @@ namespace Meltazo
             {
                 Image AButton = AChild as Image;
                 if (AButton == null) continue;
-                AButton.Width = AButton.Height = 16;
                 AButton.SetResourceReference(Image.SourceProperty, AButton.Name.StartsWith("btnAdd") ? "ImageButtonPlusNormal" : "ImageButtonMinusNormal");
             }
 

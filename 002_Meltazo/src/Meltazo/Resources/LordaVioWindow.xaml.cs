@@ -208,6 +208,7 @@ namespace Meltazo
         {
             if ( !HasInitialized || !ManualShow )
                 Show();
+            InitializePlayer();     // the first play comes before Window_Loaded; the shown window has its handle
             SetWindowSizeToZero(true);
             CTMPlayer.Play();
         }

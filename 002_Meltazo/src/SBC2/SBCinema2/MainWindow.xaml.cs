@@ -775,6 +775,7 @@ namespace Meltazo
                 {
                     MeltazoMicFtList.InitializeFeatures(btnMicSettings.SettingsSelected ? Visibility.Visible : Visibility.Collapsed);
                 }
+                ResetToFirstPage();
 
                 if (ProductInfo.GetMeltazoProductID() == MeltazoProductID.Apollo8)
                 {
@@ -785,6 +786,12 @@ namespace Meltazo
 
                 if (IsWindowInitialized)
                 {
+                    // LoadLastProfile emptied the profile list: the mini view's, as InitProfileComboBox built it
+                    if (ProfileMgr != null)
+                    {
+                        ProfileMgr.SetProfileSaveFolder(String.Empty);
+                        ProfileMgr.GetProfileList().Sort(ProfileComparisonFunction);
+                    }
                     UpdateTHXFeatureStatus();
                     MiniSelectionPage.ShowLastSelectFeature();
                     MiniSelectionPage.ShowEQOnTimer();
@@ -1055,7 +1062,7 @@ namespace Meltazo
         {
             GridUserProfile.Visibility = Visibility.Visible;
             GridMiniviewBottomLight.Visibility = Visibility.Collapsed;
-            BtnNormalView.Visibility = Visibility.Collapsed;
+            BtnNormalView.Visibility = ProductInfo.StartAppWithMiniView() ? Visibility.Collapsed : Visibility.Visible;
             BtnMiniApTHXOnOff.Visibility = Visibility.Visible;
             miOptionsMini.Visibility = Visibility.Collapsed;
             txtProfileName.Visibility = Visibility.Collapsed;

@@ -271,6 +271,7 @@ namespace Meltazo
             if (boolControlExist == true)
             {
                 MeltazoUtil.UpdateToggleButtonValue(MeltazoControlID.THXMasterOnOff, BtnMiniMainPageApTHXOnOff);
+                ChangedTHXFeatureEnable(BtnMiniMainPageApTHXOnOff.IsChecked == true);
             }
         }
 
