@@ -245,6 +245,8 @@ namespace Meltazo
                 if ((MixerCtrlDataList[i].EndpointID == AAudEndpointID) &&
                     ((MixerCtrlDataList[i].CtrlDataType == MixerCtrlDataType.MasterVolumeCtrl)))
                 {
+                    if (MeltazoLegacy.CSCTUnregisterVolumeCallback(MixerCtrlDataList[i].CallbackHandle) != MeltazoLegacy.CTAUDENDPOINTRESULT.CTAUDENDPOINTRESULT_Success)
+                        Util.PrintDebug("Error: Unregister Volume Callback Failed");
                     MixerCtrlDataList.RemoveAt(i);
                 }
             }
@@ -459,7 +461,7 @@ namespace Meltazo
             for (int i = 0; i < MixerCtrlDataList.Count; i++)
             {
                 MixerCtrlData data = MixerCtrlDataList[i];
-                if (data.EndpointID == AEndpointID)
+                if (data.EndpointID == AEndpointID && data.CtrlDataType == MixerCtrlDataType.OutVolOfAudioInputCtrl)
                 {
                     bUpdateUI = true;
                     if (APARTSUBTYPE == MeltazoLegacy.CTPARTSUBTYPE.CTPARTSUBTYPE_OutputVolumeOfAudioInputEndpoint)

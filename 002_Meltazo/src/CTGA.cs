@@ -87,12 +87,12 @@ namespace Meltazo
         {
             string outputfile = GetDebugOutputFile();
 
-            if (!String.IsNullOrEmpty(outputfile))
+            if (!String.IsNullOrEmpty(outputfile) && Trace.Listeners[outputfile] == null)     // once: a second start keeps the open file
             {
                 string desktopFilename = Environment.ExpandEnvironmentVariables("%userprofile%") + "\\Desktop\\" + outputfile;
                 FileStream fs = new FileStream(desktopFilename, FileMode.Append, FileAccess.Write);
 
-                TextWriterTraceListener twtl = new TextWriterTraceListener(fs);
+                TextWriterTraceListener twtl = new TextWriterTraceListener(fs, outputfile);
                 Trace.Listeners.Add(twtl);
             }
 

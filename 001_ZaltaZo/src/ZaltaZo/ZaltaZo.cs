@@ -124,7 +124,7 @@ internal static unsafe partial class Module1
         int hr = StartPlayback(player);
         if (hr >= 0)
         {
-            player->m_state = PlayerStateStartPending;
+            Interlocked.CompareExchange(ref player->m_state, PlayerStateStartPending, state);   // unless the session already reported started
             WaitForSingleObject(player->m_hStateEvent, StartTimeoutMs);
         }
         return hr;

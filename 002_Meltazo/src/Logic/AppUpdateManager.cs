@@ -140,6 +140,7 @@ namespace Meltazo
             {
                 UpdateDialog.Close();
                 UpdateDialog = null;
+                UpdatingInProgress = false;
             }
         }
 
@@ -211,6 +212,7 @@ namespace Meltazo
                 }catch(Exception e)
                 {
                     Util.PrintDebug(e.Message);
+                    retVal = UpdateCheckStatus.FailToCheck;
                 }
             }
 

@@ -23,6 +23,7 @@ namespace Meltazo
             public uint dwFlag;
             [MarshalAs(UnmanagedType.LPWStr)]
             public string szString_Credits;
+            [MarshalAs(UnmanagedType.LPWStr)]
             public string szString_Logo;
             [MarshalAs(UnmanagedType.LPWStr)]
             public string szString_URL;
@@ -40,6 +41,7 @@ namespace Meltazo
             [MarshalAs(UnmanagedType.LPWStr)]
             public string szResourceCRLPath;
 
+            [MarshalAs(UnmanagedType.LPWStr)]
             public string szAboutBoxSkin;
             public IntPtr pParent;
             public int nLanguageID;

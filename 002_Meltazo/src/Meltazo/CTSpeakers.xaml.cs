@@ -300,7 +300,7 @@ namespace Meltazo
             CurrentSpkIndex = (uint)Definitions.HTMOS2_LSF_FC;
             CurrentSpkButton = btnSpkCtr;
             PlayContinuous = false;
-            ContinueTest = true;
+            ContinueTest = false;   // the centre alone: the test ends with its clip
             CurrentSpkButton.IsChecked = true;
 
             SetSpeakerTestStatus(SpeakerTestStatusID.SpeakerTestReady);
@@ -341,6 +341,8 @@ namespace Meltazo
                 CurrentSpkButton = btnSpkRR;
             else if (SpeakerLocation == (uint)Definitions.HTMOS2_LSF_LF)
                 CurrentSpkButton = btnSpkSub;
+            else if (SpeakerLocation == (uint)Definitions.HTMOS2_LSF_BC)
+                CurrentSpkButton = btnSpkBC;
             else if (SpeakerLocation == DSP_EFFECT_DEMO)
                 CurrentSpkButton = btnPlayDemo;
             else if (SpeakerLocation == DSP_EFFECT_DEMO71)
@@ -567,7 +569,7 @@ namespace Meltazo
                 if (ASpkButton.Visibility == Visibility.Visible)  // and this speaker is visible.
                     return true;
                 else
-                    return GetNextSpeakerIndexPlayContinuous(ref ASpeakerID, ref ASpkButton);
+                    return false;   // the same speaker again: a hidden one ends the play
             }
         }
         /// <summary>

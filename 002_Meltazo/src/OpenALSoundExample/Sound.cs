@@ -60,7 +60,7 @@ namespace Meltazo.OpenalSound
 
         public virtual void Play(Point3D soundPos)
         {
-            SetSource(mSoundIndex, (int)soundPos.X, (int)soundPos.Y, (int)soundPos.Z);
+            SetSource(soundPos);
             PlaySound(mSoundIndex, mSoundFile, false);
         }
 

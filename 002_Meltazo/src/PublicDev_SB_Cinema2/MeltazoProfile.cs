@@ -850,8 +850,7 @@ namespace Meltazo
                                                         xmlRead.ReadString();
                                                     }
                                                     else
-                                                        if (xmlRead.ReadString() != "")
-                                                            AHashList.Add(sName, xmlRead.ToString());
+                                                        AHashList[sName] = xmlRead.ReadString();
                                                     break;
                                                 case XmlNodeType.EndElement:
                                                     bFind = false;
@@ -904,8 +903,9 @@ namespace Meltazo
                 return (ADeviceID.ToUpper() == CurrentHardwareID.ToUpper());
             else if (ADeviceID.StartsWith("HDAUDIO") || ADeviceID.StartsWith("PCI"))
             {
-                string sSubID1 = ADeviceID.Remove(ADeviceID.LastIndexOf("SUBSYS_"));
-                string sSubID2 = CurrentHardwareID.Remove(CurrentHardwareID.LastIndexOf("SUBSYS_"));
+                // the IDs without their subsystem part, where they have one
+                string sSubID1 = ADeviceID.LastIndexOf("SUBSYS_") < 0 ? ADeviceID : ADeviceID.Remove(ADeviceID.LastIndexOf("SUBSYS_"));
+                string sSubID2 = CurrentHardwareID.LastIndexOf("SUBSYS_") < 0 ? CurrentHardwareID : CurrentHardwareID.Remove(CurrentHardwareID.LastIndexOf("SUBSYS_"));
                 return (sSubID1.ToUpper() == sSubID2.ToUpper());
             }
             else
@@ -937,7 +937,8 @@ namespace Meltazo
             ReplaceHashListKey(AHashList, strXMLDialogPlus + "_" + strXMLEnable, MeltazoControlID.THXDlgPlusEnable);
             ReplaceHashListKey(AHashList, strXMLDialogPlus + "_" + strXMLLevel, MeltazoControlID.THXDlgPlusValue);
 
-            ReplaceHashListKey(AHashList, strXMLSetting + "_" + strXMLEnable, MeltazoControlID.THXAllSpeakerDistanceCheckBox);
+            if (AHashList.ContainsKey(strXMLSetting + "_" + strXMLEnable))     // the one attribute maps to both check boxes
+                AHashList.Add(MeltazoControlID.THXAllSpeakerDistanceCheckBox, AHashList[strXMLSetting + "_" + strXMLEnable]);
             ReplaceHashListKey(AHashList, strXMLSetting + "_" + strXMLEnable, MeltazoControlID.THXIndividualSpeakerDistanceCheckBox);
             ReplaceHashListKey(AHashList, strXMLSetting + "_" + strXMLControlForAllSpeaker, MeltazoControlID.THXControlForAllSpeaker);
             

@@ -79,7 +79,7 @@ namespace Meltazo
 
                 geometryContext.BeginFigure(startPoint2, true, true);
                 geometryContext.LineTo(startPoint, false, false);
-                geometryContext.ArcTo(endPoint, arcSize, 0, true, SweepDirection.Clockwise, true, false);
+                geometryContext.ArcTo(endPoint, arcSize, 0, Math.Abs(EndAngle - StartAngle) > 180, SweepDirection.Clockwise, true, false);
                 geometryContext.LineTo(startPoint2, false, false);
             }
 

@@ -17,7 +17,7 @@ namespace Meltazo
                 try
                 {
                     double errVolu = 0;
-                    if (((double)System.Convert.ToDouble(values[0]) < ((double)(System.Convert.ToDouble(values[2]) - System.Convert.ToDouble(values[1])) / (double)2)) )
+                    if (((double)System.Convert.ToDouble(values[0]) < ((double)(System.Convert.ToDouble(values[2]) + System.Convert.ToDouble(values[1])) / (double)2)) )
                     {
                         errVolu = 0;
                     }

@@ -35,7 +35,7 @@ namespace Meltazo
 
         public static void StopAllLordaVios()
         {
-            if (LordaVioWin != null && LordaVioWin.Visibility == Visibility.Visible )
+            if (LordaVioWin != null && (LordaVioWin.Visibility == Visibility.Visible || LordaVioWin.IsPlayerActive))
                 LordaVioWin.Stop();
         }
 

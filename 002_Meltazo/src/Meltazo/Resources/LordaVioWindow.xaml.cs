@@ -195,6 +195,7 @@ namespace Meltazo
         {
             if (HasInitialized)
             {
+                MediaFilename = AFilename;
                 return File.Exists(AFilename) && CTMPlayer.OpenURL(AFilename);
             }
             else
@@ -208,7 +209,7 @@ namespace Meltazo
         {
             if ( !HasInitialized || !ManualShow )
                 Show();
-            InitializePlayer();     // the first play comes before Window_Loaded; the shown window has its handle
+            if (!InitializePlayer()) return;     // the first play comes before Window_Loaded; the shown window has its handle
             SetWindowSizeToZero(true);
             CTMPlayer.Play();
         }

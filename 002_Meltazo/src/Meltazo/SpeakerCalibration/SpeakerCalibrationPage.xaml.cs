@@ -154,8 +154,7 @@ namespace Meltazo
                 RR = highestDistance;
 
 
-            if (((TextBox)sender) == lblFLDistance)
-                MeltazoUtil.SetCurrentUserRegistryKey("", RegKeyLongestDistance, highestDistance.ToString(CultureInfo.InvariantCulture.NumberFormat));
+            MeltazoUtil.SetCurrentUserRegistryKey("", RegKeyLongestDistance, highestDistance.ToString(CultureInfo.InvariantCulture.NumberFormat));
 
             if (((TextBox)sender) == lblFLDistance)
                 MeltazoUtil.SetCurrentUserRegistryKey("", RegKeyFrontLeftDistance, FL.ToString(CultureInfo.InvariantCulture.NumberFormat));
@@ -209,7 +208,7 @@ namespace Meltazo
                     SL = (float)Convert.ToDouble(lblSLDistance.Text);
 
                 float SR;
-                if (imgSpeakerMiddleLeft.Visibility == Visibility.Collapsed || lblSRDistance.Text == "")
+                if (imgSpeakerMiddleRight.Visibility == Visibility.Collapsed || lblSRDistance.Text == "")
                     SR = -9999;
                 else
                     SR = (float)Convert.ToDouble(lblSRDistance.Text);

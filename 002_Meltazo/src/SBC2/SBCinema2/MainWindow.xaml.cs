@@ -143,7 +143,7 @@ namespace Meltazo
         {
             if (winMain.WindowState != System.Windows.WindowState.Minimized)
             {
-                if (winMain.MiniSelectionPage.EQEnabled)
+                if (winMain.MiniSelectionPage != null && winMain.MiniSelectionPage.EQEnabled)
                 {
                     winMain.MiniSelectionPage.ShowEQOnTimer();
                 }
@@ -151,6 +151,7 @@ namespace Meltazo
             else
             {
                 ctSpeakers.StopSpeakersTest();
+                if (MiniSelectionPage == null) return;     // Apollo 8 has no mini view
                 MiniSelectionPage.MiniTHXPage.isPlaying = false;
                 MiniSelectionPage.MiniTHXPage.imgPlayPause.Source = MeltazoUtil.GetResourceImageBrush("ImageButtonBtnPlayNormal");
                 if (MiniSelectionPage.CurrentMode == THXEffectControl.THXEffectMode.THXEffectSpkConfig)
@@ -276,7 +277,7 @@ namespace Meltazo
                     ScreenRect = windowScreen.Bounds;
                 }
 
-                if (ScreenDeviceChanged)
+                if (ScreenDeviceChanged || bStateChange)
                 {
                     Util.PrintDebug("ScreenDeviceChanged: " + ScreenDeviceChanged);
                     Util.PrintDebug("ScreenSizeChanged: " + bStateChange);
@@ -784,7 +785,7 @@ namespace Meltazo
                         aplEightPage.InitializeTHXLightFeature();
                 }
 
-                if (IsWindowInitialized)
+                if (IsWindowInitialized && IsTruStudioMiniWindow)
                 {
                     // LoadLastProfile emptied the profile list: the mini view's, as InitProfileComboBox built it
                     if (ProfileMgr != null)
@@ -2133,6 +2134,7 @@ namespace Meltazo
             }
             this.WindowState = System.Windows.WindowState.Minimized;
             ctSpeakers.StopSpeakersTest();
+            if (MiniSelectionPage == null) return;     // Apollo 8 has no mini view
             MiniSelectionPage.MiniTHXPage.isPlaying = false;
             MiniSelectionPage.MiniTHXPage.imgPlayPause.Source = MeltazoUtil.GetResourceImageBrush("ImageButtonBtnPlayNormal");
             if (MiniSelectionPage.CurrentMode == THXEffectControl.THXEffectMode.THXEffectSpkConfig)
@@ -2366,6 +2368,7 @@ namespace Meltazo
                     MiniSelectionPage.ResetPage();
                 }
 
+                Ani.Completed -= new EventHandler(OnAnimationToMiniViewCompleted);
                 Ani.Completed += new EventHandler(OnAnimationToMiniViewCompleted);
                 Ani.Begin(this);
         }
@@ -2374,6 +2377,7 @@ namespace Meltazo
         {
             Storyboard Ani = (Storyboard)this.FindResource("MiniviewToMain");
 
+            Ani.Completed -= new EventHandler(OnAnimationToMainViewCompleted);
             Ani.Completed += new EventHandler(OnAnimationToMainViewCompleted);
 
             // To inform THX page of different behaviour between main and mini view switching & to retain current UI

@@ -126,6 +126,7 @@ namespace Meltazo
 
         private void CallHeadphone()     
         {
+            cboxPick.Items.Clear();
             imgHeadphones.Visibility = Visibility.Visible;
             imgHuman.Source = MeltazoUtil.GetResourceImageBrush("ImageSpeakerSetupBkgHeadphone"); 
             Grid.SetRow(txtPick, 6);
@@ -492,13 +493,13 @@ namespace Meltazo
          
         public void GetAllSpeakerDistance()
         {
-            string sPMFLDistanceCurrentUserValue = Double.Parse(MeltazoUtil.GetCurrentUserRegistryKey("", RegKeyFrontLeftDistance, Convert.ToString(m_dDefaultDistanceValue)),CultureInfo.InvariantCulture).ToString(CultureInfo.CurrentCulture);
-            string sPMFRDistanceCurrentUserValue = Double.Parse(MeltazoUtil.GetCurrentUserRegistryKey("", RegKeyFrontRightDistance, Convert.ToString(m_dDefaultDistanceValue)),CultureInfo.InvariantCulture).ToString(CultureInfo.CurrentCulture);
-            string sPMFCenterDistanceCurrentUserValue = Double.Parse(MeltazoUtil.GetCurrentUserRegistryKey("", RegKeyFrontCenterDistance, Convert.ToString(m_dDefaultDistanceValue)),CultureInfo.InvariantCulture).ToString(CultureInfo.CurrentCulture);
-            string sPMSideLeftDistanceCurrentUserValue = Double.Parse(MeltazoUtil.GetCurrentUserRegistryKey("", RegKeySideLeftDistance, Convert.ToString(m_dDefaultDistanceValue)),CultureInfo.InvariantCulture).ToString(CultureInfo.CurrentCulture);
-            string sPMSideRightDistanceCurrentUserValue = Double.Parse(MeltazoUtil.GetCurrentUserRegistryKey("", RegKeySideRightDistance, Convert.ToString(m_dDefaultDistanceValue)),CultureInfo.InvariantCulture).ToString(CultureInfo.CurrentCulture);
-            string sPMRearLeftDistanceCurrentUserValue = Double.Parse(MeltazoUtil.GetCurrentUserRegistryKey("", RegKeyRearLeftDistance, Convert.ToString(m_dDefaultDistanceValue)),CultureInfo.InvariantCulture).ToString(CultureInfo.CurrentCulture);
-            string sPMRearRightDistanceCurrentUserValue = Double.Parse(MeltazoUtil.GetCurrentUserRegistryKey("", RegKeyRearRightDistance, Convert.ToString(m_dDefaultDistanceValue)),CultureInfo.InvariantCulture).ToString(CultureInfo.CurrentCulture);
+            string sPMFLDistanceCurrentUserValue = Double.Parse(MeltazoUtil.GetCurrentUserRegistryKey("", RegKeyFrontLeftDistance, m_dDefaultDistanceValue.ToString(CultureInfo.InvariantCulture)),CultureInfo.InvariantCulture).ToString(CultureInfo.CurrentCulture);
+            string sPMFRDistanceCurrentUserValue = Double.Parse(MeltazoUtil.GetCurrentUserRegistryKey("", RegKeyFrontRightDistance, m_dDefaultDistanceValue.ToString(CultureInfo.InvariantCulture)),CultureInfo.InvariantCulture).ToString(CultureInfo.CurrentCulture);
+            string sPMFCenterDistanceCurrentUserValue = Double.Parse(MeltazoUtil.GetCurrentUserRegistryKey("", RegKeyFrontCenterDistance, m_dDefaultDistanceValue.ToString(CultureInfo.InvariantCulture)),CultureInfo.InvariantCulture).ToString(CultureInfo.CurrentCulture);
+            string sPMSideLeftDistanceCurrentUserValue = Double.Parse(MeltazoUtil.GetCurrentUserRegistryKey("", RegKeySideLeftDistance, m_dDefaultDistanceValue.ToString(CultureInfo.InvariantCulture)),CultureInfo.InvariantCulture).ToString(CultureInfo.CurrentCulture);
+            string sPMSideRightDistanceCurrentUserValue = Double.Parse(MeltazoUtil.GetCurrentUserRegistryKey("", RegKeySideRightDistance, m_dDefaultDistanceValue.ToString(CultureInfo.InvariantCulture)),CultureInfo.InvariantCulture).ToString(CultureInfo.CurrentCulture);
+            string sPMRearLeftDistanceCurrentUserValue = Double.Parse(MeltazoUtil.GetCurrentUserRegistryKey("", RegKeyRearLeftDistance, m_dDefaultDistanceValue.ToString(CultureInfo.InvariantCulture)),CultureInfo.InvariantCulture).ToString(CultureInfo.CurrentCulture);
+            string sPMRearRightDistanceCurrentUserValue = Double.Parse(MeltazoUtil.GetCurrentUserRegistryKey("", RegKeyRearRightDistance, m_dDefaultDistanceValue.ToString(CultureInfo.InvariantCulture)),CultureInfo.InvariantCulture).ToString(CultureInfo.CurrentCulture);
 
             lblFLDistance.Text = Convert.ToString(sPMFLDistanceCurrentUserValue);
             lblFRDistance.Text = Convert.ToString(sPMFRDistanceCurrentUserValue);

@@ -430,6 +430,7 @@ namespace Meltazo
                     }
                     catch
                     {
+                        btnTHXPlay.IsEnabled = true;
                         return;
                     }
                 }
@@ -441,6 +442,7 @@ namespace Meltazo
                 }
                 catch
                 {
+                    btnTHXPlay.IsEnabled = true;    // no player: nothing plays
                 }
             }
             else

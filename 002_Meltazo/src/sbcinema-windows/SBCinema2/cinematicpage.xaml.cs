@@ -289,7 +289,7 @@ namespace Meltazo
 
         private void UpdateDecoder()
         {
-            if (gridCineDecoder.Visibility == Visibility.Collapsed)
+            if (gridCineDecoder.Visibility != Visibility.Visible)
                 return;
 
             UInt32 nMode;

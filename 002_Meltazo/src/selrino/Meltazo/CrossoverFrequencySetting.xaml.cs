@@ -61,6 +61,9 @@ namespace Meltazo
 
             //This is the Main Speaker Setup Window Slider initialization
             InitializeComponentAllSliderForSpeakerSetup();
+
+            this.ckControlForAllSpeaker.IsChecked = bEnable;
+            this.ckControlForIndividualSpeaker.IsChecked = IssEnable;
         }
 
         private void InitializeComponentAllSliderForSpeakerSetup()
@@ -68,6 +71,7 @@ namespace Meltazo
             this.CTSliderControlForAllSpeaker.MaxValue = m_dMaxDistance;
             this.CTSliderControlForAllSpeaker.MinValue = m_dMinDistance;
             this.CTSliderControlForAllSpeaker.DefaultValue = m_dDefaultDistanceValue;
+            this.CTSliderControlForAllSpeaker.Value = this.GetControlForAllSpeaker();
             this.CTSliderControlForAllSpeaker.MainSlider.LargeChange = m_dDistanceLargeChange;
 
             this.CTSliderFrontLeftLevel.MaxValue = m_dMaxLevel;
@@ -653,6 +657,8 @@ namespace Meltazo
 
         private void ckControlForIndividualSpeaker_Unchecked(object sender, RoutedEventArgs e)
         {
+            this.MeltazoCtrl.SetParamBool(MeltazoControlID.THXIndividualSpeakerDistanceCheckBox, (bool)this.ckControlForIndividualSpeaker.IsChecked);
+
             if ((bool)this.ckControlForAllSpeaker.IsChecked != true)
             {
                 ComboBoxItem curConfigItem = (ComboBoxItem)this.cboxSelectSpeaker.SelectedItem;
@@ -677,7 +683,7 @@ namespace Meltazo
                     textBox13.Background = (Brush)converter.ConvertFrom("#000000");
                     textBox14.Background = (Brush)converter.ConvertFrom("#000000");
                 }
-                else
+                else if (this.ckControlForIndividualSpeaker.IsEnabled)
                 {
                     this.ckControlForIndividualSpeaker.IsChecked = true;
                 }
@@ -719,7 +725,7 @@ namespace Meltazo
 
                     groupBox1.Background = (Brush)converter.ConvertFrom("#000000"); ;
                 }
-                else
+                else if (this.ckControlForAllSpeaker.IsEnabled)
                 {
                     this.ckControlForAllSpeaker.IsChecked = true;
                 }
@@ -789,7 +795,10 @@ namespace Meltazo
             else
             {
                 imgHuman.Source = MeltazoUtil.GetResourceImageBrush("ImageSpeakerSetupBkgHuman"); ;
+                txtPick.Text = "";
+                cboxPick.Visibility = Visibility.Collapsed;
             }
+            cboxPick.SelectedIndex = 0;     // the first device of the list just filled
 
             //Control Speaker Conrtol Group
             if (this.cboxSelectSpeaker.Text == "2.1 Surround" || this.cboxSelectSpeaker.Text == "3.1 Surround" || this.cboxSelectSpeaker.Text == "5.1 Surround" || this.cboxSelectSpeaker.Text == "7.1 Surround")
@@ -820,10 +829,10 @@ namespace Meltazo
             }
             else
             {
-                this.ckControlForAllSpeaker.IsChecked = false;
-                this.ckControlForIndividualSpeaker.IsChecked = false;
                 this.ckControlForAllSpeaker.IsEnabled = false;
                 this.ckControlForIndividualSpeaker.IsEnabled = false;
+                this.ckControlForAllSpeaker.IsChecked = false;
+                this.ckControlForIndividualSpeaker.IsChecked = false;
                 this.CTSliderControlForAllSpeaker.IsEnabled = false;
                 this.btnPlayControlForAllSpeaker.IsEnabled = false;
                 IsAllSelectiveSpeakerCollapse(true);

@@ -251,7 +251,7 @@ namespace Meltazo
 
             ctSpeakers.CurrentSpkIndex = 0;
             updateImage();
-            StopMusicThread.Abort();
+            Thread.CurrentThread.Abort();   // this worker, not a newer test's
         }
 
         public void updateImage()

@@ -24,7 +24,7 @@ namespace Meltazo.OpenalSound {
             mPowerEasingFunction = new PowerEase();
             mPowerEasingFunction.EasingMode = EasingMode.EaseOut;
             mPowerEasingFunction.Power = 3;
-            mOpacityAnimation = new DoubleAnimation(1, 0, new Duration(TimeSpan.FromMilliseconds(1000)));
+            mOpacityAnimation = new DoubleAnimation(1, 0, new Duration(TimeSpan.FromMilliseconds(durationMS)));
             mOpacityAnimation.EasingFunction = mPowerEasingFunction;
 
             mExplodeScaleTransform = new ScaleTransform();
@@ -32,9 +32,9 @@ namespace Meltazo.OpenalSound {
             mExplodeScaleTransform.CenterX = mSoundImage.Width / 2;
             mExplodeScaleTransform.CenterY = mSoundImage.Height / 2;
 
-            mExplodeScaleAnimation = new DoubleAnimation(0.1, 4, new Duration(TimeSpan.FromMilliseconds(1000)));
+            mExplodeScaleAnimation = new DoubleAnimation(0.1, 4, new Duration(TimeSpan.FromMilliseconds(durationMS)));
             mExplodeScaleAnimation.EasingFunction = mPowerEasingFunction;
-            mExplodeScaleAnimation.BeginAnimation(ScaleTransform.ScaleXProperty, mExplodeScaleAnimation);
+            mExplodeScaleTransform.BeginAnimation(ScaleTransform.ScaleXProperty, mExplodeScaleAnimation);
             mExplodeScaleAnimation.Completed += (s1, e1) => { mSoundImage.Visibility = Visibility.Hidden; };
         }
 

@@ -57,7 +57,7 @@ namespace Meltazo.OpenalSound {
             mParticleFrame = mTotalFrames;
             mParticleSpeed.X = (mParticlePos.X - mListenerPos.X) / mParticleFrame;
             mParticleSpeed.Y = (mParticlePos.Y - mListenerPos.Y) / mParticleFrame;
-            mParticleSpeed.Z = -800 / mParticleFrame;
+            mParticleSpeed.Z = -800.0 / mParticleFrame;
 
             Canvas.SetTop(mSoundImage, mParticlePos.Y - mSoundImage.Height / 2);
             Canvas.SetLeft(mSoundImage, mParticlePos.X - mSoundImage.Width / 2);

@@ -565,6 +565,7 @@ namespace Meltazo
 				isPlaying = true;
 
 				PlayMusicThread = new Thread(new ThreadStart(PlayMusicthreadRun));
+				PlayMusicThread.IsBackground = true;	// ends with the application
 				PlayMusicThread.Start();
 			}
 			else
@@ -587,7 +588,7 @@ namespace Meltazo
 
 			PlayMusicUpdateImage();
 			isPlaying = false;
-			PlayMusicThread.Abort();
+			Thread.CurrentThread.Abort();	// this worker, not a newer play's
 		}
 
 
