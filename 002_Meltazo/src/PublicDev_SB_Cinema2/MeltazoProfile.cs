@@ -904,8 +904,10 @@ namespace Meltazo
             else if (ADeviceID.StartsWith("HDAUDIO") || ADeviceID.StartsWith("PCI"))
             {
                 // the IDs without their subsystem part, where they have one
-                string sSubID1 = ADeviceID.LastIndexOf("SUBSYS_") < 0 ? ADeviceID : ADeviceID.Remove(ADeviceID.LastIndexOf("SUBSYS_"));
-                string sSubID2 = CurrentHardwareID.LastIndexOf("SUBSYS_") < 0 ? CurrentHardwareID : CurrentHardwareID.Remove(CurrentHardwareID.LastIndexOf("SUBSYS_"));
+                int nSubsys1 = ADeviceID.LastIndexOf("SUBSYS_");
+                int nSubsys2 = CurrentHardwareID.LastIndexOf("SUBSYS_");
+                string sSubID1 = nSubsys1 < 0 ? ADeviceID : ADeviceID.Remove(nSubsys1);
+                string sSubID2 = nSubsys2 < 0 ? CurrentHardwareID : CurrentHardwareID.Remove(nSubsys2);
                 return (sSubID1.ToUpper() == sSubID2.ToUpper());
             }
             else

@@ -744,7 +744,6 @@ namespace Meltazo
             ComboBoxItem curConfigItem = (ComboBoxItem)this.cboxSelectSpeaker.SelectedItem;
             cboxPick.Items.Clear();
 
-            cboxPick.SelectedIndex = 0;
             arrayFileName.Clear();
 
             if ((UInt32)curConfigItem.Tag == 2147483648)
