@@ -427,9 +427,9 @@ namespace Meltazo
 
         private static string GetSystemModel()
         {
-            ManagementObjectSearcher searcher = new ManagementObjectSearcher("root\\CIMV2", "SELECT * FROM Win32_ComputerSystem");
-
-            foreach (ManagementObject queryObj in searcher.Get())
+            using (ManagementObjectSearcher searcher = new ManagementObjectSearcher("root\\CIMV2", "SELECT * FROM Win32_ComputerSystem"))
+            using (ManagementObjectCollection queryObjs = searcher.Get())
+            foreach (ManagementObject queryObj in queryObjs)
             {
                 try
                 {
@@ -438,6 +438,10 @@ namespace Meltazo
                 catch
                 {
                     
+                }
+                finally
+                {
+                    queryObj.Dispose();
                 }
             }
             return "Unknown";

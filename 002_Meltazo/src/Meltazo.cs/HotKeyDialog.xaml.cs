@@ -234,7 +234,7 @@ namespace Meltazo
                             HotKeyObjectList[index].HotKeyVirtualKey = 0;
                             break;
                         default:
-                            HotKeyObjectList[index].HotKeyVirtualKey = (uint)(int)key;
+                            HotKeyObjectList[index].HotKeyVirtualKey = (uint)KeyInterop.VirtualKeyFromKey(key);
                             break;
                     }
                 }

@@ -201,6 +201,8 @@ namespace Meltazo
                 NormalVisibility = Visibility.Visible;
                 DownVisibility = Visibility.Collapsed;
             }
+            VisibilityNormal = NormalVisibility;     // what MouseLeave restores
+            VisibilityDown = DownVisibility;
 
             switch (Mode)
             {

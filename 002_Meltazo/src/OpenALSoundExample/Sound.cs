@@ -223,6 +223,20 @@ namespace Meltazo.OpenalSound
             mTimer.Start();
         }
 
+        public override void Stop()
+        {
+            mTimer.Stop();      // the source stops circling, and its images go, with the sound
+            for (int i = 0; i < mSize; i++)
+                mSoundImages[i].Visibility = Visibility.Hidden;
+            base.Stop();
+        }
+
+        public override void Unload()
+        {
+            mTimer.Stop();      // no SetSource after the library is shut down
+            base.Unload();
+        }
+
         private void Timer_Tick(object sender, EventArgs e)
         {
             TimeSpan elapsedTime = DateTime.Now.Subtract(mStartTime);

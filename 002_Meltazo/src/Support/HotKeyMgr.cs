@@ -6,7 +6,7 @@ using System.Windows.Input;
 namespace Meltazo
 {
     // One hot key of a task on an endpoint. ModifierKey holds MOD_ALT (1), MOD_CONTROL (2), MOD_SHIFT (4);
-    // VirtualKey holds the key as the hot key dialog takes it (a System.Windows.Input.Key).
+    // VirtualKey holds the Win32 virtual-key code.
     public class HotKeyInfo
     {
         public HotKeyTask TaskID { get; set; }
@@ -34,7 +34,7 @@ namespace Meltazo
                 if ((ModifierKey & 2) != 0) keys.Add("Ctrl");
                 if ((ModifierKey & 4) != 0) keys.Add("Shift");
                 if ((ModifierKey & 1) != 0) keys.Add("Alt");
-                if (VirtualKey != 0) keys.Add(((Key)VirtualKey).ToString());
+                if (VirtualKey != 0) keys.Add(KeyInterop.KeyFromVirtualKey((int)VirtualKey).ToString());
                 return String.Join(" + ", keys);
             }
         }
@@ -67,7 +67,7 @@ namespace Meltazo
                     TaskID = (HotKeyTask)hotkey.nTaskID,
                     IsEnabled = hotkey.nEnableKey != 0,
                     ModifierKey = hotkey.nModifiers,
-                    VirtualKey = (uint)KeyInterop.KeyFromVirtualKey((int)hotkey.nVirtKey),
+                    VirtualKey = hotkey.nVirtKey,
                     IsRegistered = hotkey.nRegisterResult,
                     EndpointID = hotkey.szEPID,
                 });
@@ -92,7 +92,7 @@ namespace Meltazo
                     {
                         nTaskID = (uint)AHotKeyList[i].TaskID,
                         nModifiers = AHotKeyList[i].ModifierKey,
-                        nVirtKey = (uint)KeyInterop.VirtualKeyFromKey((Key)AHotKeyList[i].VirtualKey),
+                        nVirtKey = AHotKeyList[i].VirtualKey,
                         nEnableKey = AHotKeyList[i].IsEnabled ? 1u : 0u,
                         szEPID = AEndpointID,
                     };

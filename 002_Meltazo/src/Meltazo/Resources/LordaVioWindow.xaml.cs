@@ -209,7 +209,12 @@ namespace Meltazo
         {
             if ( !HasInitialized || !ManualShow )
                 Show();
-            if (!InitializePlayer()) return;     // the first play comes before Window_Loaded; the shown window has its handle
+            if (!InitializePlayer())     // the first play comes before Window_Loaded; the shown window has its handle
+            {
+                Hide();     // no usable player: the callers hear that nothing plays
+                OnLordaVioEvent(LordaVioEventType.PlaybackStopped, 0);
+                return;
+            }
             SetWindowSizeToZero(true);
             CTMPlayer.Play();
         }
