@@ -1,4 +1,3 @@
-using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 using System.Security;
 using System.Threading;
@@ -90,13 +89,11 @@ internal static unsafe partial class Module1
 
     internal static int PlayerInitialize(CMFPlayer* player)
     {
-        int hr;
-        void* stateEvent = CreateEventW(null, 0, 0, null);
-        player->m_hStateEvent = stateEvent;
-        if (stateEvent == null)
+        player->m_hStateEvent = CreateEventW(null, 0, 0, null);
+        if (player->m_hStateEvent == null)
         {
             int error = Marshal.GetLastWin32Error();
-            hr = error <= 0 ? error : (error & 0xFFFF) | FACILITY_WIN32_HRESULT;
+            int hr = error <= 0 ? error : (error & 0xFFFF) | FACILITY_WIN32_HRESULT;
             if (hr < 0)
             {
                 return hr;
@@ -176,7 +173,7 @@ internal static unsafe partial class Module1
                     RaisePlayerEvent(wnd, LordaVioEventType.PlaybackStarted);
                     if (wnd->m_timerId == 0)
                     {
-                        wnd->m_timerId = (int)SetTimer(wnd->m_hWnd, ProgressTimerId, ProgressTimerIntervalMs, null);
+                        wnd->m_timerId = SetTimer(wnd->m_hWnd, ProgressTimerId, ProgressTimerIntervalMs, null);
                     }
                     break;
                 case PlayerStatePaused:
@@ -202,20 +199,18 @@ internal static unsafe partial class Module1
 
     private static void RaisePlayerEvent(CPlayerWnd* wnd, LordaVioEventType eventType)
     {
-        GCHandle handle = GCHandle.FromIntPtr(wnd->m_eventCallback);
-        LordaVioEventDelegate callback = (LordaVioEventDelegate)handle.Target;
+        LordaVioEventDelegate callback = (LordaVioEventDelegate)GCHandle.FromIntPtr(wnd->m_eventCallback).Target;
         if (callback != null)
         {
-            callback.Invoke(eventType, 0u);
+            callback(eventType, 0);
         }
     }
 
     private static void StopProgressTimer(CPlayerWnd* wnd)
     {
-        uint timerId = (uint)wnd->m_timerId;
-        if (timerId != 0u)
+        if (wnd->m_timerId != 0)
         {
-            KillTimer(wnd->m_hWnd, timerId);
+            KillTimer(wnd->m_hWnd, wnd->m_timerId);
             wnd->m_timerId = 0;
         }
     }

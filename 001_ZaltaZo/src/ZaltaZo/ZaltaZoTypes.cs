@@ -40,7 +40,7 @@ internal unsafe struct CPlayerWnd
     public HWND__* m_hWnd;
     public CMFPlayer* m_player;
     public void* m_hReadyEvent;
-    public int m_timerId;
+    public uint m_timerId;
     public IntPtr m_eventCallback;
 }
 
