@@ -896,7 +896,7 @@ namespace Meltazo
                             if (((MeltazoFeaturesObject)CurrentSelectedListBox.Items[i]).ID == CurrentPageID)
                             {
                                 bFound = true;
-                                SelectMalcomPage(CurrentPageID);
+                                SelectMeltazoPage(CurrentPageID);
                                 CurrentSelectedListBox.SelectedIndex = i;
                                 break;
                             }
@@ -951,7 +951,7 @@ namespace Meltazo
                         }
                     }
 
-                    SelectMalcomPage(((MeltazoFeaturesObject)(listboxFeatures.Items[index])).ID);
+                    SelectMeltazoPage(((MeltazoFeaturesObject)(listboxFeatures.Items[index])).ID);
                     listboxFeatures.SelectedIndex = index;
                 }
             }
@@ -1023,7 +1023,7 @@ namespace Meltazo
             {
                 // Update Apollo 8 THX feature if apollo 8 do not have MiniView.
                 if (aplEightPage != null)
-                    aplEightPage.EnableContorls(AEnable);
+                    aplEightPage.EnableControls(AEnable);
             }
 
             if (AEnable && ProductInfo.ShowMainWindowTitle())
@@ -1592,13 +1592,13 @@ namespace Meltazo
             }
         }
 
-        private void SelectMalcomPage(MeltazoFeaturesID AID)
+        private void SelectMeltazoPage(MeltazoFeaturesID AID)
         {
             CurrentPageID = AID;
             MainFrame.Navigate((Page)GetMeltazoPage(CurrentPageID, false));
         }
 
-        private void AnimateToMalcomPage(MeltazoFeaturesID AID)
+        private void AnimateToMeltazoPage(MeltazoFeaturesID AID)
         {
             if (CurrentPageID == AID) return;
 
@@ -2077,7 +2077,7 @@ namespace Meltazo
                 btnSpkSettings.SettingsSelected = (sender == listboxSpkFeatures);
                 btnMicSettings.SettingsSelected = (sender == listboxMicFeatures);
 
-                AnimateToMalcomPage(((MeltazoFeaturesObject)(listbox.SelectedItem)).ID);
+                AnimateToMeltazoPage(((MeltazoFeaturesObject)(listbox.SelectedItem)).ID);
             }
         }
 
@@ -2085,7 +2085,7 @@ namespace Meltazo
         {
             if (CurrentMainButton == AMainButton)
             {
-                if (AForceLoadPage) SelectMalcomPage(AMainButton.FeaturesID);
+                if (AForceLoadPage) SelectMeltazoPage(AMainButton.FeaturesID);
             }
             else
             {
@@ -2109,8 +2109,8 @@ namespace Meltazo
                     AMainButton.SettingsSelected = true;
                     HideFeaturesListBox(SettingsMainButton);
                     
-                    if (AAnimatePage) AnimateToMalcomPage(AMainButton.FeaturesID);
-                    else SelectMalcomPage(AMainButton.FeaturesID);
+                    if (AAnimatePage) AnimateToMeltazoPage(AMainButton.FeaturesID);
+                    else SelectMeltazoPage(AMainButton.FeaturesID);
                 }
             }
         }
@@ -2246,7 +2246,7 @@ namespace Meltazo
         {
                 if (System.Windows.Input.Keyboard.Modifiers == ModifierKeys.Shift)
                 {
-                    Form1 AboutBox = new Form1();
+                    AboutBoxForm AboutBox = new AboutBoxForm();
                     AboutBox.ShowDialog();
                 }
                 else CTHWAboutLibrary.ShowAboutBox(mainWindowSrc.Handle);
@@ -2320,7 +2320,7 @@ namespace Meltazo
         private void btnProfile_Click(object sender, RoutedEventArgs e)
         {
             listboxFeatures.SelectedIndex = -1;
-            AnimateToMalcomPage(MeltazoFeaturesID.Profile);
+            AnimateToMeltazoPage(MeltazoFeaturesID.Profile);
         }
         #endregion
 
@@ -2411,13 +2411,13 @@ namespace Meltazo
                 switch (rbtn.Name)
                 {
                     case "rbtnDemoTHX":
-                        AnimateToMalcomPage(MeltazoFeaturesID.THXDemoPage);
+                        AnimateToMeltazoPage(MeltazoFeaturesID.THXDemoPage);
                         break;
                     case "rbtnDemoCrystalVoice":
-                        AnimateToMalcomPage(MeltazoFeaturesID.CrystalVoiceDemoPage);
+                        AnimateToMeltazoPage(MeltazoFeaturesID.CrystalVoiceDemoPage);
                         break;
                     case "rbtnDemoSBGaming":
-                        AnimateToMalcomPage(MeltazoFeaturesID.SBGamingPage);
+                        AnimateToMeltazoPage(MeltazoFeaturesID.SBGamingPage);
                         break;
                     default:
                         break;
@@ -2694,13 +2694,13 @@ namespace Meltazo
             cboxProfile.IsEnabled = bCurrMode;
         }
 
-        private int ProfileComparisonFunction(MaloclomProfileInfo p1, MaloclomProfileInfo p2)
+        private int ProfileComparisonFunction(MeltazoProfileInfo p1, MeltazoProfileInfo p2)
         {
             if (p1.ProfileType == p2.ProfileType)
                 return p1.ProfileId.CompareTo(p2.ProfileId);
             else
             {
-                if (p1.ProfileType == MaloclomProfileType.ProfileTypeStandard)
+                if (p1.ProfileType == MeltazoProfileType.ProfileTypeStandard)
                     return -1;
                 else
                     return 1;
@@ -2713,17 +2713,17 @@ namespace Meltazo
             //Find custom path for the profile
             ProfileMgr.SetProfileSaveFolder(String.Empty);
 
-            List<MaloclomProfileInfo> profileList =
+            List<MeltazoProfileInfo> profileList =
             ProfileMgr.GetProfileList();
 
             profileList.Sort(ProfileComparisonFunction);
             
             bool CustomProfilePresent = false;
 
-            foreach (MaloclomProfileInfo profileInfo in profileList)
+            foreach (MeltazoProfileInfo profileInfo in profileList)
             {
-                MaloclomProfileInfo profile = (MaloclomProfileInfo)profileInfo;
-                if (profile.ProfileType == MaloclomProfileType.ProfileTypeStandard)
+                MeltazoProfileInfo profile = (MeltazoProfileInfo)profileInfo;
+                if (profile.ProfileType == MeltazoProfileType.ProfileTypeStandard)
                 {
                     ComboBoxItem comboBoxItem = new ComboBoxItem();
                     comboBoxItem.Content = profile.DisplayName;
@@ -2732,10 +2732,10 @@ namespace Meltazo
                 }
             }
 
-            foreach (MaloclomProfileInfo profileInfo in profileList)
+            foreach (MeltazoProfileInfo profileInfo in profileList)
             {
-                MaloclomProfileInfo profile = (MaloclomProfileInfo)profileInfo;
-                if (profile.ProfileType == MaloclomProfileType.ProfileTypeCustom)
+                MeltazoProfileInfo profile = (MeltazoProfileInfo)profileInfo;
+                if (profile.ProfileType == MeltazoProfileType.ProfileTypeCustom)
                 {
                     ComboBoxItem comboBoxItem = new ComboBoxItem();
                     comboBoxItem.Content = MeltazoUtil.GetResourceString("resStrProfileCustom");

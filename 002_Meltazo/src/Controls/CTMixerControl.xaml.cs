@@ -131,7 +131,7 @@ namespace Meltazo
             RetaskDialog ARetaskDialog = new RetaskDialog();
             ARetaskDialog.Owner = Window.GetWindow(this);
             uint AInputID;
-            if (ARetaskDialog.ShowGetRestaskID(MalCtrl, out AInputID))
+            if (ARetaskDialog.ShowGetRetaskID(MalCtrl, out AInputID))
                 MalCtrl.SetParamInt(MeltazoControlID.MixerMultiplexInput, AInputID);
         }
     }

@@ -43,14 +43,14 @@ namespace Meltazo
         private string RCenterTestFile = "BC_7_1.wma";
         private string DemoTestFile = "Demo.wma";
         private string Demo71TestFile = "Demo7Point1.wma";
-        private string NoiceFLTestFile = "Noise_FL.wma";
-        private string NoiceFRTestFile = "Noise_FR.wma";
-        private string NoiceFCtrTestFile = "Noise_FCtr.wma";
-        private string NoiceSLTestFile = "Noise_SL.wma";
-        private string NoiceSRTestFile = "Noise_SR.wma";
-        private string NoiceRLTestFile = "Noise_RL.wma";
-        private string NoiceRRTestFile = "Noise_RR.wma";
-        private string NoiceSubWooferTestFile = "Noise_SubWoofer.wma";
+        private string NoiseFLTestFile = "Noise_FL.wma";
+        private string NoiseFRTestFile = "Noise_FR.wma";
+        private string NoiseFCtrTestFile = "Noise_FCtr.wma";
+        private string NoiseSLTestFile = "Noise_SL.wma";
+        private string NoiseSRTestFile = "Noise_SR.wma";
+        private string NoiseRLTestFile = "Noise_RL.wma";
+        private string NoiseRRTestFile = "Noise_RR.wma";
+        private string NoiseSubWooferTestFile = "Noise_SubWoofer.wma";
         private string TestFileFolder;       
 
         private CTMFSessControl CTMFSessCtrl;
@@ -689,28 +689,28 @@ namespace Meltazo
                     MediaFileName = Demo71TestFile;
                     break;
                 case NOISE_FL:
-                    MediaFileName = NoiceFLTestFile;
+                    MediaFileName = NoiseFLTestFile;
                     break;
                 case NOISE_FR:
-                    MediaFileName = NoiceFRTestFile;
+                    MediaFileName = NoiseFRTestFile;
                     break;
                 case NOISE_FC:
-                    MediaFileName = NoiceFCtrTestFile;
+                    MediaFileName = NoiseFCtrTestFile;
                     break;
                 case NOISE_SL:
-                    MediaFileName = NoiceSLTestFile;
+                    MediaFileName = NoiseSLTestFile;
                     break;
                 case NOISE_SR:
-                    MediaFileName = NoiceSRTestFile;
+                    MediaFileName = NoiseSRTestFile;
                     break;
                 case NOISE_RL:
-                    MediaFileName = NoiceRLTestFile;
+                    MediaFileName = NoiseRLTestFile;
                     break;
                 case NOISE_RR:
-                    MediaFileName = NoiceRRTestFile;
+                    MediaFileName = NoiseRRTestFile;
                     break;
                 case NOISE_SUBW:
-                    MediaFileName = NoiceSubWooferTestFile;
+                    MediaFileName = NoiseSubWooferTestFile;
                     break;
 
             }

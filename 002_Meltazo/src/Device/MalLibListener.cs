@@ -491,7 +491,7 @@ namespace Meltazo
   }
 
   public delegate void MalLordaVioEventDelegate(MalLordaVioEventType eventType, uint uEventData);
-  public delegate void SoundCoreCallbackHandler(string AEndpintID, CTSoundCore._stEventInfo AEventInfo);
+  public delegate void SoundCoreCallbackHandler(string AEndpointID, CTSoundCore._stEventInfo AEventInfo);
 
   public enum CTMFPLAYERSTATE : int
   {
@@ -546,15 +546,15 @@ namespace Meltazo
   public delegate void ProfileAvatarSelectedEventHandler(Object sender);
 
 
-  public enum MaloclomProfileType
+  public enum MeltazoProfileType
   {
     ProfileTypeStandard = 0,
     ProfileTypeCustom
   }
 
-  public struct MaloclomProfileInfo
+  public struct MeltazoProfileInfo
   {
-    public MaloclomProfileType ProfileType;
+    public MeltazoProfileType ProfileType;
     public String ProfileFileName;
     public String ProfileId;
     public String DisplayName;

@@ -166,12 +166,12 @@ namespace Meltazo
 
         public string GetCurrentPlaybackEndpointID()
         {
-            return PlaybackObject != null ? PlaybackObject.GetEndpointID : "";
+            return PlaybackObject != null ? PlaybackObject.EndpointID : "";
         }
 
         public string GetCurrentRecordingEndpointID()
         {
-            return RecordingObject != null ? RecordingObject.GetEndpointID : "";
+            return RecordingObject != null ? RecordingObject.EndpointID : "";
         }
 
         public SoundCoreObject GetCurrentPlaybackSoundcoreObject()

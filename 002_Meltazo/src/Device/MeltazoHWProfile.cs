@@ -237,7 +237,7 @@ namespace Meltazo
         {
             if (SndCoreObject != null)
             {
-                if (SndCoreObject.GetEndpointID != AEndpointID)
+                if (SndCoreObject.EndpointID != AEndpointID)
                     return;
 
                 InitializeProfileList(SndCoreObject);
@@ -248,7 +248,7 @@ namespace Meltazo
         {
             if (SndCoreObject != null)
             {
-                if (SndCoreObject.GetEndpointID != AEndpointID)
+                if (SndCoreObject.EndpointID != AEndpointID)
                     return;
 
                 switch (AID)

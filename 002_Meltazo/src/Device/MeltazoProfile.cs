@@ -16,7 +16,7 @@ namespace Meltazo
         private bool CheckPresetValueBeforeApply = false;
         private bool HasInitialize = false;
         private bool HasModified = false;
-        private List<MaloclomProfileInfo> MeltazoProfileList = new List<MaloclomProfileInfo>();
+        private List<MeltazoProfileInfo> MeltazoProfileList = new List<MeltazoProfileInfo>();
         private Hashtable MalXMLList = new Hashtable();
         private bool UpdateCallbackForTHXSurround = true;
 
@@ -334,7 +334,7 @@ namespace Meltazo
 
         public string GetProfileDisplayName()
         {
-            string sName = MeltazoUtil.GetCustomPresentName();
+            string sName = MeltazoUtil.GetCustomPresetName();
             if (this.CurrentProfileFullName != "")
             {
                 if (!HasInitialize)
@@ -346,8 +346,8 @@ namespace Meltazo
                     string sTmpPath = this.CurrentProfileFullName.ToLower();
                     for (int i = 0; i < MeltazoProfileList.Count; i++)
                     {
-                        if (((MaloclomProfileInfo)MeltazoProfileList[i]).ProfileFileName.ToLower() == sTmpPath)
-                            sName = ((MaloclomProfileInfo)MeltazoProfileList[i]).DisplayName;
+                        if (((MeltazoProfileInfo)MeltazoProfileList[i]).ProfileFileName.ToLower() == sTmpPath)
+                            sName = ((MeltazoProfileInfo)MeltazoProfileList[i]).DisplayName;
                     }
                 }
             }
@@ -356,22 +356,22 @@ namespace Meltazo
             return sName;
         }
 
-        private int ProfileComparisonFunction(MaloclomProfileInfo p1, MaloclomProfileInfo p2)
+        private int ProfileComparisonFunction(MeltazoProfileInfo p1, MeltazoProfileInfo p2)
         {
             if (p1.ProfileType == p2.ProfileType)
                 return p1.DisplayName.CompareTo(p2.DisplayName);
-            else if (p1.ProfileType == MaloclomProfileType.ProfileTypeStandard)
+            else if (p1.ProfileType == MeltazoProfileType.ProfileTypeStandard)
                 return -1;
             else
                 return 1;
         }
 
-        private void InsertProfileToProfileList(List<MaloclomProfileInfo> AProfileList, MaloclomProfileInfo AProfileInfo)
+        private void InsertProfileToProfileList(List<MeltazoProfileInfo> AProfileList, MeltazoProfileInfo AProfileInfo)
         {
             int i = AProfileList.Count;
             for (int j = 0; j < AProfileList.Count; j++)
             {
-                if (ProfileComparisonFunction((MaloclomProfileInfo)AProfileList[j], AProfileInfo) > 0)
+                if (ProfileComparisonFunction((MeltazoProfileInfo)AProfileList[j], AProfileInfo) > 0)
                 {
                     i = j;
                     break;
@@ -394,7 +394,7 @@ namespace Meltazo
             LoadProfileList(this.ProfileSaveFolder, this.MeltazoProfileList, false);
         }
 
-        public List<MaloclomProfileInfo> GetProfileList()
+        public List<MeltazoProfileInfo> GetProfileList()
         {
             if (!HasInitialize)
             {
@@ -404,7 +404,7 @@ namespace Meltazo
             return this.MeltazoProfileList;
         }
 
-        private void LoadProfileList(string AProfileFolder, List<MaloclomProfileInfo> AList, bool AFactory)
+        private void LoadProfileList(string AProfileFolder, List<MeltazoProfileInfo> AList, bool AFactory)
         {
             if (!Directory.Exists(AProfileFolder)) return;
 
@@ -422,14 +422,14 @@ namespace Meltazo
 
                         if (CheckValidProfileXML(fileNames[i], AFactory, false, ref sProfileId, ref sDisplayName))
                         {
-                            MaloclomProfileInfo AInfo = new MaloclomProfileInfo();
+                            MeltazoProfileInfo AInfo = new MeltazoProfileInfo();
                             AInfo.ProfileFileName = fileNames[i];
                             AInfo.ProfileId = sProfileId;
                             AInfo.DisplayName = sDisplayName;
                             if (AFactory)
-                                AInfo.ProfileType = MaloclomProfileType.ProfileTypeStandard;
+                                AInfo.ProfileType = MeltazoProfileType.ProfileTypeStandard;
                             else
-                                AInfo.ProfileType = MaloclomProfileType.ProfileTypeCustom;
+                                AInfo.ProfileType = MeltazoProfileType.ProfileTypeCustom;
                             AList.Add(AInfo);
                         }
                     }
@@ -550,7 +550,7 @@ namespace Meltazo
                 string sTmpPath = this.CurrentProfileFullName.ToLower();
                 for (int i = 0; i < this.MeltazoProfileList.Count; i++)
                 {
-                    if (((MaloclomProfileInfo)MeltazoProfileList[i]).ProfileFileName.ToLower() == sTmpPath)
+                    if (((MeltazoProfileInfo)MeltazoProfileList[i]).ProfileFileName.ToLower() == sTmpPath)
                         nIndex = i + 1;
                 }
                 return nIndex;
@@ -565,7 +565,7 @@ namespace Meltazo
             if (AIndex < 0)
                 return "";
             else
-                return ((MaloclomProfileInfo)MeltazoProfileList[AIndex]).ProfileFileName;
+                return ((MeltazoProfileInfo)MeltazoProfileList[AIndex]).ProfileFileName;
         }
 
         public void SetProfileIndex(int AIndex)
@@ -600,10 +600,10 @@ namespace Meltazo
                 string sFileFullName = Util.GetSaveGuidFullName(this.ProfileSaveFolder, ".xml");
                 if (SaveProfileToXML(sFileFullName, AName, false))
                 {
-                    MaloclomProfileInfo AInfo = new MaloclomProfileInfo();
+                    MeltazoProfileInfo AInfo = new MeltazoProfileInfo();
                     AInfo.ProfileFileName = sFileFullName;
                     AInfo.DisplayName = AName;
-                    AInfo.ProfileType = MaloclomProfileType.ProfileTypeCustom;
+                    AInfo.ProfileType = MeltazoProfileType.ProfileTypeCustom;
                     InsertProfileToProfileList(this.MeltazoProfileList, AInfo);
                     this.CurrentProfileFullName = sFileFullName;
                     bResult = true;
@@ -621,9 +621,9 @@ namespace Meltazo
             AIndex--;
             if (AIndex < this.MeltazoProfileList.Count)
             {
-                if (((MaloclomProfileInfo)MeltazoProfileList[AIndex]).ProfileType == MaloclomProfileType.ProfileTypeStandard)
+                if (((MeltazoProfileInfo)MeltazoProfileList[AIndex]).ProfileType == MeltazoProfileType.ProfileTypeStandard)
                     return;
-                string sFileName = ((MaloclomProfileInfo)MeltazoProfileList[AIndex]).ProfileFileName;
+                string sFileName = ((MeltazoProfileInfo)MeltazoProfileList[AIndex]).ProfileFileName;
                 if (sFileName != "")
                 {
                     File.Delete(sFileName);
@@ -675,11 +675,11 @@ namespace Meltazo
                     File.Copy(AFilename, sSaveFilename, true);
                     if (File.Exists(sSaveFilename))
                     {
-                        MaloclomProfileInfo AInfo = new MaloclomProfileInfo();
+                        MeltazoProfileInfo AInfo = new MeltazoProfileInfo();
                         AInfo.ProfileFileName = sSaveFilename;
                         AInfo.ProfileId = sProfileId;
                         AInfo.DisplayName = sDisplayName;
-                        AInfo.ProfileType = MaloclomProfileType.ProfileTypeCustom;
+                        AInfo.ProfileType = MeltazoProfileType.ProfileTypeCustom;
                         InsertProfileToProfileList(MeltazoProfileList, AInfo);
                         CallMeltazoProfileStatusChanged(MeltazoProfileStatusID.ProfileListChanged);
                     }
@@ -693,8 +693,8 @@ namespace Meltazo
 
             for (int i = 0; i < this.MeltazoProfileList.Count; i++)
             {
-                if (((MaloclomProfileInfo)MeltazoProfileList[i]).DisplayName.ToLower() == ANewName.ToLower() &&
-                    ((MaloclomProfileInfo)MeltazoProfileList[i]).ProfileType == MaloclomProfileType.ProfileTypeCustom)
+                if (((MeltazoProfileInfo)MeltazoProfileList[i]).DisplayName.ToLower() == ANewName.ToLower() &&
+                    ((MeltazoProfileInfo)MeltazoProfileList[i]).ProfileType == MeltazoProfileType.ProfileTypeCustom)
                 {
                     nIndex = i;
                     break;
@@ -880,7 +880,7 @@ namespace Meltazo
 
                 if (ACheckHardwareID && !ProductInfo.SaveTHXProfileOnly())
                 {
-                    if ((!AHashList.Contains(strXMLDeviceID)) || (!CheckCompatiblity((string)AHashList[strXMLDeviceID])))
+                    if ((!AHashList.Contains(strXMLDeviceID)) || (!CheckCompatibility((string)AHashList[strXMLDeviceID])))
                     {
                         if (APromptError)
                             MessageBox.Show(MeltazoUtil.GetResourceString("resStrErrProfileIncompatible"), App.AppTitle);
@@ -897,7 +897,7 @@ namespace Meltazo
                 return false;
         }
 
-        private bool CheckCompatiblity(string ADeviceID)
+        private bool CheckCompatibility(string ADeviceID)
         {
             if (ADeviceID.StartsWith("USB"))
                 return (ADeviceID.ToUpper() == CurrentHardwareID.ToUpper());

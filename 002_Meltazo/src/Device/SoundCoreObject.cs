@@ -19,11 +19,11 @@ namespace Meltazo
         public SoundCoreObject(SoundCoreDevice ADevice, string AEndpointID, ICallback AClient)
         {
             Device = ADevice;
-            GetEndpointID = AEndpointID;
+            EndpointID = AEndpointID;
             Client = AClient;
         }
 
-        public string GetEndpointID { get; private set; }
+        public string EndpointID { get; private set; }
 
         public bool DeviceControlPermitted { get; private set; }
 

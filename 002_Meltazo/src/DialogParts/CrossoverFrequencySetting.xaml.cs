@@ -18,7 +18,7 @@ namespace Meltazo
     public partial class CrossoverFrequencySetting : Window
     {
         private MeltazoControl MeltazoCtrl = null;
-        private bool IsCrossvoerFreqUpdating = false;
+        private bool IsCrossoverFreqUpdating = false;
         private static double m_dMaxLevel = 20.0;
         private static double m_dMinLevel = -20.0;
         private static double m_dDefaultLevelValue = 0.0;
@@ -164,13 +164,13 @@ namespace Meltazo
         private void InitDialogSetting()
         {
             this.UpdateSpkConfigList();
-            UpdateCrossvoerFreq();
+            UpdateCrossoverFreq();
         }
 
 
-        private void UpdateCrossvoerFreq()
+        private void UpdateCrossoverFreq()
         {
-            this.IsCrossvoerFreqUpdating = true;
+            this.IsCrossoverFreqUpdating = true;
 
             bool bEnabled = MeltazoUtil.ValidateFeature(MeltazoControlID.THXBassEnable);
             if (bEnabled)
@@ -189,13 +189,13 @@ namespace Meltazo
             if (this.cboxSelectSpeaker.Items.Count > 0 && this.cboxSelectSpeaker.SelectedIndex >= 0)
             {
                 ComboBoxItem curConfigItem = (ComboBoxItem)this.cboxSelectSpeaker.SelectedItem;
-                if (MeltazoUtil.IsBuildInSpeakers((UInt32)curConfigItem.Tag))
+                if (MeltazoUtil.IsBuiltInSpeakers((UInt32)curConfigItem.Tag))
                 {
                     this.sliderFreq.IsEnabled = false;
                 }
             }
 
-            this.IsCrossvoerFreqUpdating = false;
+            this.IsCrossoverFreqUpdating = false;
         }
         private void btnOK_Click(object sender, RoutedEventArgs e)
         {
@@ -210,7 +210,7 @@ namespace Meltazo
                 this.MeltazoCtrl.SetParamInt(MeltazoControlID.SpkConfig, uiNewSpkConfig);
             }
 
-            this.UpdateCrossvoerFreq();
+            this.UpdateCrossoverFreq();
         }
 
         private UInt32 GetCurrentSpeakerConfig()
@@ -239,7 +239,7 @@ namespace Meltazo
 
         private void sliderFreq_ValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e)
         {
-            if (!this.IsCrossvoerFreqUpdating)
+            if (!this.IsCrossoverFreqUpdating)
             {
                 this.SetFrequency(this.sliderFreq.Value);
             }

@@ -65,7 +65,7 @@ namespace Meltazo
                             IsEnabled = list[i].IsEnabled,
                             ModifierKey = list[i].ModifierKey,
                             VirtualKey = list[i].VirtualKey,
-                            IsRegistered = list[i].IsRegistered,
+                            RegisterResult = list[i].RegisterResult,
                             EndpointID = list[i].EndpointID,
                         }
                     )
@@ -92,7 +92,7 @@ namespace Meltazo
                         {
                             TaskID = HotKeyTask.ScoutModeOn,
                             IsEnabled = true,
-                            IsRegistered = (uint)MeltazoLegacy.S_FALSE,
+                            RegisterResult = (uint)MeltazoLegacy.S_FALSE,
                             EndpointID = HotKeyEndpointID,
                         }
                     )
@@ -106,7 +106,7 @@ namespace Meltazo
                         {
                             TaskID = HotKeyTask.ScoutModeOff,
                             IsEnabled = true,
-                            IsRegistered = (uint)MeltazoLegacy.S_FALSE,
+                            RegisterResult = (uint)MeltazoLegacy.S_FALSE,
                             EndpointID = HotKeyEndpointID,
                         }
                     )
@@ -129,7 +129,7 @@ namespace Meltazo
                         IsEnabled = ckboxHotKeyEnable.IsChecked == true ? true : false,
                         ModifierKey = HotKeyObjectList[i].HotKeyModifierKey,
                         VirtualKey = HotKeyObjectList[i].HotKeyVirtualKey,
-                        TaskID = HotKeyObjectList[i].HotKeyTastID,
+                        TaskID = HotKeyObjectList[i].HotKeyTaskID,
                     });
                 }
             }
@@ -142,7 +142,7 @@ namespace Meltazo
                     string FailedKeyString = "";
                     for (int i = 0; i < hotkeyList.Count; i++)
                     {
-                        if (hotkeyList[i].IsRegistered != MalConst.S_OK && hotkeyList[i].IsRegistered != MalConst.S_FALSE)
+                        if (hotkeyList[i].RegisterResult != MalConst.S_OK && hotkeyList[i].RegisterResult != MalConst.S_FALSE)
                         {
                             FailedCount++;
                             FailedKeyString = FailedKeyString + hotkeyList[i].KeySequence + ", ";
@@ -285,7 +285,7 @@ namespace Meltazo
             set;
         }
 
-        public HotKeyTask HotKeyTastID
+        public HotKeyTask HotKeyTaskID
         {
             get
             {
@@ -351,7 +351,7 @@ namespace Meltazo
         {
             get
             {
-                if (hkInfo.IsRegistered == MalConst.S_OK || hkInfo.IsRegistered == MalConst.S_FALSE) return Brushes.Black;
+                if (hkInfo.RegisterResult == MalConst.S_OK || hkInfo.RegisterResult == MalConst.S_FALSE) return Brushes.Black;
                 else return MeltazoUtil.GetAlertTextColor();
             }
         }

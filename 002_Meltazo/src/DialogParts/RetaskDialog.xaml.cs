@@ -17,7 +17,7 @@ namespace Meltazo
             InitializeComponent();
         }
 
-        public bool ShowGetRestaskID(MeltazoControl MalCtrl, out uint AIuputID)
+        public bool ShowGetRetaskID(MeltazoControl MalCtrl, out uint AIuputID)
         {
             AIuputID = 0;
 

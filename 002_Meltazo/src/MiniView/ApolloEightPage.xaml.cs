@@ -21,7 +21,7 @@ namespace Meltazo
             UpdateSwitches(panelTHX);
         }
 
-        public void EnableContorls(bool AEnable)
+        public void EnableControls(bool AEnable)
         {
             panelTHX.IsEnabled = AEnable;
         }

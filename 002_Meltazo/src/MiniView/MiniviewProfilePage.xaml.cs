@@ -21,7 +21,7 @@ namespace Meltazo
         {
             bUpdateUI = true;
             lstProfiles.Items.Clear();
-            foreach (MaloclomProfileInfo AInfo in ProfileMgr.GetProfileList())
+            foreach (MeltazoProfileInfo AInfo in ProfileMgr.GetProfileList())
                 lstProfiles.Items.Add(AInfo.DisplayName);
             lstProfiles.SelectedIndex = ProfileMgr.GetProfileIndex() - 1; //profilemanager starts from 1, 0 is no profile
             bUpdateUI = false;

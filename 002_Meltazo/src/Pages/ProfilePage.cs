@@ -63,7 +63,7 @@ namespace Meltazo
         {
             bUpdateUI = true;
             lboxProfile.Items.Clear();
-            List<MaloclomProfileInfo> ProfileList = ProfileMgr.GetProfileList();
+            List<MeltazoProfileInfo> ProfileList = ProfileMgr.GetProfileList();
             for (int i = 0; i < ProfileList.Count; i++)
                 lboxProfile.Items.Add(ProfileList[i].DisplayName);
             lboxProfile.SelectedIndex = ProfileMgr.GetProfileIndex() - 1;

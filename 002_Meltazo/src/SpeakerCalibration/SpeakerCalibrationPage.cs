@@ -42,7 +42,7 @@ namespace Meltazo
         public Thread DistanceCallBackThread;
         public Thread LevelCallBackThread;
         private CTSpeakers ctSpeakers;
-        bool IsCrossvoerFreqUpdating = false;
+        bool IsCrossoverFreqUpdating = false;
         private Frame myMiniSelectionFrame;
         private Image myImgSettings;
         private MainWindow mymain;
@@ -656,12 +656,12 @@ namespace Meltazo
         private void InitDialogSetting()
         {
             UpdateSpkConfigList();
-            UpdateCrossvoerFreq();
+            UpdateCrossoverFreq();
         }
 
-        private void UpdateCrossvoerFreq()
+        private void UpdateCrossoverFreq()
         {
-            IsCrossvoerFreqUpdating = true;
+            IsCrossoverFreqUpdating = true;
 
             bool bTHXBassEnable;
             if (MeltazoCtrl.GetParamBool(MeltazoControlID.THXBassEnable, out bTHXBassEnable))
@@ -714,14 +714,14 @@ namespace Meltazo
             if (cboxSelectSpeaker.Items.Count > 0 && cboxSelectSpeaker.SelectedIndex >= 0)
             {
                 ComboBoxItem item = (ComboBoxItem)cboxSelectSpeaker.SelectedItem;
-                if (MeltazoUtil.IsBuildInSpeakers((uint)item.Tag))
+                if (MeltazoUtil.IsBuiltInSpeakers((uint)item.Tag))
                 {
                     sliderFreq.IsHitTestVisible = false;
                     sliderFreq.IsEnabled = false;
                 }
             }
 
-            IsCrossvoerFreqUpdating = false;
+            IsCrossoverFreqUpdating = false;
         }
         #endregion Update Dialog Setting
 
@@ -741,7 +741,7 @@ namespace Meltazo
                 MeltazoCtrl.SetParamInt(MeltazoControlID.SpkConfig, id);
             }
             #region Crossover Freq
-            UpdateCrossvoerFreq();
+            UpdateCrossoverFreq();
             #endregion
 
             #region for HeadPhones.
@@ -831,7 +831,7 @@ namespace Meltazo
 
         private void sliderFreq_ValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e)
         {
-            if (IsCrossvoerFreqUpdating)
+            if (IsCrossoverFreqUpdating)
                 return;
 
             bool THXBassEnable = MeltazoUtil.ValidateFeature(MeltazoControlID.THXBassEnable);

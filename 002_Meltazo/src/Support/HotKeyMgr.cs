@@ -13,7 +13,7 @@ namespace Meltazo
         public bool IsEnabled { get; set; }
         public uint ModifierKey { get; set; }
         public uint VirtualKey { get; set; }
-        public uint IsRegistered { get; set; }      // result of the registration (S_OK, S_FALSE or an error)
+        public uint RegisterResult { get; set; }      // result of the registration (S_OK, S_FALSE or an error)
         public string EndpointID { get; set; }
 
         public string TaskName
@@ -68,7 +68,7 @@ namespace Meltazo
                     IsEnabled = hotkey.nEnableKey != 0,
                     ModifierKey = hotkey.nModifiers,
                     VirtualKey = hotkey.nVirtKey,
-                    IsRegistered = hotkey.nRegisterResult,
+                    RegisterResult = hotkey.nRegisterResult,
                     EndpointID = hotkey.szEPID,
                 });
             }
@@ -76,7 +76,7 @@ namespace Meltazo
             return true;
         }
 
-        // Binds the hot keys; each item's IsRegistered tells how its registration went.
+        // Binds the hot keys; each item's RegisterResult tells how its registration went.
         public static bool SetHotKeyList(string AEndpointID, List<HotKeyInfo> AHotKeyList)
         {
             CheckInitialize();
@@ -104,7 +104,7 @@ namespace Meltazo
                 for (int i = 0; i < AHotKeyList.Count; i++)
                 {
                     IntPtr pHotkey = new IntPtr(collection.pCTHotkeyArray.ToInt64() + i * iSize);
-                    AHotKeyList[i].IsRegistered = ((HKDetectLibrary.CTHOTKEY)Marshal.PtrToStructure(pHotkey, typeof(HKDetectLibrary.CTHOTKEY))).nRegisterResult;
+                    AHotKeyList[i].RegisterResult = ((HKDetectLibrary.CTHOTKEY)Marshal.PtrToStructure(pHotkey, typeof(HKDetectLibrary.CTHOTKEY))).nRegisterResult;
                 }
                 return true;
             }

@@ -84,7 +84,7 @@ namespace Meltazo
             return (value is double) ? (double)value : 0;
         }
 
-        public static string GetCustomPresentName()
+        public static string GetCustomPresetName()
         {
             return GetResourceString("resStrCustom");
         }
@@ -113,7 +113,7 @@ namespace Meltazo
 
         #region Speaker configuration
 
-        public static bool IsBuildInSpeakers(uint ASpeakerConfig)
+        public static bool IsBuiltInSpeakers(uint ASpeakerConfig)
         {
             return (ASpeakerConfig & SpkCfgBuiltIn) != 0;
         }
@@ -122,7 +122,7 @@ namespace Meltazo
         public static string GetSpeakerConfigStr(uint ASpeakerConfig)
         {
             if ((ASpeakerConfig & SpkCfgHeadphone) != 0) return GetResourceString("resStrHeadphones");
-            if (IsBuildInSpeakers(ASpeakerConfig)) return GetResourceString("resStrBuildInSpeakers");
+            if (IsBuiltInSpeakers(ASpeakerConfig)) return GetResourceString("resStrBuildInSpeakers");
             switch (ASpeakerConfig)
             {
                 case 0x3003: return GetResourceString("resStrStereo");         // FL FR

@@ -9,9 +9,9 @@ namespace Meltazo
     /// The plain about box MainWindow shows with Shift+About, in place of the native one: the application,
     /// its package version, product and language, and the version of each of its own assemblies
     /// </summary>
-    public class Form1 : Form
+    public class AboutBoxForm : Form
     {
-        public Form1()
+        public AboutBoxForm()
         {
             StringBuilder sbAbout = new StringBuilder();
             sbAbout.AppendLine(App.AppTitle);
