@@ -92,8 +92,7 @@ namespace Meltazo
                 string desktopFilename = Environment.ExpandEnvironmentVariables("%userprofile%") + "\\Desktop\\" + outputfile;
                 FileStream fs = new FileStream(desktopFilename, FileMode.Append, FileAccess.Write);
 
-                TextWriterTraceListener twtl = new TextWriterTraceListener(fs, outputfile);
-                Trace.Listeners.Add(twtl);
+                Trace.Listeners.Add(new TextWriterTraceListener(fs, outputfile));
             }
 
             DebugPrint("\n\r\n\r[" + DateTime.Now.ToString() + " " + m_AppTitle + "]");
@@ -249,18 +248,18 @@ namespace Meltazo
         private static string GetUserAgentString()
         {
             UInt32 Size = 1024;
-            StringBuilder UseAgent = new StringBuilder((int)Size);
+            StringBuilder UserAgent = new StringBuilder((int)Size);
             try
             {
-                ObtainUserAgentString(0, UseAgent, ref Size);
-                UseAgent.Replace("Tablet PC", "");
+                ObtainUserAgentString(0, UserAgent, ref Size);
+                UserAgent.Replace("Tablet PC", "");
             }
             catch (Exception e)
             {
                 DebugPrint("Error when getting user agent: " + e.ToString());
             }
 
-            return UseAgent.ToString();
+            return UserAgent.ToString();
         }
 
         private static string mTrackerID = "UA-XXXXXXXX-1";
@@ -316,11 +315,11 @@ namespace Meltazo
 
         private static string GetIniFileString(string iniFile, string category, string key, string defaultValue)
         {
-            string EmptyString = new string(' ', 1024);
+            string sBuffer = new string(' ', 1024);
 
-            GetPrivateProfileString(category, key, defaultValue, EmptyString, 1024, iniFile);
+            GetPrivateProfileString(category, key, defaultValue, sBuffer, 1024, iniFile);
 
-            return EmptyString.Split('\0')[0];
+            return sBuffer.Split('\0')[0];
         }
 
         public static void SendEvent(string ACategory, string AAction, string ALabel, long AValue)
@@ -356,18 +355,18 @@ namespace Meltazo
         public static void SendDailyAppUsageEvent()
         {
             long lgLastUsed = MeltazoUtil.GetCurrentUserRegistryKey("", "LastUsed", 0L);            
-            double daysUsed = 0;
+            double daysSinceLastUsed = 0;
             long lLastUsedDaysAgo = 0;
             try
             {
                 if (lgLastUsed == 0)
-                    daysUsed = 0;
+                    daysSinceLastUsed = 0;
                 else
                 {
                     DateTime dtLastUsed = DateTime.FromBinary(lgLastUsed);
-                    daysUsed = Math.Ceiling((DateTime.Now - dtLastUsed).TotalDays);
+                    daysSinceLastUsed = Math.Ceiling((DateTime.Now - dtLastUsed).TotalDays);
 
-                    lLastUsedDaysAgo = System.Convert.ToInt64(daysUsed);
+                    lLastUsedDaysAgo = System.Convert.ToInt64(daysSinceLastUsed);
                 }
                 DebugPrint("Last used since " + lLastUsedDaysAgo.ToString() + " days ago");
             }

@@ -262,7 +262,7 @@ namespace Meltazo
             ScreenCount = System.Windows.Forms.Screen.AllScreens.Length;
             if (this.IsVisible)
             {
-                bool bStateChange = false;
+                bool bScreenSizeChanged = false;
                 if (!ScreenDeviceChanged)
                 {
                     IntPtr myHandle = new WindowInteropHelper(this).Handle;
@@ -272,17 +272,17 @@ namespace Meltazo
                     if (ScreenRect.Width > windowScreen.Bounds.Width || ScreenRect.Height > windowScreen.Bounds.Height)
                     {
                         //We need to force a window size chnage event
-                        bStateChange = true;
+                        bScreenSizeChanged = true;
                     }
                     ScreenRect = windowScreen.Bounds;
                 }
 
-                if (ScreenDeviceChanged || bStateChange)
+                if (ScreenDeviceChanged || bScreenSizeChanged)
                 {
                     Util.PrintDebug("ScreenDeviceChanged: " + ScreenDeviceChanged);
-                    Util.PrintDebug("ScreenSizeChanged: " + bStateChange);
+                    Util.PrintDebug("ScreenSizeChanged: " + bScreenSizeChanged);
                     ScreenDeviceChanged = false;
-                    bStateChange = false;
+                    bScreenSizeChanged = false;
 
                     if (WindowState != System.Windows.WindowState.Minimized)
                     {
@@ -352,7 +352,7 @@ namespace Meltazo
             ProductInfo.SetApplicationVariables();
 
             DefineUIGeneration();
-            lblSoftwareTitle.Content = App.AppID.ToString();
+            lblSoftwareTitle.Content = App.AppID;
 
             mainWindowPtr = new WindowInteropHelper(this).Handle;
             mainWindowSrc = HwndSource.FromHwnd(mainWindowPtr);
@@ -360,7 +360,7 @@ namespace Meltazo
             Title = App.AppTitle;
             LastClickTime = GetTickCount64();
             // Disable ToggleButton On Apollo 8 Product
-            btnToggleView.Visibility = ProductInfo.CanToggleToMiniView() == true ? System.Windows.Visibility.Visible : System.Windows.Visibility.Collapsed;
+            btnToggleView.Visibility = ProductInfo.CanToggleToMiniView() ? System.Windows.Visibility.Visible : System.Windows.Visibility.Collapsed;
 
             MeltazoCtrl = new MeltazoControl();
             MeltazoCtrl.MeltazoCallback += new MeltazoCallbackHandler(OnMeltazoCallback);
@@ -493,17 +493,14 @@ namespace Meltazo
             {
                 ThreadMonitor.Exit();
             }
-            string display = MeltazoUtil.GetCurrentUserRegistryKey("", RegKeyStopDisplayTutorial, "");
-
-            if (display != "1")
+            if (MeltazoUtil.GetCurrentUserRegistryKey("", RegKeyStopDisplayTutorial, "") != "1")
             {
                 tutorialPageOne = new TutorialPageOne(TutorialFrame);
                 TutorialFrame.Navigate(tutorialPageOne);
             }
 
             // Check the master volume is muted or not, update the UI
-            bool isVolumeMute = CTAudLib.GetWindowsPlaybackMute();
-            if (isVolumeMute) 
+            if (CTAudLib.GetWindowsPlaybackMute()) 
             {
                 imgBtnMute.Source = MeltazoUtil.GetResourceImageBrush("ImageSBXSliderVolMuteNormal");
                 MasterVolumeIsMute = true;
@@ -748,7 +745,7 @@ namespace Meltazo
 
                 EncoderMgr.InitializeEncoder(CTAudLib.AdapterName, sHWID);
 
-                MalCtrlInitResult malInitRetA = SetRecordingEndpointID(sRecClassGUID, sRecEndpt);
+                SetRecordingEndpointID(sRecClassGUID, sRecEndpt);
 
                 // Set playback endpoint ID in the status indicator popup window
                 UpdateLordaVioEndpoint(CTAudLib.PlaybackEndpointID);
@@ -1235,7 +1232,7 @@ namespace Meltazo
 
         private void HideMainFrameStoryboard_Completed(object sender, EventArgs e)
         {
-            MainFrame.Navigate((Page)GetMeltazoPage(CurrentPageID, false));
+            MainFrame.Navigate(GetMeltazoPage(CurrentPageID, false));
         }
 
         private void ZoomFadeStoryboard_Completed(object sender, EventArgs e)
@@ -1595,7 +1592,7 @@ namespace Meltazo
         private void SelectMeltazoPage(MeltazoFeaturesID AID)
         {
             CurrentPageID = AID;
-            MainFrame.Navigate((Page)GetMeltazoPage(CurrentPageID, false));
+            MainFrame.Navigate(GetMeltazoPage(CurrentPageID, false));
         }
 
         private void AnimateToMeltazoPage(MeltazoFeaturesID AID)
@@ -1615,7 +1612,7 @@ namespace Meltazo
                 Storyboard storyboard = (Storyboard)this.Resources["HideMainFrameStoryboard"];
                 storyboard.Begin(this);
             }
-            else MainFrame.Navigate((Page)GetMeltazoPage(CurrentPageID, false));
+            else MainFrame.Navigate(GetMeltazoPage(CurrentPageID, false));
         }
 
         #region Playback_Mode_Functions
@@ -2480,33 +2477,26 @@ namespace Meltazo
 
         private void miEnableEQMini_Click(object sender, RoutedEventArgs e)
         {
-            SetEnableEQ(!(bool)miEnableEQMini.IsChecked, true);
+            SetEnableEQ(!miEnableEQMini.IsChecked, true);
             CloseCmbBox(sender);
         }
 
         private void miIsTopmost_Click(object sender, RoutedEventArgs e)
         {
-            SetIsTopmost(!(bool)miIsTopmost.IsChecked);
+            SetIsTopmost(!miIsTopmost.IsChecked);
             CloseCmbBox(sender);
         }
 
         private void BtnMiniApTHXOnOff_Click(object sender, RoutedEventArgs e)
         {
-            Int64 ptime = GetTickCount64() - LastClickTime;
+            Int64 nTimeSinceLastClick = GetTickCount64() - LastClickTime;
 
-            if (ptime > 800)
+            if (nTimeSinceLastClick > 800)
             {
                 MiniSelectionPage.THXOnOff(BtnMiniApTHXOnOff.IsChecked);
                 LastClickTime = GetTickCount64();
 
-                if (BtnMiniApTHXOnOff.IsChecked == true)
-                {
-                    GlobalTHXOnOff = true;
-                }
-                else
-                {
-                    GlobalTHXOnOff = false;
-                }
+                GlobalTHXOnOff = BtnMiniApTHXOnOff.IsChecked == true;
 
             }
             else        // Double check for bypass(since thx has been bypassed when retrieve the state when double click(ie first click))
@@ -2549,7 +2539,7 @@ namespace Meltazo
             }
         }
 
-        void DispatcherTimer_Tick(object sender, EventArgs e)
+        void TimerSaveProfile_Tick(object sender, EventArgs e)
         {
             SaveCustomProfile();
         }
@@ -2615,7 +2605,7 @@ namespace Meltazo
             MiniSelectionPage.UpdateMasterOnOff(BtnMiniApTHXOnOff);
             MiniSelectionPage.MiniTHXPage.EventChanged += new THXStatusChangedByUI(OnTHXStatusChangedByUI);
             MiniSelectionPage.EventUpdateTHX += new UpdateTHXStatus(UpdateTHXFeatureStatus);
-            TimerSaveProfile.Tick += new EventHandler(DispatcherTimer_Tick);
+            TimerSaveProfile.Tick += new EventHandler(TimerSaveProfile_Tick);
             TimerSaveProfile.Interval = new TimeSpan(0, 0, 0, 0, 300);
 
             if (MeltazoUtil.IsInternalTest())
@@ -2647,7 +2637,7 @@ namespace Meltazo
 
         private void UpdateTHXFeatureStatus()
         {
-            bool bCurrMode = false; // indicate that is the device currently plugged in support the specify mode
+            bool bTHXFeatureSupported = false; // indicate that is the device currently plugged in support the specify mode
             if (!IsWindowInitialized) return;
             MiniSelectionPage.RefreshTHXPage(MeltazoControlID.THXMasterOnOff);
             MiniSelectionPage.RefreshTHXPage(MeltazoControlID.THXBassEnable);
@@ -2656,27 +2646,27 @@ namespace Meltazo
             MiniSelectionPage.RefreshTHXPage(MeltazoControlID.THXDlgPlusEnable);
             MiniSelectionPage.RefreshTHXPage(MeltazoControlID.THXSmrtVolEnable);
 
-            bCurrMode = MeltazoUtil.ValidateFeature(MeltazoControlID.THXBassEnable);
-            if (bCurrMode) { }
+            bTHXFeatureSupported = MeltazoUtil.ValidateFeature(MeltazoControlID.THXBassEnable);
+            if (bTHXFeatureSupported) { }
             else
             {
-                bCurrMode = MeltazoUtil.ValidateFeature(MeltazoControlID.THXSurroundEnable);
-                if (bCurrMode) { }
+                bTHXFeatureSupported = MeltazoUtil.ValidateFeature(MeltazoControlID.THXSurroundEnable);
+                if (bTHXFeatureSupported) { }
                 else
                 {
-                    bCurrMode = MeltazoUtil.ValidateFeature(MeltazoControlID.THXCrystalEnable);
-                    if (bCurrMode) { }
+                    bTHXFeatureSupported = MeltazoUtil.ValidateFeature(MeltazoControlID.THXCrystalEnable);
+                    if (bTHXFeatureSupported) { }
                     else
                     {
-                        bCurrMode = MeltazoUtil.ValidateFeature(MeltazoControlID.THXDlgPlusEnable);
-                        if (bCurrMode) { }
+                        bTHXFeatureSupported = MeltazoUtil.ValidateFeature(MeltazoControlID.THXDlgPlusEnable);
+                        if (bTHXFeatureSupported) { }
                         else
                         {
-                            bCurrMode = MeltazoUtil.ValidateFeature(MeltazoControlID.THXSmrtVolEnable);
-                            if (bCurrMode) { }
+                            bTHXFeatureSupported = MeltazoUtil.ValidateFeature(MeltazoControlID.THXSmrtVolEnable);
+                            if (bTHXFeatureSupported) { }
                             else
                             {
-                                bCurrMode = false;
+                                bTHXFeatureSupported = false;
                             }
                         }
                     }
@@ -2685,13 +2675,13 @@ namespace Meltazo
 
             try
             {
-               MiniSelectionPage.EQEnabled = GetEnableEQ() && bCurrMode;
+               MiniSelectionPage.EQEnabled = GetEnableEQ() && bTHXFeatureSupported;
             }
             catch
             { }
 
 
-            cboxProfile.IsEnabled = bCurrMode;
+            cboxProfile.IsEnabled = bTHXFeatureSupported;
         }
 
         private int ProfileComparisonFunction(MeltazoProfileInfo p1, MeltazoProfileInfo p2)
@@ -2722,20 +2712,18 @@ namespace Meltazo
 
             foreach (MeltazoProfileInfo profileInfo in profileList)
             {
-                MeltazoProfileInfo profile = (MeltazoProfileInfo)profileInfo;
-                if (profile.ProfileType == MeltazoProfileType.ProfileTypeStandard)
+                if (profileInfo.ProfileType == MeltazoProfileType.ProfileTypeStandard)
                 {
                     ComboBoxItem comboBoxItem = new ComboBoxItem();
-                    comboBoxItem.Content = profile.DisplayName;
-                    comboBoxItem.Tag = profile.ProfileId;
+                    comboBoxItem.Content = profileInfo.DisplayName;
+                    comboBoxItem.Tag = profileInfo.ProfileId;
                     cboxProfile.Items.Add(comboBoxItem);
                 }
             }
 
             foreach (MeltazoProfileInfo profileInfo in profileList)
             {
-                MeltazoProfileInfo profile = (MeltazoProfileInfo)profileInfo;
-                if (profile.ProfileType == MeltazoProfileType.ProfileTypeCustom)
+                if (profileInfo.ProfileType == MeltazoProfileType.ProfileTypeCustom)
                 {
                     ComboBoxItem comboBoxItem = new ComboBoxItem();
                     comboBoxItem.Content = MeltazoUtil.GetResourceString("resStrProfileCustom");
@@ -2752,11 +2740,7 @@ namespace Meltazo
                 SaveCustomProfile();
             }
 
-            bool bMstrOnOff = false;
-            if(MeltazoCtrl.GetParamBool(MeltazoControlID.THXMasterOnOff, out bMstrOnOff))
-            {
-                
-            }
+            MeltazoCtrl.GetParamBool(MeltazoControlID.THXMasterOnOff, out bool bMstrOnOff);
 
             int currIndex = GetCurrentProfileIndex();
 
