@@ -32,8 +32,7 @@ namespace Meltazo
 			lblRLDistanceInFeet.Visibility = Visibility.Hidden;
 			lblRRDistanceInFeet.Visibility = Visibility.Hidden;
 			
-			ComboBoxItem ci;
-			ci = (ComboBoxItem)cboxSelectSpeaker.SelectedItem;
+			ComboBoxItem ci = (ComboBoxItem)cboxSelectSpeaker.SelectedItem;
 			if(cboxSelectSpeaker.Text == "")
 				return;
 			
@@ -382,7 +381,7 @@ namespace Meltazo
 		{
 			mymain.RetrievePreviousProfile();
 		}
-		private void DetermineToOrNorToDisplayBassManagement()
+		private void UpdateBassManagementVisibility()
 		{
 			bool onoff;
 			if(MeltazoCtrl.GetParamBool(MeltazoControlID.SpkSwfMgtEnable, out onoff))

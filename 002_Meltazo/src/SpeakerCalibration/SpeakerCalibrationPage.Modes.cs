@@ -29,60 +29,60 @@ namespace Meltazo
             if (imgSpeakerFrontLeft.Dispatcher.Thread == Thread.CurrentThread && imgSpeakerFrontRight.Dispatcher.Thread == Thread.CurrentThread && imgSpeakerFrontCenter.Dispatcher.Thread == Thread.CurrentThread && imgSpeakerMiddleLeft.Dispatcher.Thread == Thread.CurrentThread && imgSpeakerMiddleRight.Dispatcher.Thread == Thread.CurrentThread && imgSpeakerBackLeft.Dispatcher.Thread == Thread.CurrentThread && imgSpeakerBackRight.Dispatcher.Thread == Thread.CurrentThread && imgWoofer.Dispatcher.Thread == Thread.CurrentThread && btnTest.Dispatcher.Thread == Thread.CurrentThread && mymain.BtnMiniApTHXOnOff.Dispatcher.Thread == Thread.CurrentThread)
             {
                 AllSpeakerStoppedTested();
-                ComboBoxItem SpeakerConfigurationTag;
+                ComboBoxItem selectedConfig;
 
-                if (SpeakerIndex == 0x1)
+                if (SpeakerIndex == Definitions.HTMOS2_LSF_FL)
                 {
                     PlayFL = true;
 
-                    SpeakerConfigurationTag = (ComboBoxItem)cboxSelectSpeaker.SelectedItem;
-                    if ((uint)SpeakerConfigurationTag.Tag == 0x80000000)
+                    selectedConfig = (ComboBoxItem)cboxSelectSpeaker.SelectedItem;
+                    if ((uint)selectedConfig.Tag == 0x80000000)
                         imgSpeakerFrontLeft.Source = MeltazoUtil.GetResourceImageBrush(@"ImageSpeakerSetupBtnFLHeadphoneOffDown");
                     else
                         imgSpeakerFrontLeft.Source = MeltazoUtil.GetResourceImageBrush(@"ImageSpeakerSetupBtnFLSpkOffDown");
 
                 }
-                else if (SpeakerIndex == 0x2)
+                else if (SpeakerIndex == Definitions.HTMOS2_LSF_FR)
                 {
                     PlayFR = true;
 
-                    SpeakerConfigurationTag = (ComboBoxItem)cboxSelectSpeaker.SelectedItem;
-                    if ((uint)SpeakerConfigurationTag.Tag == 0x80000000)
+                    selectedConfig = (ComboBoxItem)cboxSelectSpeaker.SelectedItem;
+                    if ((uint)selectedConfig.Tag == 0x80000000)
                         imgSpeakerFrontRight.Source = MeltazoUtil.GetResourceImageBrush(@"ImageSpeakerSetupBtnFRHeadphoneOffDown");
                     else
                         imgSpeakerFrontRight.Source = MeltazoUtil.GetResourceImageBrush(@"ImageSpeakerSetupBtnFRSpkOffDown");
                 }
-                else if (SpeakerIndex == 0x4)
+                else if (SpeakerIndex == Definitions.HTMOS2_LSF_FC)
                 {
                     PlayFCtr = true;
 
                     imgSpeakerFrontCenter.Source = MeltazoUtil.GetResourceImageBrush(@"ImageSpeakerSetupBtnCtrSpkOffDown");
                 }
-                else if (SpeakerIndex == 0x200)
+                else if (SpeakerIndex == Definitions.HTMOS2_LSF_SL)
                 {
                     PlaySL = true;
 
                     imgSpeakerMiddleLeft.Source = MeltazoUtil.GetResourceImageBrush(@"ImageSpeakerSetupBtnSLSpkOffDown");
                 }
-                else if (SpeakerIndex == 0x400)
+                else if (SpeakerIndex == Definitions.HTMOS2_LSF_SR)
                 {
                     PlaySR = true;
 
                     imgSpeakerMiddleRight.Source = MeltazoUtil.GetResourceImageBrush(@"ImageSpeakerSetupBtnSRSpkOffDown");
                 }
-                else if (SpeakerIndex == 0x10)
+                else if (SpeakerIndex == Definitions.HTMOS2_LSF_RL)
                 {
                     PlayRL = true;
 
                     imgSpeakerBackLeft.Source = MeltazoUtil.GetResourceImageBrush(@"ImageSpeakerSetupBtnRLSpkOffDown");
                 }
-                else if (SpeakerIndex == 0x20)
+                else if (SpeakerIndex == Definitions.HTMOS2_LSF_RR)
                 {
                     PlayRR = true;
 
                     imgSpeakerBackRight.Source = MeltazoUtil.GetResourceImageBrush(@"ImageSpeakerSetupBtnRRSpkOffDown");
                 }
-                else if (SpeakerIndex == 0x8)
+                else if (SpeakerIndex == Definitions.HTMOS2_LSF_LF)
                 {
                     PlaySubWoofer = true;
 
@@ -411,15 +411,15 @@ namespace Meltazo
             sliderFreq.Visibility = Visibility.Visible;
 
 
-            ComboBoxItem SpeakerConfigurationTag = (ComboBoxItem)cboxSelectSpeaker.SelectedItem;
+            ComboBoxItem selectedConfig = (ComboBoxItem)cboxSelectSpeaker.SelectedItem;
 
-            if ((uint)SpeakerConfigurationTag.Tag == 0x3003)
+            if ((uint)selectedConfig.Tag == 0x3003)
                 CallStereoSpeaker();
-            else if ((uint)SpeakerConfigurationTag.Tag == 0x80000000)
+            else if ((uint)selectedConfig.Tag == 0x80000000)
                 CallHeadphone();
-            else if ((uint)SpeakerConfigurationTag.Tag == 0x40000000)
+            else if ((uint)selectedConfig.Tag == 0x40000000)
                 CallBuiltInSpeaker();
-            else if ((uint)SpeakerConfigurationTag.Tag == 0x33033)
+            else if ((uint)selectedConfig.Tag == 0x33033)
                 CallQuadraphonicSpeaker();
             else
                 CallSurroundSpeaker();
@@ -593,9 +593,9 @@ namespace Meltazo
             lblRRDistanceInFeet.Visibility = Visibility.Hidden;
 
 
-            ComboBoxItem SpeakerConfigurationTag = (ComboBoxItem)cboxSelectSpeaker.SelectedItem;
+            ComboBoxItem selectedConfig = (ComboBoxItem)cboxSelectSpeaker.SelectedItem;
 
-            if ((uint)SpeakerConfigurationTag.Tag == 12291 || (uint)SpeakerConfigurationTag.Tag == 2147483648)//Stereo mode and Headphone mode
+            if ((uint)selectedConfig.Tag == 12291 || (uint)selectedConfig.Tag == 2147483648)//Stereo mode and Headphone mode
             {
                 lblFLDistanceInFeet.Visibility = Visibility.Visible;
                 lblFRDistanceInFeet.Visibility = Visibility.Visible;
@@ -603,7 +603,7 @@ namespace Meltazo
                 lblFRDistance.Visibility = Visibility.Hidden;
             }
 
-            if ((uint)SpeakerConfigurationTag.Tag == 208947 || (uint)SpeakerConfigurationTag.Tag == 258111 || (uint)SpeakerConfigurationTag.Tag == 6354447 || (uint)SpeakerConfigurationTag.Tag == 6551103)
+            if ((uint)selectedConfig.Tag == 208947 || (uint)selectedConfig.Tag == 258111 || (uint)selectedConfig.Tag == 6354447 || (uint)selectedConfig.Tag == 6551103)
             {
                 lblFLDistanceInFeet.Visibility = Visibility.Visible;
                 lblFRDistanceInFeet.Visibility = Visibility.Visible;
@@ -611,13 +611,13 @@ namespace Meltazo
                 lblFRDistance.Visibility = Visibility.Hidden;
             }
 
-            if ((uint)SpeakerConfigurationTag.Tag == 258111 || (uint)SpeakerConfigurationTag.Tag == 6354447 || (uint)SpeakerConfigurationTag.Tag == 6551103)
+            if ((uint)selectedConfig.Tag == 258111 || (uint)selectedConfig.Tag == 6354447 || (uint)selectedConfig.Tag == 6551103)
             {
                 lblFCtrDistanceInFeet.Visibility = Visibility.Visible;
                 lblFCtrDistance.Visibility = Visibility.Hidden;
             }
 
-            if ((uint)SpeakerConfigurationTag.Tag == 6354447 || (uint)SpeakerConfigurationTag.Tag == 6551103)
+            if ((uint)selectedConfig.Tag == 6354447 || (uint)selectedConfig.Tag == 6551103)
             {
                 lblSLDistanceInFeet.Visibility = Visibility.Visible;
                 lblSRDistanceInFeet.Visibility = Visibility.Visible;
@@ -625,7 +625,7 @@ namespace Meltazo
                 lblSRDistance.Visibility = Visibility.Hidden;
             }
 
-            if ((uint)SpeakerConfigurationTag.Tag == 208947 || (uint)SpeakerConfigurationTag.Tag == 258111 || (uint)SpeakerConfigurationTag.Tag == 6551103)
+            if ((uint)selectedConfig.Tag == 208947 || (uint)selectedConfig.Tag == 258111 || (uint)selectedConfig.Tag == 6551103)
             {
                 lblRLDistanceInFeet.Visibility = Visibility.Visible;
                 lblRRDistanceInFeet.Visibility = Visibility.Visible;

@@ -37,7 +37,7 @@ namespace Meltazo
             Grid.SetRow(cboxPick, 11);
             txtPick.Visibility = Visibility.Visible;
             cboxPick.Visibility = Visibility.Visible;
-            DetermineToOrNorToDisplayBassManagement();
+            UpdateBassManagementVisibility();
             if (MeltazoCtrl.GetSpkEnhancementList(MeltazoControlID.SpkEnumSpkEnhancementPreset, mSpkEnhancementList, 12291u))
             {
                 if (mSpkEnhancementList.Count == 0)
@@ -110,7 +110,7 @@ namespace Meltazo
             Grid.SetRow(cboxPick, 6);
             txtPick.Visibility = Visibility.Hidden;
             cboxPick.Visibility = Visibility.Hidden;
-            DetermineToOrNorToDisplayBassManagement();
+            UpdateBassManagementVisibility();
         }
 
         private void CallQuadraphonicSpeaker() 
@@ -121,7 +121,7 @@ namespace Meltazo
             Grid.SetRow(cboxPick, 6);
             txtPick.Visibility = Visibility.Hidden;
             cboxPick.Visibility = Visibility.Hidden;
-            DetermineToOrNorToDisplayBassManagement();
+            UpdateBassManagementVisibility();
         }
 
         private void CallHeadphone()     
@@ -133,7 +133,7 @@ namespace Meltazo
             Grid.SetRow(cboxPick, 11);
             txtPick.Visibility = Visibility.Visible;  
             cboxPick.Visibility = Visibility.Visible;  
-            DetermineToOrNorToDisplayBassManagement();
+            UpdateBassManagementVisibility();
             if (MeltazoCtrl.GetSpkEnhancementList(MeltazoControlID.SpkEnumSpkEnhancementPreset, mSpkEnhancementList, 2147483648u))
             {
                 if (mSpkEnhancementList.Count == 0)
@@ -293,7 +293,7 @@ namespace Meltazo
                 imgSpeakerFrontRight.Visibility = Visibility.Visible;
             }
 
-            if (ctSpeakers.HasSpeakerConfig((uint)cbi.Tag, 1u))
+            if (ctSpeakers.HasSpeakerConfig((uint)cbi.Tag, Definitions.HTMOS2_LSF_FL))
             {
                 lblFLDistance.Visibility = Visibility.Visible;
                 lblFLLevel.Visibility = Visibility.Visible;
@@ -302,7 +302,7 @@ namespace Meltazo
                 imgSpeakerFrontLeft.Visibility = Visibility.Visible;
             }
 
-            if (ctSpeakers.HasSpeakerConfig((uint)cbi.Tag, 2u))
+            if (ctSpeakers.HasSpeakerConfig((uint)cbi.Tag, Definitions.HTMOS2_LSF_FR))
             {
                 lblFRDistance.Visibility = Visibility.Visible;
                 lblFRLevel.Visibility = Visibility.Visible;
@@ -311,7 +311,7 @@ namespace Meltazo
                 imgSpeakerFrontRight.Visibility = Visibility.Visible;
             }
 
-            if (ctSpeakers.HasSpeakerConfig((uint)cbi.Tag, 4u))
+            if (ctSpeakers.HasSpeakerConfig((uint)cbi.Tag, Definitions.HTMOS2_LSF_FC))
             {
                 lblFCtrDistance.Visibility = Visibility.Visible;
                 lblFCtrLevel.Visibility = Visibility.Visible;
@@ -320,7 +320,7 @@ namespace Meltazo
                 imgSpeakerFrontCenter.Visibility = Visibility.Visible;
             }
 
-            if (ctSpeakers.HasSpeakerConfig((uint)cbi.Tag, 512u))
+            if (ctSpeakers.HasSpeakerConfig((uint)cbi.Tag, Definitions.HTMOS2_LSF_SL))
             {
                 lblSLDistance.Visibility = Visibility.Visible;
                 lblSLLevel.Visibility = Visibility.Visible;
@@ -329,7 +329,7 @@ namespace Meltazo
                 imgSpeakerMiddleLeft.Visibility = Visibility.Visible;
             }
 
-            if (ctSpeakers.HasSpeakerConfig((uint)cbi.Tag, 1024u))
+            if (ctSpeakers.HasSpeakerConfig((uint)cbi.Tag, Definitions.HTMOS2_LSF_SR))
             {
                 lblSRDistance.Visibility = Visibility.Visible;
                 lblSRLevel.Visibility = Visibility.Visible;
@@ -338,7 +338,7 @@ namespace Meltazo
                 imgSpeakerMiddleRight.Visibility = Visibility.Visible;
             }
 
-            if (ctSpeakers.HasSpeakerConfig((uint)cbi.Tag, 16u))
+            if (ctSpeakers.HasSpeakerConfig((uint)cbi.Tag, Definitions.HTMOS2_LSF_RL))
             {
                 lblRLDistance.Visibility = Visibility.Visible;
                 lblRLLevel.Visibility = Visibility.Visible;
@@ -347,7 +347,7 @@ namespace Meltazo
                 imgSpeakerBackLeft.Visibility = Visibility.Visible;
             }
 
-            if (ctSpeakers.HasSpeakerConfig((uint)cbi.Tag, 32u))
+            if (ctSpeakers.HasSpeakerConfig((uint)cbi.Tag, Definitions.HTMOS2_LSF_RR))
             {
                 lblRRDistance.Visibility = Visibility.Visible;
                 lblRRLevel.Visibility = Visibility.Visible;
@@ -356,7 +356,7 @@ namespace Meltazo
                 imgSpeakerBackRight.Visibility = Visibility.Visible;
             }
 
-            if (ctSpeakers.HasSpeakerConfig((uint)cbi.Tag, 8u))
+            if (ctSpeakers.HasSpeakerConfig((uint)cbi.Tag, Definitions.HTMOS2_LSF_LF))
             {
                 lblWooferDistance.Visibility = Visibility.Visible;
                 lblWooferLevel.Visibility = Visibility.Visible;
@@ -366,7 +366,7 @@ namespace Meltazo
             }  
         }
 
-        private void MouseMove(object sender, System.Windows.Input.MouseEventArgs e)
+        private void SpeakerImage_PreviewMouseMove(object sender, System.Windows.Input.MouseEventArgs e)
         {
             if (isSpeakerCalibrationMode)
             {
@@ -376,14 +376,14 @@ namespace Meltazo
                     System.Windows.Point p = e.GetPosition(null);
 
                     // Set the window coordinates to the mouse position
-                    Left = p.X - mouseClick.X;
-                    Top = p.Y - mouseClick.Y;
+                    DragOffsetX = p.X - mouseClick.X;
+                    DragOffsetY = p.Y - mouseClick.Y;
 
                     // Get the current left and top of the image
                     canvasLeft = Canvas.GetLeft((Image)sender);
                     canvasTop = Canvas.GetTop((Image)sender); 
 
-                    AllocateSpeakerToNewLocation(sender, e, Top, Left); 
+                    AllocateSpeakerToNewLocation(sender, e, DragOffsetY, DragOffsetX); 
                 } 
             }
         }
@@ -501,13 +501,13 @@ namespace Meltazo
             string sPMRearLeftDistanceCurrentUserValue = Double.Parse(MeltazoUtil.GetCurrentUserRegistryKey("", RegKeyRearLeftDistance, m_dDefaultDistanceValue.ToString(CultureInfo.InvariantCulture)),CultureInfo.InvariantCulture).ToString(CultureInfo.CurrentCulture);
             string sPMRearRightDistanceCurrentUserValue = Double.Parse(MeltazoUtil.GetCurrentUserRegistryKey("", RegKeyRearRightDistance, m_dDefaultDistanceValue.ToString(CultureInfo.InvariantCulture)),CultureInfo.InvariantCulture).ToString(CultureInfo.CurrentCulture);
 
-            lblFLDistance.Text = Convert.ToString(sPMFLDistanceCurrentUserValue);
-            lblFRDistance.Text = Convert.ToString(sPMFRDistanceCurrentUserValue);
-            lblFCtrDistance.Text = Convert.ToString(sPMFCenterDistanceCurrentUserValue);
-            lblSLDistance.Text = Convert.ToString(sPMSideLeftDistanceCurrentUserValue);
-            lblSRDistance.Text = Convert.ToString(sPMSideRightDistanceCurrentUserValue);
-            lblRLDistance.Text = Convert.ToString(sPMRearLeftDistanceCurrentUserValue);
-            lblRRDistance.Text = Convert.ToString(sPMRearRightDistanceCurrentUserValue);
+            lblFLDistance.Text = sPMFLDistanceCurrentUserValue;
+            lblFRDistance.Text = sPMFRDistanceCurrentUserValue;
+            lblFCtrDistance.Text = sPMFCenterDistanceCurrentUserValue;
+            lblSLDistance.Text = sPMSideLeftDistanceCurrentUserValue;
+            lblSRDistance.Text = sPMSideRightDistanceCurrentUserValue;
+            lblRLDistance.Text = sPMRearLeftDistanceCurrentUserValue;
+            lblRRDistance.Text = sPMRearRightDistanceCurrentUserValue;
 
             // Position the speakers based on distance retrieved 
             double dOffsetPosition = (Convert.ToDouble(lblFLDistance.Text) - m_dMinDistance) / 0.1;

@@ -16,7 +16,7 @@ namespace Meltazo
         #region Speaker calibration related
 
         #region  Speaker Highlight  & Play/Pause button
-        private void MouseDown(object sender, MouseButtonEventArgs e)
+        private void SpeakerImage_PreviewMouseDown(object sender, MouseButtonEventArgs e)
         {
             if (!isTestEnable)
             {
@@ -172,7 +172,7 @@ namespace Meltazo
                             Speaker = (ComboBoxItem)(cboxSelectSpeaker.SelectedItem);
                             if (Speaker != null && (UInt32)Speaker.Tag == 0x80000000) imgSpeakerFrontLeft.Source = MeltazoUtil.GetResourceImageBrush("ImageSpeakerSetupBtnFLHeadphoneOffDown");
                             else imgSpeakerFrontLeft.Source = MeltazoUtil.GetResourceImageBrush("ImageSpeakerSetupBtnFLSpkOffDown");
-                            ctSpeakers.TestOneSpeaker(0x00000001);
+                            ctSpeakers.TestOneSpeaker(Definitions.HTMOS2_LSF_FL);
                         }
 
                         if ((Image)sender == imgSpeakerFrontRight)
@@ -181,47 +181,47 @@ namespace Meltazo
                             Speaker = (ComboBoxItem)(cboxSelectSpeaker.SelectedItem);
                             if (Speaker != null && (UInt32)Speaker.Tag == 0x80000000)  imgSpeakerFrontRight.Source = MeltazoUtil.GetResourceImageBrush("ImageSpeakerSetupBtnFRHeadphoneOffDown");
                             else imgSpeakerFrontRight.Source = MeltazoUtil.GetResourceImageBrush("ImageSpeakerSetupBtnFRSpkOffDown");
-                            ctSpeakers.TestOneSpeaker(0x00000002);
+                            ctSpeakers.TestOneSpeaker(Definitions.HTMOS2_LSF_FR);
                         }
 
                         if ((Image)sender == imgSpeakerFrontCenter)
                         {
                             PlayFCtr = true;
                             imgSpeakerFrontCenter.Source = MeltazoUtil.GetResourceImageBrush("ImageSpeakerSetupBtnCtrSpkOffDown");
-                            ctSpeakers.TestOneSpeaker(0x00000004);
+                            ctSpeakers.TestOneSpeaker(Definitions.HTMOS2_LSF_FC);
                         }
 
                         if ((Image)sender == imgSpeakerMiddleLeft)
                         {
                             PlaySL = true;
                             imgSpeakerMiddleLeft.Source = MeltazoUtil.GetResourceImageBrush("ImageSpeakerSetupBtnSLSpkOffDown");
-                            ctSpeakers.TestOneSpeaker(0x00000200);
+                            ctSpeakers.TestOneSpeaker(Definitions.HTMOS2_LSF_SL);
                         }
                         if ((Image)sender == imgSpeakerMiddleRight)
                         {
                             PlaySR = true;
                             imgSpeakerMiddleRight.Source = MeltazoUtil.GetResourceImageBrush("ImageSpeakerSetupBtnSRSpkOffDown");
-                            ctSpeakers.TestOneSpeaker(0x00000400);
+                            ctSpeakers.TestOneSpeaker(Definitions.HTMOS2_LSF_SR);
                         }
 
                         if ((Image)sender == imgSpeakerBackLeft)
                         {
                             PlayRL = true;
                             imgSpeakerBackLeft.Source = MeltazoUtil.GetResourceImageBrush("ImageSpeakerSetupBtnRLSpkOffDown");
-                            ctSpeakers.TestOneSpeaker(0x00000010);
+                            ctSpeakers.TestOneSpeaker(Definitions.HTMOS2_LSF_RL);
                         }
                         if ((Image)sender == imgSpeakerBackRight)
                         {
                             PlayRR = true;
                             imgSpeakerBackRight.Source = MeltazoUtil.GetResourceImageBrush("ImageSpeakerSetupBtnRRSpkOffDown");
-                            ctSpeakers.TestOneSpeaker(0x00000020);
+                            ctSpeakers.TestOneSpeaker(Definitions.HTMOS2_LSF_RR);
                         }
 
                         if ((Image)sender == imgWoofer)
                         {
                             PlaySubWoofer = true;
                             imgWoofer.Source = MeltazoUtil.GetResourceImageBrush("ImageSpeakerSetupBtnSubwooferOffDown");
-                            ctSpeakers.TestOneSpeaker(0x00000008);
+                            ctSpeakers.TestOneSpeaker(Definitions.HTMOS2_LSF_LF);
                         }
 
                         mymain.MiniSelectionPage.THXOnOff(false);
@@ -251,7 +251,7 @@ namespace Meltazo
 
             ctSpeakers.CurrentSpkIndex = 0;
             updateImage();
-            Thread.CurrentThread.Abort();   // this worker, not a newer test's
+            Thread.CurrentThread.Abort();   // this worker (StopMusicThread may already hold a newer test's thread)
         }
 
         public void updateImage()
@@ -332,13 +332,13 @@ namespace Meltazo
 
         #region  Mouse Up Event
 
-        private void MouseUp(object sender, MouseButtonEventArgs e)
+        private void SpeakerImage_PreviewMouseUp(object sender, MouseButtonEventArgs e)
         {
             if (isSpeakerCalibrationMode)
                 ((Image)sender).ReleaseMouseCapture();
         }
 
-        private void LostMouseCapture(object sender, System.Windows.Input.MouseEventArgs e)
+        private void SpeakerImage_LostMouseCapture(object sender, System.Windows.Input.MouseEventArgs e)
         {
             if (isSpeakerCalibrationMode)
                 ((Image)sender).ReleaseMouseCapture();

@@ -227,7 +227,7 @@ namespace Meltazo
 
         private void ControlMouseDown(object sender, MouseButtonEventArgs e)
         {
-            timer = 0;
+            HoldMilliseconds = 0;
             isMouseUp = false;
 
              if (sender == btnAddFLDistance)

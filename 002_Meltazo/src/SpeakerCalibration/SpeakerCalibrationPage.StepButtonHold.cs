@@ -107,14 +107,14 @@ namespace Meltazo
         }
         void ThreadMouseDownIncreaseDistanceRun(object sender)
         {
-            while (!(timer > 1000))
+            while (!(HoldMilliseconds > 1000))
             {
                 if (isMouseUp) break;
-                timer += 10;
+                HoldMilliseconds += 10;
                 System.Threading.Thread.Sleep(10);
-                if (!(timer < 1000))
+                if (!(HoldMilliseconds < 1000))
                 {
-                    timer = 999;
+                    HoldMilliseconds = 999;
                     isBtnContinuouslyPressed = true;
                     changeButtonHighlightToOver(sender);
                     System.Threading.Thread.Sleep(100);
@@ -128,8 +128,7 @@ namespace Meltazo
         {
             if (((Image)thisSender).Dispatcher.Thread != Thread.CurrentThread)
             {
-                changeButtonHighlightToOverDelegate d = new changeButtonHighlightToOverDelegate(changeButtonHighlightToOver);
-                ((Image)thisSender).Dispatcher.Invoke(d, new object[] { thisSender });
+                ((Image)thisSender).Dispatcher.Invoke(new changeButtonHighlightToOverDelegate(changeButtonHighlightToOver), new object[] { thisSender });
             }
             else
             {
@@ -141,8 +140,7 @@ namespace Meltazo
         {
             if (((Image)thisSender).Dispatcher.Thread != Thread.CurrentThread)
             {
-                changeButtonHighlightToNormalDelegate d = new changeButtonHighlightToNormalDelegate(changeButtonHighlightToNormal);
-                ((Image)thisSender).Dispatcher.Invoke(d, new object[] { thisSender });
+                ((Image)thisSender).Dispatcher.Invoke(new changeButtonHighlightToNormalDelegate(changeButtonHighlightToNormal), new object[] { thisSender });
             }
             else
             {
@@ -154,8 +152,7 @@ namespace Meltazo
         {
             if (((Image)thisSender).Dispatcher.Thread != Thread.CurrentThread)
             {
-                changeButtonHighlightToDownDelegate d = new changeButtonHighlightToDownDelegate(changeButtonHighlightToDown);
-                ((Image)thisSender).Dispatcher.Invoke(d, new object[] { thisSender });
+                ((Image)thisSender).Dispatcher.Invoke(new changeButtonHighlightToDownDelegate(changeButtonHighlightToDown), new object[] { thisSender });
             }
             else
             {
@@ -169,40 +166,40 @@ namespace Meltazo
                 btnAddFLDistance.Source = MeltazoUtil.GetResourceImageBrush("ImageButtonPlusOver");
                 imgSpeakerFrontLeft.Source = MeltazoUtil.GetResourceImageBrush("ImageSpeakerSetupBtnFLSpkOffOver");
 
-                A = imgSpeakerFrontLeft;
+                SteppedSpeaker = imgSpeakerFrontLeft;
                 topValue = -3;
                 leftValue = -2;
-                AllocateSpeakerToNewLocation(A, null, topValue, leftValue);
+                AllocateSpeakerToNewLocation(SteppedSpeaker, null, topValue, leftValue);
             }
             else if ((Image)sender == btnSubstractFLDistance)
             {
                 btnSubstractFLDistance.Source = MeltazoUtil.GetResourceImageBrush("ImageButtonMinusOver");
                 imgSpeakerFrontLeft.Source = MeltazoUtil.GetResourceImageBrush("ImageSpeakerSetupBtnFLSpkOffOver");
 
-                A = imgSpeakerFrontLeft;
+                SteppedSpeaker = imgSpeakerFrontLeft;
                 topValue = 3;
                 leftValue = 2;
-                AllocateSpeakerToNewLocation(A, null, topValue, leftValue);
+                AllocateSpeakerToNewLocation(SteppedSpeaker, null, topValue, leftValue);
             }
             else if ((Image)sender == btnAddFRDistance)
             {
                 btnAddFRDistance.Source = MeltazoUtil.GetResourceImageBrush("ImageButtonPlusOver");
                 imgSpeakerFrontRight.Source = MeltazoUtil.GetResourceImageBrush("ImageSpeakerSetupBtnFRSpkOffOver");
 
-                A = imgSpeakerFrontRight;
+                SteppedSpeaker = imgSpeakerFrontRight;
                 topValue = -3;
                 leftValue = -2;
-                AllocateSpeakerToNewLocation(A, null, topValue, leftValue);
+                AllocateSpeakerToNewLocation(SteppedSpeaker, null, topValue, leftValue);
             }
             else if ((Image)sender == btnSubstractFRDistance)
             {
                 btnSubstractFRDistance.Source = MeltazoUtil.GetResourceImageBrush("ImageButtonMinusOver");
                 imgSpeakerFrontRight.Source = MeltazoUtil.GetResourceImageBrush("ImageSpeakerSetupBtnFRSpkOffOver");
 
-                A = imgSpeakerFrontRight;
+                SteppedSpeaker = imgSpeakerFrontRight;
                 topValue = 3;
                 leftValue = 2;
-                AllocateSpeakerToNewLocation(A, null, topValue, leftValue);
+                AllocateSpeakerToNewLocation(SteppedSpeaker, null, topValue, leftValue);
             }
 
             else if ((Image)sender == btnAddFCtrDistance)
@@ -210,20 +207,20 @@ namespace Meltazo
                 btnAddFCtrDistance.Source = MeltazoUtil.GetResourceImageBrush("ImageButtonPlusOver");
                 imgSpeakerFrontCenter.Source = MeltazoUtil.GetResourceImageBrush("ImageSpeakerSetupBtnCtrSpkOffOver");
 
-                A = imgSpeakerFrontCenter;
+                SteppedSpeaker = imgSpeakerFrontCenter;
                 topValue = -3;
                 leftValue = 0;
-                AllocateSpeakerToNewLocation(A, null, topValue, leftValue);
+                AllocateSpeakerToNewLocation(SteppedSpeaker, null, topValue, leftValue);
             }
             else if ((Image)sender == btnSubstractFCtrDistance)
             {
                 btnSubstractFCtrDistance.Source = MeltazoUtil.GetResourceImageBrush("ImageButtonMinusOver");
                 imgSpeakerFrontCenter.Source = MeltazoUtil.GetResourceImageBrush("ImageSpeakerSetupBtnCtrSpkOffOver");
 
-                A = imgSpeakerFrontCenter;
+                SteppedSpeaker = imgSpeakerFrontCenter;
                 topValue = 3;
                 leftValue = 0;
-                AllocateSpeakerToNewLocation(A, null, topValue, leftValue);
+                AllocateSpeakerToNewLocation(SteppedSpeaker, null, topValue, leftValue);
             }
 
             else if ((Image)sender == btnAddSLDistance)
@@ -231,40 +228,40 @@ namespace Meltazo
                 btnAddSLDistance.Source = MeltazoUtil.GetResourceImageBrush("ImageButtonPlusOver");
                 imgSpeakerMiddleLeft.Source = MeltazoUtil.GetResourceImageBrush("ImageSpeakerSetupBtnSLSpkOffOver");
 
-                A = imgSpeakerMiddleLeft;
+                SteppedSpeaker = imgSpeakerMiddleLeft;
                 topValue = 0;
                 leftValue = -5;
-                AllocateSpeakerToNewLocation(A, null, topValue, leftValue);
+                AllocateSpeakerToNewLocation(SteppedSpeaker, null, topValue, leftValue);
             }
             else if ((Image)sender == btnSubstractSLDistance)
             {
                 btnSubstractSLDistance.Source = MeltazoUtil.GetResourceImageBrush("ImageButtonMinusOver");
                 imgSpeakerMiddleLeft.Source = MeltazoUtil.GetResourceImageBrush("ImageSpeakerSetupBtnSLSpkOffOver");
 
-                A = imgSpeakerMiddleLeft;
+                SteppedSpeaker = imgSpeakerMiddleLeft;
                 topValue = 0;
                 leftValue = 5;
-                AllocateSpeakerToNewLocation(A, null, topValue, leftValue);
+                AllocateSpeakerToNewLocation(SteppedSpeaker, null, topValue, leftValue);
             }
             else if ((Image)sender == btnAddSRDistance)
             {
                 btnAddSRDistance.Source = MeltazoUtil.GetResourceImageBrush("ImageButtonPlusOver");
                 imgSpeakerMiddleRight.Source = MeltazoUtil.GetResourceImageBrush("ImageSpeakerSetupBtnSRSpkOffOver");
 
-                A = imgSpeakerMiddleRight;
+                SteppedSpeaker = imgSpeakerMiddleRight;
                 topValue = 0;
                 leftValue = 5;
-                AllocateSpeakerToNewLocation(A, null, topValue, leftValue);
+                AllocateSpeakerToNewLocation(SteppedSpeaker, null, topValue, leftValue);
             }
             else if ((Image)sender == btnSubstractSRDistance)
             {
                 btnSubstractSRDistance.Source = MeltazoUtil.GetResourceImageBrush("ImageButtonMinusOver");
                 imgSpeakerMiddleRight.Source = MeltazoUtil.GetResourceImageBrush("ImageSpeakerSetupBtnSRSpkOffOver");
 
-                A = imgSpeakerMiddleRight;
+                SteppedSpeaker = imgSpeakerMiddleRight;
                 topValue = 0;
                 leftValue = -5;
-                AllocateSpeakerToNewLocation(A, null, topValue, leftValue);
+                AllocateSpeakerToNewLocation(SteppedSpeaker, null, topValue, leftValue);
             }
 
             else if ((Image)sender == btnAddRLDistance)
@@ -272,40 +269,40 @@ namespace Meltazo
                 btnAddRLDistance.Source = MeltazoUtil.GetResourceImageBrush("ImageButtonPlusOver");
                 imgSpeakerBackLeft.Source = MeltazoUtil.GetResourceImageBrush("ImageSpeakerSetupBtnRLSpkOffOver");
 
-                A = imgSpeakerBackLeft;
+                SteppedSpeaker = imgSpeakerBackLeft;
                 topValue = 3;
                 leftValue = -2;
-                AllocateSpeakerToNewLocation(A, null, topValue, leftValue);
+                AllocateSpeakerToNewLocation(SteppedSpeaker, null, topValue, leftValue);
             }
             else if ((Image)sender == btnSubstractRLDistance)
             {
                 btnSubstractRLDistance.Source = MeltazoUtil.GetResourceImageBrush("ImageButtonMinusOver");
                 imgSpeakerBackLeft.Source = MeltazoUtil.GetResourceImageBrush("ImageSpeakerSetupBtnRLSpkOffOver");
 
-                A = imgSpeakerBackLeft;
+                SteppedSpeaker = imgSpeakerBackLeft;
                 topValue = -3;
                 leftValue = 2;
-                AllocateSpeakerToNewLocation(A, null, topValue, leftValue);
+                AllocateSpeakerToNewLocation(SteppedSpeaker, null, topValue, leftValue);
             }
             else if ((Image)sender == btnAddRRDistance)
             {
                 btnAddRRDistance.Source = MeltazoUtil.GetResourceImageBrush("ImageButtonPlusOver");
                 imgSpeakerBackRight.Source = MeltazoUtil.GetResourceImageBrush("ImageSpeakerSetupBtnRRSpkOffOver");
 
-                A = imgSpeakerBackRight;
+                SteppedSpeaker = imgSpeakerBackRight;
                 topValue = 3;
                 leftValue = 2;
-                AllocateSpeakerToNewLocation(A, null, topValue, leftValue);
+                AllocateSpeakerToNewLocation(SteppedSpeaker, null, topValue, leftValue);
             }
             else if ((Image)sender == btnSubstractRRDistance)
             {
                 btnSubstractRRDistance.Source = MeltazoUtil.GetResourceImageBrush("ImageButtonMinusOver");
                 imgSpeakerBackRight.Source = MeltazoUtil.GetResourceImageBrush("ImageSpeakerSetupBtnRRSpkOffOver");
 
-                A = imgSpeakerBackRight;
+                SteppedSpeaker = imgSpeakerBackRight;
                 topValue = -3;
                 leftValue = -2;
-                AllocateSpeakerToNewLocation(A, null, topValue, leftValue);
+                AllocateSpeakerToNewLocation(SteppedSpeaker, null, topValue, leftValue);
             }
 
             else if ((Image)sender == btnAddFLLevel) btnAddFLLevel.Source = MeltazoUtil.GetResourceImageBrush("ImageButtonPlusOver");

@@ -271,108 +271,108 @@ namespace Meltazo
             {
                 if (sender is Image && object.ReferenceEquals(sender, btnAddFLDistance))
                 {
-                    A = imgSpeakerFrontLeft;
+                    SteppedSpeaker = imgSpeakerFrontLeft;
                     topValue = -3;
                     leftValue = -2;
 
-                    AllocateSpeakerToNewLocation(A, null, topValue, leftValue);
+                    AllocateSpeakerToNewLocation(SteppedSpeaker, null, topValue, leftValue);
                 }
                 if (sender is Image && object.ReferenceEquals(sender, btnSubstractFLDistance))
                 {
-                    A = imgSpeakerFrontLeft;
+                    SteppedSpeaker = imgSpeakerFrontLeft;
                     topValue = 3;
                     leftValue = 2;
-                    AllocateSpeakerToNewLocation(A, null, topValue, leftValue);
+                    AllocateSpeakerToNewLocation(SteppedSpeaker, null, topValue, leftValue);
                 }
 
                 if (sender is Image && object.ReferenceEquals(sender, btnAddFRDistance))
                 {
-                    A = imgSpeakerFrontRight;
+                    SteppedSpeaker = imgSpeakerFrontRight;
                     topValue = -3;
                     leftValue = -2;
-                    AllocateSpeakerToNewLocation(A, null, topValue, leftValue);
+                    AllocateSpeakerToNewLocation(SteppedSpeaker, null, topValue, leftValue);
                 }
                 if (sender is Image && object.ReferenceEquals(sender, btnSubstractFRDistance))
                 {
-                    A = imgSpeakerFrontRight;
+                    SteppedSpeaker = imgSpeakerFrontRight;
                     topValue = 3;
                     leftValue = 2;
-                    AllocateSpeakerToNewLocation(A, null, topValue, leftValue);
+                    AllocateSpeakerToNewLocation(SteppedSpeaker, null, topValue, leftValue);
                 }
 
                 if (sender is Image && object.ReferenceEquals(sender, btnAddFCtrDistance))
                 {
-                    A = imgSpeakerFrontCenter;
+                    SteppedSpeaker = imgSpeakerFrontCenter;
                     topValue = -3;
                     leftValue = 0;
-                    AllocateSpeakerToNewLocation(A, null, topValue, leftValue);
+                    AllocateSpeakerToNewLocation(SteppedSpeaker, null, topValue, leftValue);
                 }
                 if (sender is Image && object.ReferenceEquals(sender, btnSubstractFCtrDistance))
                 {
-                    A = imgSpeakerFrontCenter;
+                    SteppedSpeaker = imgSpeakerFrontCenter;
                     topValue = 3;
                     leftValue = 0;
-                    AllocateSpeakerToNewLocation(A, null, topValue, leftValue);
+                    AllocateSpeakerToNewLocation(SteppedSpeaker, null, topValue, leftValue);
                 }
 
                 if (sender is Image && object.ReferenceEquals(sender, btnAddSLDistance))
                 {
-                    A = imgSpeakerMiddleLeft;
+                    SteppedSpeaker = imgSpeakerMiddleLeft;
                     topValue = 0;
                     leftValue = -5;
-                    AllocateSpeakerToNewLocation(A, null, topValue, leftValue);
+                    AllocateSpeakerToNewLocation(SteppedSpeaker, null, topValue, leftValue);
                 }
                 if (sender is Image && object.ReferenceEquals(sender, btnSubstractSLDistance))
                 {
-                    A = imgSpeakerMiddleLeft;
+                    SteppedSpeaker = imgSpeakerMiddleLeft;
                     topValue = 0;
                     leftValue = 5;
-                    AllocateSpeakerToNewLocation(A, null, topValue, leftValue);
+                    AllocateSpeakerToNewLocation(SteppedSpeaker, null, topValue, leftValue);
                 }
 
                 if (sender is Image && object.ReferenceEquals(sender, btnAddSRDistance))
                 {
-                    A = imgSpeakerMiddleRight;
+                    SteppedSpeaker = imgSpeakerMiddleRight;
                     topValue = 0;
                     leftValue = 5;
-                    AllocateSpeakerToNewLocation(A, null, topValue, leftValue);
+                    AllocateSpeakerToNewLocation(SteppedSpeaker, null, topValue, leftValue);
                 }
                 if (sender is Image && object.ReferenceEquals(sender, btnSubstractSRDistance))
                 {
-                    A = imgSpeakerMiddleRight;
+                    SteppedSpeaker = imgSpeakerMiddleRight;
                     topValue = 0;
                     leftValue = -5;
-                    AllocateSpeakerToNewLocation(A, null, topValue, leftValue);
+                    AllocateSpeakerToNewLocation(SteppedSpeaker, null, topValue, leftValue);
                 }
 
                 if (sender is Image && object.ReferenceEquals(sender, btnAddRLDistance))
                 {
-                    A = imgSpeakerBackLeft;
+                    SteppedSpeaker = imgSpeakerBackLeft;
                     topValue = 3;
                     leftValue = -2;
-                    AllocateSpeakerToNewLocation(A, null, topValue, leftValue);
+                    AllocateSpeakerToNewLocation(SteppedSpeaker, null, topValue, leftValue);
                 }
                 if (sender is Image && object.ReferenceEquals(sender, btnSubstractRLDistance))
                 {
-                    A = imgSpeakerBackLeft;
+                    SteppedSpeaker = imgSpeakerBackLeft;
                     topValue = -3;
                     leftValue = 2;
-                    AllocateSpeakerToNewLocation(A, null, topValue, leftValue);
+                    AllocateSpeakerToNewLocation(SteppedSpeaker, null, topValue, leftValue);
                 }
 
                 if (sender is Image && object.ReferenceEquals(sender, btnAddRRDistance))
                 {
-                    A = imgSpeakerBackRight;
+                    SteppedSpeaker = imgSpeakerBackRight;
                     topValue = 3;
                     leftValue = 2;
-                    AllocateSpeakerToNewLocation(A, null, topValue, leftValue);
+                    AllocateSpeakerToNewLocation(SteppedSpeaker, null, topValue, leftValue);
                 }
                 if (sender is Image && object.ReferenceEquals(sender, btnSubstractRRDistance))
                 {
-                    A = imgSpeakerBackRight;
+                    SteppedSpeaker = imgSpeakerBackRight;
                     topValue = -3;
                     leftValue = -2;
-                    AllocateSpeakerToNewLocation(A, null, topValue, leftValue);
+                    AllocateSpeakerToNewLocation(SteppedSpeaker, null, topValue, leftValue);
                 }
 
                 if (sender is Image && object.ReferenceEquals(sender, btnAddFLLevel))

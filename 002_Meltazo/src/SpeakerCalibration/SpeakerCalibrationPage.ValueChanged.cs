@@ -26,7 +26,7 @@ namespace Meltazo
             }
             if (((Image)sender) == btnSubstractFLDistance)
             {
-                btnSubstractFLDistance.Source = MeltazoUtil.GetResourceImageBrush("ImageButtonMinusNormal"); ;
+                btnSubstractFLDistance.Source = MeltazoUtil.GetResourceImageBrush("ImageButtonMinusNormal");
                 imgSpeakerFrontLeft.Source = MeltazoUtil.GetResourceImageBrush("ImageSpeakerSetupBtnFLSpkOffNormal");
             }
             if (((Image)sender) == btnAddFRDistance)
@@ -36,7 +36,7 @@ namespace Meltazo
             }
             if (((Image)sender) == btnSubstractFRDistance)
             {
-                btnSubstractFRDistance.Source = MeltazoUtil.GetResourceImageBrush("ImageButtonMinusNormal"); ;
+                btnSubstractFRDistance.Source = MeltazoUtil.GetResourceImageBrush("ImageButtonMinusNormal");
                 imgSpeakerFrontRight.Source = MeltazoUtil.GetResourceImageBrush("ImageSpeakerSetupBtnFRSpkOffNormal");
             }
             if (((Image)sender) == btnAddFCtrDistance)
@@ -46,7 +46,7 @@ namespace Meltazo
             }
             if (((Image)sender) == btnSubstractFCtrDistance)
             {
-                btnSubstractFCtrDistance.Source = MeltazoUtil.GetResourceImageBrush("ImageButtonMinusNormal"); ;
+                btnSubstractFCtrDistance.Source = MeltazoUtil.GetResourceImageBrush("ImageButtonMinusNormal");
                 imgSpeakerFrontCenter.Source = MeltazoUtil.GetResourceImageBrush("ImageSpeakerSetupBtnCtrSpkOffNormal");
             }
             if (((Image)sender) == btnAddSLDistance)
@@ -56,7 +56,7 @@ namespace Meltazo
             }
             if (((Image)sender) == btnSubstractSLDistance)
             {
-                btnSubstractSLDistance.Source = MeltazoUtil.GetResourceImageBrush("ImageButtonMinusNormal"); ;
+                btnSubstractSLDistance.Source = MeltazoUtil.GetResourceImageBrush("ImageButtonMinusNormal");
                 imgSpeakerMiddleLeft.Source = MeltazoUtil.GetResourceImageBrush("ImageSpeakerSetupBtnSLSpkOffNormal");
             }
             if (((Image)sender) == btnAddSRDistance)
@@ -383,13 +383,13 @@ namespace Meltazo
                         cboxSelectionInInteger = cboxPick.SelectedIndex;
                         try
                         {
-                            byte[] temp = new byte[mSpkEnhancementList[cboxSelectionInInteger].imageFile.Length * 2];
-                            System.Buffer.BlockCopy(mSpkEnhancementList[cboxSelectionInInteger].imageFile, 0, temp, 0, temp.Length);
-                            string imagelocation = System.Text.Encoding.Unicode.GetString(temp);
+                            byte[] imageFileBytes = new byte[mSpkEnhancementList[cboxSelectionInInteger].imageFile.Length * 2];
+                            System.Buffer.BlockCopy(mSpkEnhancementList[cboxSelectionInInteger].imageFile, 0, imageFileBytes, 0, imageFileBytes.Length);
+                            string imagelocation = System.Text.Encoding.Unicode.GetString(imageFileBytes);
                             imagelocation = imagelocation.Trim(new char[] { '\0' });
                             try
                             {
-                                imgHeadphones.Source = new BitmapImage(new Uri(@imagelocation, UriKind.Absolute));
+                                imgHeadphones.Source = new BitmapImage(new Uri(imagelocation, UriKind.Absolute));
                             }
                             catch
                             {
@@ -435,13 +435,13 @@ namespace Meltazo
                         cboxSelectionInInteger = cboxPick.SelectedIndex;
                         try
                         {
-                            byte[] temp = new byte[mSpkEnhancementList[cboxSelectionInInteger].imageFile.Length * 2];
-                            System.Buffer.BlockCopy(mSpkEnhancementList[cboxSelectionInInteger].imageFile, 0, temp, 0, temp.Length);
-                            string imagelocation = System.Text.Encoding.Unicode.GetString(temp);
+                            byte[] imageFileBytes = new byte[mSpkEnhancementList[cboxSelectionInInteger].imageFile.Length * 2];
+                            System.Buffer.BlockCopy(mSpkEnhancementList[cboxSelectionInInteger].imageFile, 0, imageFileBytes, 0, imageFileBytes.Length);
+                            string imagelocation = System.Text.Encoding.Unicode.GetString(imageFileBytes);
                             imagelocation = imagelocation.Trim(new char[] { '\0' });
                             try
                             {
-                                imgHeadphones.Source = new BitmapImage(new Uri(@imagelocation, UriKind.Absolute));
+                                imgHeadphones.Source = new BitmapImage(new Uri(imagelocation, UriKind.Absolute));
                             }
                             catch
                             {

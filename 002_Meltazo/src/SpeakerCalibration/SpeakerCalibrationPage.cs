@@ -66,8 +66,8 @@ namespace Meltazo
         private double canvasTop = 0;
 
         private Point mouseClick;
-        private double Left = 0;
-        private double Top = 0;
+        private double DragOffsetX = 0;
+        private double DragOffsetY = 0;
 
         private Thread StopMusicThread;
         private double FLMinTop = 72;
@@ -106,7 +106,7 @@ namespace Meltazo
         private bool PlayRL = false;
         private bool PlayRR = false;
         private bool PlaySubWoofer = false;
-        private Image A = null;
+        private Image SteppedSpeaker = null;
 
         double topValue = 0;
         double leftValue = 0;
@@ -115,7 +115,7 @@ namespace Meltazo
 
         #region Datamember For Distance And  Second Level
         bool isBtnContinuouslyPressed = false;
-        int timer = 0;
+        int HoldMilliseconds = 0;
         bool isMouseUp = true;
         #endregion
         #region Datamember for True Peak Limiter
@@ -582,10 +582,10 @@ namespace Meltazo
             foreach (Image img in CanvasSpeakerMoving.Children)
             {
                 img.PreviewMouseDown += new MouseButtonEventHandler(
-                                MouseDown);
-                img.PreviewMouseMove += new MouseEventHandler(MouseMove);
-                img.PreviewMouseUp += new MouseButtonEventHandler(MouseUp);
-                img.LostMouseCapture += new MouseEventHandler(LostMouseCapture);
+                                SpeakerImage_PreviewMouseDown);
+                img.PreviewMouseMove += new MouseEventHandler(SpeakerImage_PreviewMouseMove);
+                img.PreviewMouseUp += new MouseButtonEventHandler(SpeakerImage_PreviewMouseUp);
+                img.LostMouseCapture += new MouseEventHandler(SpeakerImage_LostMouseCapture);
                 img.MouseEnter += new MouseEventHandler(ImageMouseEnter);
                 img.MouseLeave += new MouseEventHandler(ImageMouseLeave);
                 img.Cursor = Cursors.Arrow;
