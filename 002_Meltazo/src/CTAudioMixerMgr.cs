@@ -32,8 +32,7 @@ namespace Meltazo
 
         private MeltazoLegacy.CTAUDENDPOINTRESULT MixerVolumeCallbackProcedure(IntPtr CTRegisterVolumeProcData, int lparamUserData)
         {
-            MeltazoLegacy.CTREGISTERVOLUMEPROC_DATA VolumeProcData = new MeltazoLegacy.CTREGISTERVOLUMEPROC_DATA();
-            VolumeProcData = (MeltazoLegacy.CTREGISTERVOLUMEPROC_DATA)Marshal.PtrToStructure(CTRegisterVolumeProcData, typeof(MeltazoLegacy.CTREGISTERVOLUMEPROC_DATA));
+            MeltazoLegacy.CTREGISTERVOLUMEPROC_DATA VolumeProcData = (MeltazoLegacy.CTREGISTERVOLUMEPROC_DATA)Marshal.PtrToStructure(CTRegisterVolumeProcData, typeof(MeltazoLegacy.CTREGISTERVOLUMEPROC_DATA));
 
             float[] FloatArray = new float[VolumeProcData.uiChannels];
             Marshal.Copy(VolumeProcData.pflChannelVolumesArray, FloatArray, 0, (int)VolumeProcData.uiChannels);
@@ -507,7 +506,7 @@ namespace Meltazo
                                                          ref AMuteHandle) == MeltazoLegacy.CTAUDENDPOINTRESULT.CTAUDENDPOINTRESULT_Success)
                 bRet2 = true;
 
-            return bRet1 ? true : bRet2;
+            return bRet1 || bRet2;
         }
 
         public void UpdateAudLibVolumeCallback(MeltazoLegacy.CTREGISTERVOLUMEPROC_DATA VolumeProcData)

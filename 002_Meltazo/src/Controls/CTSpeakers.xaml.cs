@@ -62,15 +62,15 @@ namespace Meltazo
 		{
 			InitializeComponent();
 
-            btnSpkFL.Tag = (uint)Definitions.HTMOS2_LSF_FL;
-            btnSpkFR.Tag = (uint)Definitions.HTMOS2_LSF_FR;
-            btnSpkCtr.Tag = (uint)Definitions.HTMOS2_LSF_FC;
-            btnSpkSub.Tag = (uint)Definitions.HTMOS2_LSF_LF;
-            btnSpkSL.Tag = (uint)Definitions.HTMOS2_LSF_SL;
-            btnSpkSR.Tag = (uint)Definitions.HTMOS2_LSF_SR;
-            btnSpkRL.Tag = (uint)Definitions.HTMOS2_LSF_RL;
-            btnSpkRR.Tag = (uint)Definitions.HTMOS2_LSF_RR;
-            btnSpkBC.Tag = (uint)Definitions.HTMOS2_LSF_BC;
+            btnSpkFL.Tag = Definitions.HTMOS2_LSF_FL;
+            btnSpkFR.Tag = Definitions.HTMOS2_LSF_FR;
+            btnSpkCtr.Tag = Definitions.HTMOS2_LSF_FC;
+            btnSpkSub.Tag = Definitions.HTMOS2_LSF_LF;
+            btnSpkSL.Tag = Definitions.HTMOS2_LSF_SL;
+            btnSpkSR.Tag = Definitions.HTMOS2_LSF_SR;
+            btnSpkRL.Tag = Definitions.HTMOS2_LSF_RL;
+            btnSpkRR.Tag = Definitions.HTMOS2_LSF_RR;
+            btnSpkBC.Tag = Definitions.HTMOS2_LSF_BC;
             btnPlayDemo.Tag = DSP_EFFECT_DEMO;
 
             TestFileFolder = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, @"WmaFile");
@@ -154,7 +154,7 @@ namespace Meltazo
                 imgHuman.Visibility = Visibility.Collapsed;
 
                 // Set always enable FL and FR for headphone output mode
-                ASpkConfig |= ((uint)Definitions.HTMOS2_LSF_FL + (uint)Definitions.HTMOS2_LSF_FR);
+                ASpkConfig |= (Definitions.HTMOS2_LSF_FL + Definitions.HTMOS2_LSF_FR);
             }
             else
             {
@@ -163,15 +163,15 @@ namespace Meltazo
                 imgHuman.Visibility = Visibility.Visible;
             }
 
-            ShowSpeaker(ASpkConfig, (uint)Definitions.HTMOS2_LSF_FL, btnSpkFL);
-            ShowSpeaker(ASpkConfig, (uint)Definitions.HTMOS2_LSF_FR, btnSpkFR);
-            ShowSpeaker(ASpkConfig, (uint)Definitions.HTMOS2_LSF_FC, btnSpkCtr);
-            ShowSpeaker(ASpkConfig, (uint)Definitions.HTMOS2_LSF_LF, btnSpkSub);
-            ShowSpeaker(ASpkConfig, (uint)Definitions.HTMOS2_LSF_SL, btnSpkSL);    
-            ShowSpeaker(ASpkConfig, (uint)Definitions.HTMOS2_LSF_SR, btnSpkSR);
-            ShowSpeaker(ASpkConfig, (uint)Definitions.HTMOS2_LSF_RL, btnSpkRL);
-            ShowSpeaker(ASpkConfig, (uint)Definitions.HTMOS2_LSF_RR, btnSpkRR);
-            ShowSpeaker(ASpkConfig, (uint)Definitions.HTMOS2_LSF_BC, btnSpkBC);
+            ShowSpeaker(ASpkConfig, Definitions.HTMOS2_LSF_FL, btnSpkFL);
+            ShowSpeaker(ASpkConfig, Definitions.HTMOS2_LSF_FR, btnSpkFR);
+            ShowSpeaker(ASpkConfig, Definitions.HTMOS2_LSF_FC, btnSpkCtr);
+            ShowSpeaker(ASpkConfig, Definitions.HTMOS2_LSF_LF, btnSpkSub);
+            ShowSpeaker(ASpkConfig, Definitions.HTMOS2_LSF_SL, btnSpkSL);    
+            ShowSpeaker(ASpkConfig, Definitions.HTMOS2_LSF_SR, btnSpkSR);
+            ShowSpeaker(ASpkConfig, Definitions.HTMOS2_LSF_RL, btnSpkRL);
+            ShowSpeaker(ASpkConfig, Definitions.HTMOS2_LSF_RR, btnSpkRR);
+            ShowSpeaker(ASpkConfig, Definitions.HTMOS2_LSF_BC, btnSpkBC);
 
             if (SpeakerTestStatusChanged != null)
             {   
@@ -206,11 +206,11 @@ namespace Meltazo
 
         public void UpdatePhysicalSpeakers(uint APhySpk)
         {
-            PhantomSpeaker(APhySpk, (uint)Definitions.HTMOS2_LSF_FC, btnSpkCtr);
-            PhantomSpeaker(APhySpk, (uint)Definitions.HTMOS2_LSF_LF, btnSpkSub);
-            PhantomSpeaker(APhySpk, (uint)Definitions.HTMOS2_LSF_RL, btnSpkRL);
-            PhantomSpeaker(APhySpk, (uint)Definitions.HTMOS2_LSF_RR, btnSpkRR);
-            PhantomSpeaker(APhySpk, (uint)Definitions.HTMOS2_LSF_BC, btnSpkBC);
+            PhantomSpeaker(APhySpk, Definitions.HTMOS2_LSF_FC, btnSpkCtr);
+            PhantomSpeaker(APhySpk, Definitions.HTMOS2_LSF_LF, btnSpkSub);
+            PhantomSpeaker(APhySpk, Definitions.HTMOS2_LSF_RL, btnSpkRL);
+            PhantomSpeaker(APhySpk, Definitions.HTMOS2_LSF_RR, btnSpkRR);
+            PhantomSpeaker(APhySpk, Definitions.HTMOS2_LSF_BC, btnSpkBC);
 
             if (Pseudo71)
             {
@@ -220,8 +220,8 @@ namespace Meltazo
             else
             {
                 // 7.1 Speaker  
-                PhantomSpeaker(APhySpk, (uint)Definitions.HTMOS2_LSF_SL, btnSpkSL);
-                PhantomSpeaker(APhySpk, (uint)Definitions.HTMOS2_LSF_SR, btnSpkSR);
+                PhantomSpeaker(APhySpk, Definitions.HTMOS2_LSF_SL, btnSpkSL);
+                PhantomSpeaker(APhySpk, Definitions.HTMOS2_LSF_SR, btnSpkSR);
             }
         }
 
@@ -244,23 +244,23 @@ namespace Meltazo
 
         public void UpdateSpeakerSize(uint ASpkSize)
         {
-            ScaleSpeaker(ASpkSize, (uint)Definitions.HTMOS2_LSF_FL, btnSpkFL);
-            ScaleSpeaker(ASpkSize, (uint)Definitions.HTMOS2_LSF_FR, btnSpkFR);
-            ScaleSpeaker(ASpkSize, (uint)Definitions.HTMOS2_LSF_FC, btnSpkCtr);
-            ScaleSpeaker(ASpkSize, (uint)Definitions.HTMOS2_LSF_LF, btnSpkSub);
-            ScaleSpeaker(ASpkSize, (uint)Definitions.HTMOS2_LSF_RL, btnSpkRL);
-            ScaleSpeaker(ASpkSize, (uint)Definitions.HTMOS2_LSF_RR, btnSpkRR);
-            ScaleSpeaker(ASpkSize, (uint)Definitions.HTMOS2_LSF_BC, btnSpkBC);
+            ScaleSpeaker(ASpkSize, Definitions.HTMOS2_LSF_FL, btnSpkFL);
+            ScaleSpeaker(ASpkSize, Definitions.HTMOS2_LSF_FR, btnSpkFR);
+            ScaleSpeaker(ASpkSize, Definitions.HTMOS2_LSF_FC, btnSpkCtr);
+            ScaleSpeaker(ASpkSize, Definitions.HTMOS2_LSF_LF, btnSpkSub);
+            ScaleSpeaker(ASpkSize, Definitions.HTMOS2_LSF_RL, btnSpkRL);
+            ScaleSpeaker(ASpkSize, Definitions.HTMOS2_LSF_RR, btnSpkRR);
+            ScaleSpeaker(ASpkSize, Definitions.HTMOS2_LSF_BC, btnSpkBC);
             if (Pseudo71)
             {
-                ScaleSpeaker(ASpkSize, (uint)Definitions.HTMOS2_LSF_RL, btnSpkSL);
-                ScaleSpeaker(ASpkSize, (uint)Definitions.HTMOS2_LSF_RR, btnSpkSR);
+                ScaleSpeaker(ASpkSize, Definitions.HTMOS2_LSF_RL, btnSpkSL);
+                ScaleSpeaker(ASpkSize, Definitions.HTMOS2_LSF_RR, btnSpkSR);
             }
             else
             {
                 // 7.1 Speaker 
-                ScaleSpeaker(ASpkSize, (uint)Definitions.HTMOS2_LSF_SL, btnSpkSL);
-                ScaleSpeaker(ASpkSize, (uint)Definitions.HTMOS2_LSF_SR, btnSpkSR);
+                ScaleSpeaker(ASpkSize, Definitions.HTMOS2_LSF_SL, btnSpkSL);
+                ScaleSpeaker(ASpkSize, Definitions.HTMOS2_LSF_SR, btnSpkSR);
             }
 
         }
@@ -285,7 +285,7 @@ namespace Meltazo
         /// </summary>
         public void StartSpeakersTest()
         {                   
-            CurrentSpkIndex = (uint)Definitions.HTMOS2_LSF_FL;
+            CurrentSpkIndex = Definitions.HTMOS2_LSF_FL;
             CurrentSpkButton = btnSpkFL;
             PlayContinuous = false;
             ContinueTest = true;
@@ -297,7 +297,7 @@ namespace Meltazo
 
         public void StartCenterOnlySpeakerTest()
         {
-            CurrentSpkIndex = (uint)Definitions.HTMOS2_LSF_FC;
+            CurrentSpkIndex = Definitions.HTMOS2_LSF_FC;
             CurrentSpkButton = btnSpkCtr;
             PlayContinuous = false;
             ContinueTest = false;   // the centre alone: the test ends with its clip
@@ -325,23 +325,23 @@ namespace Meltazo
         public void StartSpeakerTestContinuous(uint SpeakerLocation)
         {            
             CurrentSpkIndex = SpeakerLocation;
-            if (SpeakerLocation == (uint)Definitions.HTMOS2_LSF_FL)
+            if (SpeakerLocation == Definitions.HTMOS2_LSF_FL)
                 CurrentSpkButton = btnSpkFL;
-            else if (SpeakerLocation == (uint)Definitions.HTMOS2_LSF_FR)
+            else if (SpeakerLocation == Definitions.HTMOS2_LSF_FR)
                 CurrentSpkButton = btnSpkFR;
-            else if (SpeakerLocation == (uint)Definitions.HTMOS2_LSF_FC)
+            else if (SpeakerLocation == Definitions.HTMOS2_LSF_FC)
                 CurrentSpkButton = btnSpkCtr;
-            else if (SpeakerLocation == (uint)Definitions.HTMOS2_LSF_SL)
+            else if (SpeakerLocation == Definitions.HTMOS2_LSF_SL)
                 CurrentSpkButton = btnSpkSL;
-            else if (SpeakerLocation == (uint)Definitions.HTMOS2_LSF_SR)
+            else if (SpeakerLocation == Definitions.HTMOS2_LSF_SR)
                 CurrentSpkButton = btnSpkSR;
-            else if (SpeakerLocation == (uint)Definitions.HTMOS2_LSF_RL)
+            else if (SpeakerLocation == Definitions.HTMOS2_LSF_RL)
                 CurrentSpkButton = btnSpkRL;
-            else if (SpeakerLocation == (uint)Definitions.HTMOS2_LSF_RR)
+            else if (SpeakerLocation == Definitions.HTMOS2_LSF_RR)
                 CurrentSpkButton = btnSpkRR;
-            else if (SpeakerLocation == (uint)Definitions.HTMOS2_LSF_LF)
+            else if (SpeakerLocation == Definitions.HTMOS2_LSF_LF)
                 CurrentSpkButton = btnSpkSub;
-            else if (SpeakerLocation == (uint)Definitions.HTMOS2_LSF_BC)
+            else if (SpeakerLocation == Definitions.HTMOS2_LSF_BC)
                 CurrentSpkButton = btnSpkBC;
             else if (SpeakerLocation == DSP_EFFECT_DEMO)
                 CurrentSpkButton = btnPlayDemo;
@@ -421,36 +421,36 @@ namespace Meltazo
         {
             switch(ASpeakerID)
 						{
-							case (uint)Definitions.HTMOS2_LSF_FL:
-	              ASpeakerID =  (uint)Definitions.HTMOS2_LSF_FC;
+							case Definitions.HTMOS2_LSF_FL:
+	              ASpeakerID =  Definitions.HTMOS2_LSF_FC;
 	              ASpkButton = btnSpkCtr;
 								break;
-							case (uint)Definitions.HTMOS2_LSF_FC:
-	              ASpeakerID = (uint)Definitions.HTMOS2_LSF_FR;
+							case Definitions.HTMOS2_LSF_FC:
+	              ASpeakerID = Definitions.HTMOS2_LSF_FR;
 	              ASpkButton = btnSpkFR;
 								break;
-							case (uint)Definitions.HTMOS2_LSF_FR:
-	              ASpeakerID = (uint)Definitions.HTMOS2_LSF_SR;
+							case Definitions.HTMOS2_LSF_FR:
+	              ASpeakerID = Definitions.HTMOS2_LSF_SR;
 	              ASpkButton = btnSpkSR;
 								break;
-							case (uint)Definitions.HTMOS2_LSF_SR:
-	              ASpeakerID = (uint)Definitions.HTMOS2_LSF_RR;
+							case Definitions.HTMOS2_LSF_SR:
+	              ASpeakerID = Definitions.HTMOS2_LSF_RR;
 	              ASpkButton = btnSpkRR;
 								break;
-							case (uint)Definitions.HTMOS2_LSF_RR:
-	              ASpeakerID = (uint)Definitions.HTMOS2_LSF_BC;
+							case Definitions.HTMOS2_LSF_RR:
+	              ASpeakerID = Definitions.HTMOS2_LSF_BC;
 	              ASpkButton = btnSpkBC;
 								break;
-							case (uint)Definitions.HTMOS2_LSF_BC:
-	              ASpeakerID = (uint)Definitions.HTMOS2_LSF_RL;
+							case Definitions.HTMOS2_LSF_BC:
+	              ASpeakerID = Definitions.HTMOS2_LSF_RL;
 	              ASpkButton = btnSpkRL;
 								break;
-							case (uint)Definitions.HTMOS2_LSF_RL:
-	              ASpeakerID = (uint)Definitions.HTMOS2_LSF_SL;
+							case Definitions.HTMOS2_LSF_RL:
+	              ASpeakerID = Definitions.HTMOS2_LSF_SL;
 	              ASpkButton = btnSpkSL;
 								break;
-							case (uint)Definitions.HTMOS2_LSF_SL:
-	              ASpeakerID = (uint)Definitions.HTMOS2_LSF_LF;
+							case Definitions.HTMOS2_LSF_SL:
+	              ASpeakerID = Definitions.HTMOS2_LSF_LF;
 	              ASpkButton = btnSpkSub;
 								break;
 							default:
@@ -478,40 +478,40 @@ namespace Meltazo
         {
             switch(ASpeakerID)
 						{
-							case (uint)Definitions.HTMOS2_LSF_FL:
-	              ASpeakerID = (uint)Definitions.HTMOS2_LSF_FL;
+							case Definitions.HTMOS2_LSF_FL:
+	              ASpeakerID = Definitions.HTMOS2_LSF_FL;
 	              ASpkButton = btnSpkFL;					
 								break;
-							case (uint)Definitions.HTMOS2_LSF_FC:
-	              ASpeakerID = (uint)Definitions.HTMOS2_LSF_FC;
+							case Definitions.HTMOS2_LSF_FC:
+	              ASpeakerID = Definitions.HTMOS2_LSF_FC;
 	              ASpkButton = btnSpkCtr;
 								break;
-							case (uint)Definitions.HTMOS2_LSF_FR:
-	              ASpeakerID = (uint)Definitions.HTMOS2_LSF_FR;
+							case Definitions.HTMOS2_LSF_FR:
+	              ASpeakerID = Definitions.HTMOS2_LSF_FR;
 	              ASpkButton = btnSpkFR;
 								break;
-							case (uint)Definitions.HTMOS2_LSF_SR:
-	              ASpeakerID = (uint)Definitions.HTMOS2_LSF_SR;
+							case Definitions.HTMOS2_LSF_SR:
+	              ASpeakerID = Definitions.HTMOS2_LSF_SR;
 	              ASpkButton = btnSpkSR;
 								break;
-							case (uint)Definitions.HTMOS2_LSF_RR:
-	              ASpeakerID = (uint)Definitions.HTMOS2_LSF_RR;
+							case Definitions.HTMOS2_LSF_RR:
+	              ASpeakerID = Definitions.HTMOS2_LSF_RR;
 	              ASpkButton = btnSpkRR;
 								break;
-							case (uint)Definitions.HTMOS2_LSF_BC:
-							  ASpeakerID = (uint)Definitions.HTMOS2_LSF_BC;
+							case Definitions.HTMOS2_LSF_BC:
+							  ASpeakerID = Definitions.HTMOS2_LSF_BC;
 							  ASpkButton = btnSpkBC;
 								break;
-							case (uint)Definitions.HTMOS2_LSF_RL:
-	              ASpeakerID = (uint)Definitions.HTMOS2_LSF_RL;
+							case Definitions.HTMOS2_LSF_RL:
+	              ASpeakerID = Definitions.HTMOS2_LSF_RL;
 	              ASpkButton = btnSpkRL;
 								break;
-							case (uint)Definitions.HTMOS2_LSF_SL:
-								ASpeakerID = (uint)Definitions.HTMOS2_LSF_SL;
+							case Definitions.HTMOS2_LSF_SL:
+								ASpeakerID = Definitions.HTMOS2_LSF_SL;
 								ASpkButton = btnSpkSL;
 								break;
-							case (uint)Definitions.HTMOS2_LSF_LF:
-	              ASpeakerID = (uint)Definitions.HTMOS2_LSF_LF;
+							case Definitions.HTMOS2_LSF_LF:
+	              ASpeakerID = Definitions.HTMOS2_LSF_LF;
 	              ASpkButton = btnSpkSub;
 								break;
 							case DSP_EFFECT_DEMO:
@@ -582,37 +582,37 @@ namespace Meltazo
             string      MediaFileName    = "";
             switch (ASpeaker)
             {
-                case (uint)Definitions.HTMOS2_LSF_FL:
+                case Definitions.HTMOS2_LSF_FL:
                     MediaFileName = FLeftTestFile;
                     break;
-                case (uint)Definitions.HTMOS2_LSF_FR:
+                case Definitions.HTMOS2_LSF_FR:
                     MediaFileName = FRightTestFile;
                     break;
-                case (uint)Definitions.HTMOS2_LSF_FC:
+                case Definitions.HTMOS2_LSF_FC:
                     MediaFileName = FCenterTestFile;
                     break;
-                case (uint)Definitions.HTMOS2_LSF_LF:
+                case Definitions.HTMOS2_LSF_LF:
                     MediaFileName = LFETestFile;
                     break;
-                case (uint)Definitions.HTMOS2_LSF_SL:
+                case Definitions.HTMOS2_LSF_SL:
                     if (Pseudo71)
                         MediaFileName = RLeftTestFile;
                     else
                         MediaFileName = SLeftTestFile;
                     break;
-                case (uint)Definitions.HTMOS2_LSF_SR:
+                case Definitions.HTMOS2_LSF_SR:
                     if (Pseudo71)
                         MediaFileName = RRightTestFile;
                     else
                         MediaFileName = SRightTestFile;
                     break;
-                case (uint)Definitions.HTMOS2_LSF_RL:
+                case Definitions.HTMOS2_LSF_RL:
                     MediaFileName = RLeftTestFile;
                     break;
-                case (uint)Definitions.HTMOS2_LSF_RR:
+                case Definitions.HTMOS2_LSF_RR:
                     MediaFileName = RRightTestFile;
                     break;
-                case (uint)Definitions.HTMOS2_LSF_BC:
+                case Definitions.HTMOS2_LSF_BC:
                     MediaFileName = RCenterTestFile;
                     break;
             }
@@ -649,37 +649,37 @@ namespace Meltazo
             string      MediaFileName    = "";
             switch (ASpeaker)
             {
-                case (uint)Definitions.HTMOS2_LSF_FL:
+                case Definitions.HTMOS2_LSF_FL:
                     MediaFileName = FLeftTestFile;
                     break;
-                case (uint)Definitions.HTMOS2_LSF_FR:
+                case Definitions.HTMOS2_LSF_FR:
                     MediaFileName = FRightTestFile;
                     break;
-                case (uint)Definitions.HTMOS2_LSF_FC:
+                case Definitions.HTMOS2_LSF_FC:
                     MediaFileName = FCenterTestFile;
                     break;
-                case (uint)Definitions.HTMOS2_LSF_LF:
+                case Definitions.HTMOS2_LSF_LF:
                     MediaFileName = LFETestFile;
                     break;
-                case (uint)Definitions.HTMOS2_LSF_SL:
+                case Definitions.HTMOS2_LSF_SL:
                     if (Pseudo71)
                         MediaFileName = RLeftTestFile;
                     else
                         MediaFileName = SLeftTestFile;
                     break;
-                case (uint)Definitions.HTMOS2_LSF_SR:
+                case Definitions.HTMOS2_LSF_SR:
                     if (Pseudo71)
                         MediaFileName = RRightTestFile;
                     else
                       MediaFileName = SRightTestFile;
                     break;
-                case (uint)Definitions.HTMOS2_LSF_RL:
+                case Definitions.HTMOS2_LSF_RL:
                     MediaFileName = RLeftTestFile;
                     break;
-                case (uint)Definitions.HTMOS2_LSF_RR:
+                case Definitions.HTMOS2_LSF_RR:
                     MediaFileName = RRightTestFile;
                     break;
-                case (uint)Definitions.HTMOS2_LSF_BC:
+                case Definitions.HTMOS2_LSF_BC:
                     MediaFileName = RCenterTestFile;
                     break;
                 case DSP_EFFECT_DEMO:

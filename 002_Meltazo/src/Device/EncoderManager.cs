@@ -207,8 +207,7 @@ namespace Meltazo
 
         private MeltazoLegacy.CTAUDENDPOINTRESULT OnEncoderChangeCallback(IntPtr pCTRegisterAudioEndpointMonitoringChangeProcData, int lparamUserData)
         {
-            MeltazoLegacy.CTREGISTERAUDIOENDPOINTMONITORINGCHANGEPROC_DATA ACTRegisterAudioEndpointMonitoringChangeProcData = new MeltazoLegacy.CTREGISTERAUDIOENDPOINTMONITORINGCHANGEPROC_DATA();
-            ACTRegisterAudioEndpointMonitoringChangeProcData = (MeltazoLegacy.CTREGISTERAUDIOENDPOINTMONITORINGCHANGEPROC_DATA)Marshal.PtrToStructure(pCTRegisterAudioEndpointMonitoringChangeProcData, typeof(MeltazoLegacy.CTREGISTERAUDIOENDPOINTMONITORINGCHANGEPROC_DATA));
+            MeltazoLegacy.CTREGISTERAUDIOENDPOINTMONITORINGCHANGEPROC_DATA ACTRegisterAudioEndpointMonitoringChangeProcData = (MeltazoLegacy.CTREGISTERAUDIOENDPOINTMONITORINGCHANGEPROC_DATA)Marshal.PtrToStructure(pCTRegisterAudioEndpointMonitoringChangeProcData, typeof(MeltazoLegacy.CTREGISTERAUDIOENDPOINTMONITORINGCHANGEPROC_DATA));
                                               
             if (!ACTRegisterAudioEndpointMonitoringChangeProcData.fOutput)
                 CallEncoderStatusChanged();
@@ -310,7 +309,7 @@ namespace Meltazo
                                                                         "RestoreSpeakerConfig" ,
                                                                         "0");
 
-                ASetSpkConfig = (StrTemp == "1" ? 1 : 0)!=0;
+                ASetSpkConfig = StrTemp == "1";
 
                 StrTemp = MeltazoUtil.GetCurrentUserRegistryKey(GetRegistrySpkConfigKey(),
                                                                 "LastSpeakerConfig",

@@ -506,11 +506,11 @@ namespace Meltazo
             {
                 if (SndCoreObject.ValidateParamInfo(MeltazoControlID.SBXMasterOnOff))
                 {
-                    Boolean IsOff;
+                    Boolean bIsOn;
 
-                    if (SndCoreObject.GetParamBool(MeltazoControlID.SBXMasterOnOff, out IsOff))
+                    if (SndCoreObject.GetParamBool(MeltazoControlID.SBXMasterOnOff, out bIsOn))
                     {
-                        lIsSBXMasterOn = IsOff;
+                        lIsSBXMasterOn = bIsOn;
                     }
                 }
             }

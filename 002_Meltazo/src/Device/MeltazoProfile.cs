@@ -346,8 +346,8 @@ namespace Meltazo
                     string sTmpPath = this.CurrentProfileFullName.ToLower();
                     for (int i = 0; i < MeltazoProfileList.Count; i++)
                     {
-                        if (((MeltazoProfileInfo)MeltazoProfileList[i]).ProfileFileName.ToLower() == sTmpPath)
-                            sName = ((MeltazoProfileInfo)MeltazoProfileList[i]).DisplayName;
+                        if (MeltazoProfileList[i].ProfileFileName.ToLower() == sTmpPath)
+                            sName = MeltazoProfileList[i].DisplayName;
                     }
                 }
             }
@@ -371,7 +371,7 @@ namespace Meltazo
             int i = AProfileList.Count;
             for (int j = 0; j < AProfileList.Count; j++)
             {
-                if (ProfileComparisonFunction((MeltazoProfileInfo)AProfileList[j], AProfileInfo) > 0)
+                if (ProfileComparisonFunction(AProfileList[j], AProfileInfo) > 0)
                 {
                     i = j;
                     break;
@@ -550,7 +550,7 @@ namespace Meltazo
                 string sTmpPath = this.CurrentProfileFullName.ToLower();
                 for (int i = 0; i < this.MeltazoProfileList.Count; i++)
                 {
-                    if (((MeltazoProfileInfo)MeltazoProfileList[i]).ProfileFileName.ToLower() == sTmpPath)
+                    if (MeltazoProfileList[i].ProfileFileName.ToLower() == sTmpPath)
                         nIndex = i + 1;
                 }
                 return nIndex;
@@ -565,7 +565,7 @@ namespace Meltazo
             if (AIndex < 0)
                 return "";
             else
-                return ((MeltazoProfileInfo)MeltazoProfileList[AIndex]).ProfileFileName;
+                return MeltazoProfileList[AIndex].ProfileFileName;
         }
 
         public void SetProfileIndex(int AIndex)
@@ -621,9 +621,9 @@ namespace Meltazo
             AIndex--;
             if (AIndex < this.MeltazoProfileList.Count)
             {
-                if (((MeltazoProfileInfo)MeltazoProfileList[AIndex]).ProfileType == MeltazoProfileType.ProfileTypeStandard)
+                if (MeltazoProfileList[AIndex].ProfileType == MeltazoProfileType.ProfileTypeStandard)
                     return;
-                string sFileName = ((MeltazoProfileInfo)MeltazoProfileList[AIndex]).ProfileFileName;
+                string sFileName = MeltazoProfileList[AIndex].ProfileFileName;
                 if (sFileName != "")
                 {
                     File.Delete(sFileName);
@@ -693,8 +693,8 @@ namespace Meltazo
 
             for (int i = 0; i < this.MeltazoProfileList.Count; i++)
             {
-                if (((MeltazoProfileInfo)MeltazoProfileList[i]).DisplayName.ToLower() == ANewName.ToLower() &&
-                    ((MeltazoProfileInfo)MeltazoProfileList[i]).ProfileType == MeltazoProfileType.ProfileTypeCustom)
+                if (MeltazoProfileList[i].DisplayName.ToLower() == ANewName.ToLower() &&
+                    MeltazoProfileList[i].ProfileType == MeltazoProfileType.ProfileTypeCustom)
                 {
                     nIndex = i;
                     break;
@@ -906,9 +906,9 @@ namespace Meltazo
                 // the IDs without their subsystem part, where they have one
                 int nSubsys1 = ADeviceID.LastIndexOf("SUBSYS_");
                 int nSubsys2 = CurrentHardwareID.LastIndexOf("SUBSYS_");
-                string sSubID1 = nSubsys1 < 0 ? ADeviceID : ADeviceID.Remove(nSubsys1);
-                string sSubID2 = nSubsys2 < 0 ? CurrentHardwareID : CurrentHardwareID.Remove(nSubsys2);
-                return (sSubID1.ToUpper() == sSubID2.ToUpper());
+                string sDeviceBaseID = nSubsys1 < 0 ? ADeviceID : ADeviceID.Remove(nSubsys1);
+                string sCurrentBaseID = nSubsys2 < 0 ? CurrentHardwareID : CurrentHardwareID.Remove(nSubsys2);
+                return (sDeviceBaseID.ToUpper() == sCurrentBaseID.ToUpper());
             }
             else
                 return true;
@@ -1137,10 +1137,7 @@ namespace Meltazo
 
         private bool StringToBool(string AValue)
         {
-            if (AValue.ToLower() == "true")
-                return true;
-            else
-                return false;
+            return AValue.ToLower() == "true";
         }
 
         private uint StringToUInt(string AValue)
@@ -1159,9 +1156,7 @@ namespace Meltazo
         {
             if (AHashList.ContainsKey(AID))
             {
-                string sValue = (string)AHashList[AID];
-                bool bValue = StringToBool(sValue);
-                MalCtrl.SetParamBool(AID, bValue);
+                MalCtrl.SetParamBool(AID, StringToBool((string)AHashList[AID]));
             }
         }
 
@@ -1169,9 +1164,7 @@ namespace Meltazo
         {
             if (AHashList.ContainsKey(AID))
             {
-                string sValue = (string)AHashList[AID];
-                uint iValue = StringToUInt(sValue);
-                MalCtrl.SetParamInt(AID, iValue);
+                MalCtrl.SetParamInt(AID, StringToUInt((string)AHashList[AID]));
             }
         }
 
@@ -1179,9 +1172,7 @@ namespace Meltazo
         {
             if (AHashList.ContainsKey(AID))
             {
-                string sValue = (string)AHashList[AID];
-                uint iValue = StringToUInt(sValue);
-                MalCtrl.SetActivePreset(AID, iValue);
+                MalCtrl.SetActivePreset(AID, StringToUInt((string)AHashList[AID]));
             }
         }
 
@@ -1189,9 +1180,7 @@ namespace Meltazo
         {
             if (AHashList.ContainsKey(AID))
             {
-                string sValue = (string)AHashList[AID];
-                float fValue = Util.ConvertStringToFloat(sValue);
-                MalCtrl.SetParamFloat(AID, fValue);
+                MalCtrl.SetParamFloat(AID, Util.ConvertStringToFloat((string)AHashList[AID]));
             }
         }
 

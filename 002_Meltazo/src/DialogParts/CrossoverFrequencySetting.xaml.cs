@@ -53,17 +53,17 @@ namespace Meltazo
         private void Window_Loaded(object sender, RoutedEventArgs e)
         {
             this.InitDialogSetting();
-            bool bEnable;
-            bool IssEnable = false;
+            bool bAllEnable;
+            bool bIndividualEnable = false;
 
-            this.MeltazoCtrl.GetParamBool(MeltazoControlID.THXAllSpeakerDistanceCheckBox, out bEnable);
-            this.MeltazoCtrl.GetParamBool(MeltazoControlID.THXIndividualSpeakerDistanceCheckBox, out IssEnable);
+            this.MeltazoCtrl.GetParamBool(MeltazoControlID.THXAllSpeakerDistanceCheckBox, out bAllEnable);
+            this.MeltazoCtrl.GetParamBool(MeltazoControlID.THXIndividualSpeakerDistanceCheckBox, out bIndividualEnable);
 
             //This is the Main Speaker Setup Window Slider initialization
             InitializeComponentAllSliderForSpeakerSetup();
 
-            this.ckControlForAllSpeaker.IsChecked = bEnable;
-            this.ckControlForIndividualSpeaker.IsChecked = IssEnable;
+            this.ckControlForAllSpeaker.IsChecked = bAllEnable;
+            this.ckControlForIndividualSpeaker.IsChecked = bIndividualEnable;
         }
 
         private void InitializeComponentAllSliderForSpeakerSetup()
@@ -172,18 +172,16 @@ namespace Meltazo
         {
             this.IsCrossoverFreqUpdating = true;
 
-            bool bEnabled = MeltazoUtil.ValidateFeature(MeltazoControlID.THXBassEnable);
-            if (bEnabled)
+            if (MeltazoUtil.ValidateFeature(MeltazoControlID.THXBassEnable))
             {
                 MeltazoUtil.InitializeSlider(MeltazoControlID.THXBassFreqValue, this.sliderFreq);
-                double dFrequency = this.GetFrequency();
-                this.sliderFreq.Value = dFrequency;
+                this.sliderFreq.Value = this.GetFrequency();
             }
             else
             {
                 this.sliderFreq.Value = this.sliderFreq.MinValue;
             }
-            MeltazoUtil.UpdateFeatureValue(MeltazoControlID.THXBassEnable, (UIElement)this.sliderFreq);
+            MeltazoUtil.UpdateFeatureValue(MeltazoControlID.THXBassEnable, this.sliderFreq);
 
             // disable slider if child device
             if (this.cboxSelectSpeaker.Items.Count > 0 && this.cboxSelectSpeaker.SelectedIndex >= 0)
@@ -258,13 +256,13 @@ namespace Meltazo
 
         private double GetControlForAllSpeaker()
         {
-            double bControlForAllSpeaker = 0;
-            if (!this.MeltazoCtrl.GetParamDouble(MeltazoControlID.THXControlForAllSpeaker, out bControlForAllSpeaker))
+            double dControlForAllSpeaker = 0;
+            if (!this.MeltazoCtrl.GetParamDouble(MeltazoControlID.THXControlForAllSpeaker, out dControlForAllSpeaker))
             {
-                bControlForAllSpeaker = 0;
+                dControlForAllSpeaker = 0;
             }
 
-            return bControlForAllSpeaker;
+            return dControlForAllSpeaker;
         }
 
         private void SetFrequency(double dFrequency)
@@ -342,8 +340,7 @@ namespace Meltazo
         //Control For All Speaker value changed event handler
         private void CTSliderControlForAllSpeaker_ValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e)
         {
-            double Value = this.CTSliderControlForAllSpeaker.Value;
-            this.MeltazoCtrl.SetParamDouble(MeltazoControlID.THXControlForAllSpeaker, Value);
+            this.MeltazoCtrl.SetParamDouble(MeltazoControlID.THXControlForAllSpeaker, this.CTSliderControlForAllSpeaker.Value);
 
             RetrieveSpeakerPosition();
         }
@@ -723,7 +720,7 @@ namespace Meltazo
                     //background color change when check
                     var converter = new System.Windows.Media.BrushConverter();
 
-                    groupBox1.Background = (Brush)converter.ConvertFrom("#000000"); ;
+                    groupBox1.Background = (Brush)converter.ConvertFrom("#000000");
                 }
                 else if (this.ckControlForAllSpeaker.IsEnabled)
                 {
@@ -735,7 +732,7 @@ namespace Meltazo
                 //background color change when check
                 var converter = new System.Windows.Media.BrushConverter();
 
-                groupBox1.Background = (Brush)converter.ConvertFrom("#000000"); ;
+                groupBox1.Background = (Brush)converter.ConvertFrom("#000000");
             }
         }
 
@@ -748,52 +745,46 @@ namespace Meltazo
 
             if ((UInt32)curConfigItem.Tag == 2147483648)
             {
-                imgHuman.Source = MeltazoUtil.GetResourceImageBrush("ImageSpeakerSetupBkgHeadphone"); ;
+                imgHuman.Source = MeltazoUtil.GetResourceImageBrush("ImageSpeakerSetupBkgHeadphone");
                 txtPick.Text = "Select HeadPhone";
                 cboxPick.Visibility = Visibility.Visible;
 
                 for (int i = 1; ; i++)
                 {
-                    string strTmp;
-                    strTmp = Util.GetIniFileString(System.Convert.ToString(AppDomain.CurrentDomain.BaseDirectory) + "\\" + m_strFolderName + "\\" + m_strFileName, "Headphones", "Device " + System.Convert.ToString(i), "");
+                    string strTmp = Util.GetIniFileString(AppDomain.CurrentDomain.BaseDirectory + "\\" + m_strFolderName + "\\" + m_strFileName, "Headphones", "Device " + System.Convert.ToString(i), "");
                     if (strTmp == "")
                     {
                         break;
                     }
 
-                    string strTmp2 = strTmp.Trim();
-                    string[] words = strTmp2.Split(new Char[] { ',' });
-                    cboxPick.Items.Add(System.Convert.ToString(words[0]));
+                    string[] words = strTmp.Trim().Split(new Char[] { ',' });
+                    cboxPick.Items.Add(words[0]);
                     arrayFileName.Add(System.Convert.ToString(words[1]));
                 }
 
             }
             else if ((UInt32)curConfigItem.Tag == 12291)
             {
-                imgHuman.Source = MeltazoUtil.GetResourceImageBrush("ImageSpeakerSetupBkgHuman"); ;
+                imgHuman.Source = MeltazoUtil.GetResourceImageBrush("ImageSpeakerSetupBkgHuman");
                 txtPick.Text = "Select Speaker";
                 cboxPick.Visibility = Visibility.Visible;
 
                 for (int i = 1; ; i++)
                 {
-                    string strTmp;
-
-                    strTmp = Util.GetIniFileString(System.Convert.ToString(AppDomain.CurrentDomain.BaseDirectory) + "\\" + m_strFolderName + "\\" + m_strFileName, "Stereo", "Device " + System.Convert.ToString(i), "");
+                    string strTmp = Util.GetIniFileString(AppDomain.CurrentDomain.BaseDirectory + "\\" + m_strFolderName + "\\" + m_strFileName, "Stereo", "Device " + System.Convert.ToString(i), "");
                     if (strTmp == "")
                     {
                         break;
                     }
 
-                    string strTmp2 = strTmp.Trim();
-
-                    string[] words = strTmp2.Split(new Char[] { ',' });
-                    cboxPick.Items.Add(System.Convert.ToString(words[0]));
+                    string[] words = strTmp.Trim().Split(new Char[] { ',' });
+                    cboxPick.Items.Add(words[0]);
                     arrayFileName.Add(System.Convert.ToString(words[1]));
                 }
             }
             else
             {
-                imgHuman.Source = MeltazoUtil.GetResourceImageBrush("ImageSpeakerSetupBkgHuman"); ;
+                imgHuman.Source = MeltazoUtil.GetResourceImageBrush("ImageSpeakerSetupBkgHuman");
                 txtPick.Text = "";
                 cboxPick.Visibility = Visibility.Collapsed;
             }
@@ -842,25 +833,25 @@ namespace Meltazo
         //Control for all speaker slider
         private void CTSliderControlForAllSpeaker_MouseEnter(object sender, MouseEventArgs e)
         {
-            imgSpeakerFrontLeft.Source = MeltazoUtil.GetResourceImageBrush("ImageSpeakerSetupBtnFLSpkOffOver"); ;
-            imgSpeakerFrontRight.Source = MeltazoUtil.GetResourceImageBrush("ImageSpeakerSetupBtnFRSpkOffOver"); ;
-            imgSpeakerFrontCenter.Source = MeltazoUtil.GetResourceImageBrush("ImageSpeakerSetupBtnCtrSpkOffOver"); ;
-            imgSpeakerMiddleLeft.Source = MeltazoUtil.GetResourceImageBrush("ImageSpeakerSetupBtnSLSpkOffOver"); ;
-            imgSpeakerMiddleRight.Source = MeltazoUtil.GetResourceImageBrush("ImageSpeakerSetupBtnSRSpkOffOver"); ;
-            imgSpeakerBackLeft.Source = MeltazoUtil.GetResourceImageBrush("ImageSpeakerSetupBtnRLSpkOffOver"); ;
-            imgSpeakerBackRight.Source = MeltazoUtil.GetResourceImageBrush("ImageSpeakerSetupBtnRRSpkOffOver"); ;
+            imgSpeakerFrontLeft.Source = MeltazoUtil.GetResourceImageBrush("ImageSpeakerSetupBtnFLSpkOffOver");
+            imgSpeakerFrontRight.Source = MeltazoUtil.GetResourceImageBrush("ImageSpeakerSetupBtnFRSpkOffOver");
+            imgSpeakerFrontCenter.Source = MeltazoUtil.GetResourceImageBrush("ImageSpeakerSetupBtnCtrSpkOffOver");
+            imgSpeakerMiddleLeft.Source = MeltazoUtil.GetResourceImageBrush("ImageSpeakerSetupBtnSLSpkOffOver");
+            imgSpeakerMiddleRight.Source = MeltazoUtil.GetResourceImageBrush("ImageSpeakerSetupBtnSRSpkOffOver");
+            imgSpeakerBackLeft.Source = MeltazoUtil.GetResourceImageBrush("ImageSpeakerSetupBtnRLSpkOffOver");
+            imgSpeakerBackRight.Source = MeltazoUtil.GetResourceImageBrush("ImageSpeakerSetupBtnRRSpkOffOver");
             CTSliderControlForAllSpeaker.ValueLabel.Visibility = Visibility.Visible;
         }
 
         private void CTSliderControlForAllSpeaker_MouseLeave(object sender, MouseEventArgs e)
         {
-            imgSpeakerFrontLeft.Source = MeltazoUtil.GetResourceImageBrush("ImageSpeakerSetupBtnFLSpkOffNormal"); ;
-            imgSpeakerFrontRight.Source = MeltazoUtil.GetResourceImageBrush("ImageSpeakerSetupBtnFRSpkOffNormal"); ;
-            imgSpeakerFrontCenter.Source = MeltazoUtil.GetResourceImageBrush("ImageSpeakerSetupBtnCtrSpkOffNormal"); ;
-            imgSpeakerMiddleLeft.Source = MeltazoUtil.GetResourceImageBrush("ImageSpeakerSetupBtnSLSpkOffNormal"); ;
-            imgSpeakerMiddleRight.Source = MeltazoUtil.GetResourceImageBrush("ImageSpeakerSetupBtnSRSpkOffNormal"); ;
-            imgSpeakerBackLeft.Source = MeltazoUtil.GetResourceImageBrush("ImageSpeakerSetupBtnRLSpkOffNormal"); ;
-            imgSpeakerBackRight.Source = MeltazoUtil.GetResourceImageBrush("ImageSpeakerSetupBtnRRSpkOffNormal"); ;
+            imgSpeakerFrontLeft.Source = MeltazoUtil.GetResourceImageBrush("ImageSpeakerSetupBtnFLSpkOffNormal");
+            imgSpeakerFrontRight.Source = MeltazoUtil.GetResourceImageBrush("ImageSpeakerSetupBtnFRSpkOffNormal");
+            imgSpeakerFrontCenter.Source = MeltazoUtil.GetResourceImageBrush("ImageSpeakerSetupBtnCtrSpkOffNormal");
+            imgSpeakerMiddleLeft.Source = MeltazoUtil.GetResourceImageBrush("ImageSpeakerSetupBtnSLSpkOffNormal");
+            imgSpeakerMiddleRight.Source = MeltazoUtil.GetResourceImageBrush("ImageSpeakerSetupBtnSRSpkOffNormal");
+            imgSpeakerBackLeft.Source = MeltazoUtil.GetResourceImageBrush("ImageSpeakerSetupBtnRLSpkOffNormal");
+            imgSpeakerBackRight.Source = MeltazoUtil.GetResourceImageBrush("ImageSpeakerSetupBtnRRSpkOffNormal");
             CTSliderControlForAllSpeaker.ValueLabel.Visibility = Visibility.Collapsed;
         }
 
@@ -870,108 +861,108 @@ namespace Meltazo
         }
         private void imgSpeakerFrontLeft_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
-            imgSpeakerFrontLeft.Source = MeltazoUtil.GetResourceImageBrush("ImageSpeakerSetupBtnFLSpkOnOver"); ;
+            imgSpeakerFrontLeft.Source = MeltazoUtil.GetResourceImageBrush("ImageSpeakerSetupBtnFLSpkOnOver");
         }
 
         private void imgSpeakerFrontRight_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
-            imgSpeakerFrontRight.Source = MeltazoUtil.GetResourceImageBrush("ImageSpeakerSetupBtnFRSpkOnOver"); ;
+            imgSpeakerFrontRight.Source = MeltazoUtil.GetResourceImageBrush("ImageSpeakerSetupBtnFRSpkOnOver");
         }
 
         private void imgSpeakerFrontCenter_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
-            imgSpeakerFrontCenter.Source = MeltazoUtil.GetResourceImageBrush("ImageSpeakerSetupBtnCtrSpkOnOver"); ;
+            imgSpeakerFrontCenter.Source = MeltazoUtil.GetResourceImageBrush("ImageSpeakerSetupBtnCtrSpkOnOver");
         }
 
         private void imgSpeakerMiddleLeft_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
-            imgSpeakerMiddleLeft.Source = MeltazoUtil.GetResourceImageBrush("ImageSpeakerSetupBtnSLSpkOnOver"); ;
+            imgSpeakerMiddleLeft.Source = MeltazoUtil.GetResourceImageBrush("ImageSpeakerSetupBtnSLSpkOnOver");
         }
 
         private void imgSpeakerMiddleRight_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
-            imgSpeakerMiddleRight.Source = MeltazoUtil.GetResourceImageBrush("ImageSpeakerSetupBtnSRSpkOnOver"); ;
+            imgSpeakerMiddleRight.Source = MeltazoUtil.GetResourceImageBrush("ImageSpeakerSetupBtnSRSpkOnOver");
         }
 
         private void imgSpeakerBackLeft_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
-            imgSpeakerBackLeft.Source = MeltazoUtil.GetResourceImageBrush("ImageSpeakerSetupBtnRLSpkOnOver"); ;
+            imgSpeakerBackLeft.Source = MeltazoUtil.GetResourceImageBrush("ImageSpeakerSetupBtnRLSpkOnOver");
         }
 
         private void imgSpeakerBackRight_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
-            imgSpeakerBackRight.Source = MeltazoUtil.GetResourceImageBrush("ImageSpeakerSetupBtnRRSpkOnOver"); ;
+            imgSpeakerBackRight.Source = MeltazoUtil.GetResourceImageBrush("ImageSpeakerSetupBtnRRSpkOnOver");
         }
 
         //Each speaker slider Mouse enter and leave start
         private void CTSliderFrontLeft_MouseEnter(object sender, MouseEventArgs e)
         {
-            imgSpeakerFrontLeft.Source = MeltazoUtil.GetResourceImageBrush("ImageSpeakerSetupBtnFLSpkOffOver"); ;
+            imgSpeakerFrontLeft.Source = MeltazoUtil.GetResourceImageBrush("ImageSpeakerSetupBtnFLSpkOffOver");
             CTSliderFrontLeft.ValueLabel.Visibility = Visibility.Visible;
         }
         private void CTSliderFrontLeft_MouseLeave(object sender, MouseEventArgs e)
         {
-            imgSpeakerFrontLeft.Source = MeltazoUtil.GetResourceImageBrush("ImageSpeakerSetupBtnFLSpkOffNormal"); ;
+            imgSpeakerFrontLeft.Source = MeltazoUtil.GetResourceImageBrush("ImageSpeakerSetupBtnFLSpkOffNormal");
             CTSliderFrontLeft.ValueLabel.Visibility = Visibility.Collapsed;
         }
         private void CTSliderFrontRight_MouseEnter(object sender, MouseEventArgs e)
         {
-            imgSpeakerFrontRight.Source = MeltazoUtil.GetResourceImageBrush("ImageSpeakerSetupBtnFRSpkOffOver"); ;
+            imgSpeakerFrontRight.Source = MeltazoUtil.GetResourceImageBrush("ImageSpeakerSetupBtnFRSpkOffOver");
             CTSliderFrontRight.ValueLabel.Visibility = Visibility.Visible;
         }
         private void CTSliderFrontRight_MouseLeave(object sender, MouseEventArgs e)
         {
-            imgSpeakerFrontRight.Source = MeltazoUtil.GetResourceImageBrush("ImageSpeakerSetupBtnFRSpkOffNormal"); ;
+            imgSpeakerFrontRight.Source = MeltazoUtil.GetResourceImageBrush("ImageSpeakerSetupBtnFRSpkOffNormal");
             CTSliderFrontRight.ValueLabel.Visibility = Visibility.Collapsed;
         }
         private void CTSliderFrontCenter_MouseEnter(object sender, MouseEventArgs e)
         {
-            imgSpeakerFrontCenter.Source = MeltazoUtil.GetResourceImageBrush("ImageSpeakerSetupBtnCtrSpkOffOver"); ;
+            imgSpeakerFrontCenter.Source = MeltazoUtil.GetResourceImageBrush("ImageSpeakerSetupBtnCtrSpkOffOver");
             CTSliderFrontCenter.ValueLabel.Visibility = Visibility.Visible;
         }
         private void CTSliderFrontCenter_MouseLeave(object sender, MouseEventArgs e)
         {
-            imgSpeakerFrontCenter.Source = MeltazoUtil.GetResourceImageBrush("ImageSpeakerSetupBtnCtrSpkOffNormal"); ;
+            imgSpeakerFrontCenter.Source = MeltazoUtil.GetResourceImageBrush("ImageSpeakerSetupBtnCtrSpkOffNormal");
             CTSliderFrontCenter.ValueLabel.Visibility = Visibility.Collapsed;
         }
         private void CTSliderMiddleLeft_MouseEnter(object sender, MouseEventArgs e)
         {
-            imgSpeakerMiddleLeft.Source = MeltazoUtil.GetResourceImageBrush("ImageSpeakerSetupBtnSLSpkOffOver"); ;
+            imgSpeakerMiddleLeft.Source = MeltazoUtil.GetResourceImageBrush("ImageSpeakerSetupBtnSLSpkOffOver");
             CTSliderMiddleLeft.ValueLabel.Visibility = Visibility.Visible;
         }
         private void CTSliderMiddleLeft_MouseLeave(object sender, MouseEventArgs e)
         {
-            imgSpeakerMiddleLeft.Source = MeltazoUtil.GetResourceImageBrush("ImageSpeakerSetupBtnSLSpkOffNormal"); ;
+            imgSpeakerMiddleLeft.Source = MeltazoUtil.GetResourceImageBrush("ImageSpeakerSetupBtnSLSpkOffNormal");
             CTSliderMiddleLeft.ValueLabel.Visibility = Visibility.Collapsed;
         }
         private void CTSliderMiddleRight_MouseEnter(object sender, MouseEventArgs e)
         {
-            imgSpeakerMiddleRight.Source = MeltazoUtil.GetResourceImageBrush("ImageSpeakerSetupBtnSRSpkOffOver"); ;
+            imgSpeakerMiddleRight.Source = MeltazoUtil.GetResourceImageBrush("ImageSpeakerSetupBtnSRSpkOffOver");
             CTSliderMiddleRight.ValueLabel.Visibility = Visibility.Visible;
         }
         private void CTSliderMiddleRight_MouseLeave(object sender, MouseEventArgs e)
         {
-            imgSpeakerMiddleRight.Source = MeltazoUtil.GetResourceImageBrush("ImageSpeakerSetupBtnSRSpkOffNormal"); ;
+            imgSpeakerMiddleRight.Source = MeltazoUtil.GetResourceImageBrush("ImageSpeakerSetupBtnSRSpkOffNormal");
             CTSliderMiddleRight.ValueLabel.Visibility = Visibility.Collapsed;
         }
         private void CTSliderBackLeft_MouseEnter(object sender, MouseEventArgs e)
         {
-            imgSpeakerBackLeft.Source = MeltazoUtil.GetResourceImageBrush("ImageSpeakerSetupBtnRLSpkOffOver"); ;
+            imgSpeakerBackLeft.Source = MeltazoUtil.GetResourceImageBrush("ImageSpeakerSetupBtnRLSpkOffOver");
             CTSliderBackLeft.ValueLabel.Visibility = Visibility.Visible;
         }
         private void CTSliderBackLeft_MouseLeave(object sender, MouseEventArgs e)
         {
-            imgSpeakerBackLeft.Source = MeltazoUtil.GetResourceImageBrush("ImageSpeakerSetupBtnRLSpkOffNormal"); ;
+            imgSpeakerBackLeft.Source = MeltazoUtil.GetResourceImageBrush("ImageSpeakerSetupBtnRLSpkOffNormal");
             CTSliderBackLeft.ValueLabel.Visibility = Visibility.Collapsed;
         }
         private void CTSliderBackRight_MouseEnter(object sender, MouseEventArgs e)
         {
-            imgSpeakerBackRight.Source = MeltazoUtil.GetResourceImageBrush("ImageSpeakerSetupBtnRRSpkOffOver"); ;
+            imgSpeakerBackRight.Source = MeltazoUtil.GetResourceImageBrush("ImageSpeakerSetupBtnRRSpkOffOver");
             CTSliderBackRight.ValueLabel.Visibility = Visibility.Visible;
         }
         private void CTSliderBackRight_MouseLeave(object sender, MouseEventArgs e)
         {
-            imgSpeakerBackRight.Source = MeltazoUtil.GetResourceImageBrush("ImageSpeakerSetupBtnRRSpkOffNormal"); ;
+            imgSpeakerBackRight.Source = MeltazoUtil.GetResourceImageBrush("ImageSpeakerSetupBtnRRSpkOffNormal");
             CTSliderBackRight.ValueLabel.Visibility = Visibility.Collapsed;
         }
 

@@ -31,14 +31,7 @@ namespace Meltazo
         {
             HotKeyEndpointID = AEndpointID;
             RefreshHotKeyList(AEndpointID);
-            bool? result = this.ShowDialog();
-            if((result == true))
-            {
-                return true;
-            }
-            else
-
-            return false;
+            return this.ShowDialog() == true;
         }
 
         public void RefreshHotKeyList(string AEndpointID)
@@ -92,7 +85,7 @@ namespace Meltazo
                         {
                             TaskID = HotKeyTask.ScoutModeOn,
                             IsEnabled = true,
-                            RegisterResult = (uint)MeltazoLegacy.S_FALSE,
+                            RegisterResult = MeltazoLegacy.S_FALSE,
                             EndpointID = HotKeyEndpointID,
                         }
                     )
@@ -106,13 +99,13 @@ namespace Meltazo
                         {
                             TaskID = HotKeyTask.ScoutModeOff,
                             IsEnabled = true,
-                            RegisterResult = (uint)MeltazoLegacy.S_FALSE,
+                            RegisterResult = MeltazoLegacy.S_FALSE,
                             EndpointID = HotKeyEndpointID,
                         }
                     )
                 );
 
-            ckboxHotKeyEnable.IsChecked = hasHotKey ? hasHotKeyEnable : false;
+            ckboxHotKeyEnable.IsChecked = hasHotKey && hasHotKeyEnable;
         }
 
 
@@ -126,7 +119,7 @@ namespace Meltazo
                     hotkeyList.Add(new HotKeyInfo()
                     {
                         EndpointID = HotKeyEndpointID,
-                        IsEnabled = ckboxHotKeyEnable.IsChecked == true ? true : false,
+                        IsEnabled = ckboxHotKeyEnable.IsChecked == true,
                         ModifierKey = HotKeyObjectList[i].HotKeyModifierKey,
                         VirtualKey = HotKeyObjectList[i].HotKeyVirtualKey,
                         TaskID = HotKeyObjectList[i].HotKeyTaskID,

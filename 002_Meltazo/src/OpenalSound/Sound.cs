@@ -118,7 +118,7 @@ namespace Meltazo.OpenalSound
             mSize = mSoundImages.Length;
             double FRAME_DURATION_MS = 1000d / FRAME_PER_SEC;
 
-            mAnglePerFrame = 2 * Math.PI / ((double)durationMS / FRAME_DURATION_MS);
+            mAnglePerFrame = 2 * Math.PI / (durationMS / FRAME_DURATION_MS);
             mDurationMS = durationMS;
 
             mCubicInOutEasingFunction = new CubicEase();

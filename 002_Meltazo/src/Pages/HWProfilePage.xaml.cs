@@ -406,7 +406,7 @@ namespace Meltazo
                 Thickness AThickness = imgHWProfileArrow.Margin;
                 AThickness.Left = ACriticalPoint.X;
                 imgHWProfileArrow.Margin = AThickness;
-                imgHWProfileArrow.Visibility = Visibility.Visible; ;
+                imgHWProfileArrow.Visibility = Visibility.Visible;
             }
             else imgHWProfileArrow.Visibility = Visibility.Hidden;
         }
@@ -762,13 +762,13 @@ namespace Meltazo
 
                 switch (Util.ConvertStringToInt(ACurrentValue))
                 {
-                    case 1:
+                    case (int)THX_DynamX_SVM_MODE.THX_DynamX_SVM_MODE_LOUD:
                         ALabelMode.Content = MeltazoUtil.GetResourceString("resStrFtValueLoud");
                         break;
-                    case 2:
+                    case (int)THX_DynamX_SVM_MODE.THX_DynamX_SVM_MODE_NIGHT:
                         ALabelMode.Content = MeltazoUtil.GetResourceString("resStrFtValueNight");
                         break;
-                    case 0:
+                    case (int)THX_DynamX_SVM_MODE.THX_DynamX_SVM_MODE_NORMAL:
                         ALabelMode.Content = MeltazoUtil.GetResourceString("resStrFtValueNormal");
                         break;
                     default:
@@ -813,11 +813,11 @@ namespace Meltazo
 
                 if (ACurrentValue == "1")
                 {
-                    int i2 = Util.ConvertStringToInt(ACurrentValue2);
+                    int nPresetID = Util.ConvertStringToInt(ACurrentValue2);
                     if (APresetID == MeltazoControlID.EqualizerActivePreset)
-                        ALabelValue.Content = GetEqualizerPresetName(i2);
+                        ALabelValue.Content = GetEqualizerPresetName(nPresetID);
                     else if (APresetID == MeltazoControlID.MicVoiceFXActivePreset)
-                        ALabelValue.Content = MeltazoUtil.GetVoiceFXFactoryPresetName(i2);
+                        ALabelValue.Content = MeltazoUtil.GetVoiceFXFactoryPresetName(nPresetID);
                     else ALabelValue.Content = "";
                 }
                 else
