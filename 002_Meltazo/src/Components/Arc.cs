@@ -75,12 +75,12 @@ namespace Meltazo
             // Create an arc geometry
             using (StreamGeometryContext geometryContext = streamGeometry.Open())
             {
-                Point startPoint2 = new Point(0 + xRadius, 0 + yRadius);
+                Point centerPoint = new Point(0 + xRadius, 0 + yRadius);
 
-                geometryContext.BeginFigure(startPoint2, true, true);
+                geometryContext.BeginFigure(centerPoint, true, true);
                 geometryContext.LineTo(startPoint, false, false);
                 geometryContext.ArcTo(endPoint, arcSize, 0, Math.Abs(EndAngle - StartAngle) > 180, SweepDirection.Clockwise, true, false);
-                geometryContext.LineTo(startPoint2, false, false);
+                geometryContext.LineTo(centerPoint, false, false);
             }
 
             //Set the translate transform for arc geometry
@@ -107,9 +107,7 @@ namespace Meltazo
 
         protected override Size MeasureOverride(Size availableSize)
         {
-            Size baseSize = base.MeasureOverride(availableSize);
-
-            return baseSize;
+            return base.MeasureOverride(availableSize);
         }
         protected override Size ArrangeOverride(Size finalSize)
         {

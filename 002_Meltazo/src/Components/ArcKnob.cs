@@ -29,8 +29,7 @@ namespace Meltazo
 
         protected static void UpdateArc(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            var c = d as ArcKnob;
-            c.InvalidateVisual();
+            (d as ArcKnob).InvalidateVisual();
         }
 
         protected override Geometry DefiningGeometry
@@ -69,15 +68,14 @@ namespace Meltazo
 
         private Point PointAtAngle(double angle)
         {
-            double radiens = angle * (Math.PI / 180);
+            double radians = angle * (Math.PI / 180);
             var width = (this.RenderSize.Width - StrokeThickness) / 2;
             var height = (this.RenderSize.Height - StrokeThickness) / 2;
 
-            var x = width - width * Math.Cos(radiens);
-            var y = height - height * Math.Sin(radiens);
+            var x = width - width * Math.Cos(radians);
+            var y = height - height * Math.Sin(radians);
 
-            var point = new Point(x, y);
-            return point;
+            return new Point(x, y);
         }
     }
 

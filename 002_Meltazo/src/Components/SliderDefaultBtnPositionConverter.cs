@@ -10,14 +10,14 @@ namespace Meltazo
     {
         public object Convert(object[] values, Type targetType, object parameter, CultureInfo culture)
         {
-            Thickness position = new Thickness(0); ;
-            double buttonWidthTermsHalf = 13; //半个按钮的宽度
+            Thickness position = new Thickness(0);
+            double halfButtonWidth = 13; //half the button width
             if (values.Length == 5 && values[0] != null)
             {
                 try
                 {
                     double errVolu = 0;
-                    if (((double)System.Convert.ToDouble(values[0]) < ((double)(System.Convert.ToDouble(values[2]) + System.Convert.ToDouble(values[1])) / (double)2)) )
+                    if ((System.Convert.ToDouble(values[0]) < ((System.Convert.ToDouble(values[2]) + System.Convert.ToDouble(values[1])) / (double)2)) )
                     {
                         errVolu = 0;
                     }
@@ -25,8 +25,8 @@ namespace Meltazo
                     {
                         errVolu = 1;
                     }
-                    Double value = (double)(System.Convert.ToDouble(values[0]) - System.Convert.ToDouble(values[1])) / (System.Convert.ToDouble(values[2]) - System.Convert.ToDouble(values[1]))
-                                   * ((double)(System.Convert.ToDouble(values[3]) - buttonWidthTermsHalf * 2))- ((double)(System.Convert.ToDouble(values[4])) / (double)2) + buttonWidthTermsHalf + errVolu;
+                    Double value = (System.Convert.ToDouble(values[0]) - System.Convert.ToDouble(values[1])) / (System.Convert.ToDouble(values[2]) - System.Convert.ToDouble(values[1]))
+                                   * (System.Convert.ToDouble(values[3]) - halfButtonWidth * 2)- (System.Convert.ToDouble(values[4]) / (double)2) + halfButtonWidth + errVolu;
                     position.Left = value;
                     position.Top = 25;
                     position.Right = 0;

@@ -5,7 +5,7 @@ using System.Windows.Input;
 namespace Meltazo
 {
     /// <summary>
-    /// THXFeatureItem.xaml 的互動邏輯
+    /// Interaction logic for THXFeatureItem.xaml
     /// </summary>
     public partial class THXFeatureItem : UserControl
     {
@@ -58,36 +58,36 @@ namespace Meltazo
                 switch (Mode)
                 {
                     case THXEffectControl.THXEffectMode.THXEffectBass:
-                        VisibilityNormal = ImageTHXEffectBassNormal.Visibility;
-                        VisibilityDown = ImageTHXEffectBassDown.Visibility;
+                        SavedNormalVisibility = ImageTHXEffectBassNormal.Visibility;
+                        SavedDownVisibility = ImageTHXEffectBassDown.Visibility;
                         ImageTHXEffectBassNormal.Visibility = Visibility.Collapsed;
                         ImageTHXEffectBassDown.Visibility = Visibility.Collapsed;
                         ImageTHXEffectBassOver.Visibility = Visibility.Visible;
                         break;
                     case THXEffectControl.THXEffectMode.THXEffectCrystalizer:
-                        VisibilityNormal = ImageTHXEffectCrystalizerNormal.Visibility;
-                        VisibilityDown = ImageTHXEffectCrystalizerDown.Visibility;
+                        SavedNormalVisibility = ImageTHXEffectCrystalizerNormal.Visibility;
+                        SavedDownVisibility = ImageTHXEffectCrystalizerDown.Visibility;
                         ImageTHXEffectCrystalizerNormal.Visibility = Visibility.Collapsed;
                         ImageTHXEffectCrystalizerDown.Visibility = Visibility.Collapsed;
                         ImageTHXEffectCrystalizerOver.Visibility = Visibility.Visible;
                         break;
                     case THXEffectControl.THXEffectMode.THXEffectDialogPlus:
-                        VisibilityNormal = ImageTHXEffectDialogPlusNormal.Visibility;
-                        VisibilityDown = ImageTHXEffectDialogPlusDown.Visibility;
+                        SavedNormalVisibility = ImageTHXEffectDialogPlusNormal.Visibility;
+                        SavedDownVisibility = ImageTHXEffectDialogPlusDown.Visibility;
                         ImageTHXEffectDialogPlusNormal.Visibility = Visibility.Collapsed;
                         ImageTHXEffectDialogPlusDown.Visibility = Visibility.Collapsed;
                         ImageTHXEffectDialogPlusOver.Visibility = Visibility.Visible;
                         break;
                     case THXEffectControl.THXEffectMode.THXEffectSmartVolume:
-                        VisibilityNormal = ImageTHXEffectSmartVolumeNormal.Visibility;
-                        VisibilityDown = ImageTHXEffectSmartVolumeDown.Visibility;
+                        SavedNormalVisibility = ImageTHXEffectSmartVolumeNormal.Visibility;
+                        SavedDownVisibility = ImageTHXEffectSmartVolumeDown.Visibility;
                         ImageTHXEffectSmartVolumeNormal.Visibility = Visibility.Collapsed;
                         ImageTHXEffectSmartVolumeDown.Visibility = Visibility.Collapsed;
                         ImageTHXEffectSmartVolumeOver.Visibility = Visibility.Visible;
                         break;
                     case THXEffectControl.THXEffectMode.THXEffectSurround:
-                        VisibilityNormal = ImageTHXEffectSurroundNormal.Visibility;
-                        VisibilityDown = ImageTHXEffectSurroundDown.Visibility;
+                        SavedNormalVisibility = ImageTHXEffectSurroundNormal.Visibility;
+                        SavedDownVisibility = ImageTHXEffectSurroundDown.Visibility;
                         ImageTHXEffectSurroundNormal.Visibility = Visibility.Collapsed;
                         ImageTHXEffectSurroundDown.Visibility = Visibility.Collapsed;
                         ImageTHXEffectSurroundOver.Visibility = Visibility.Visible;
@@ -131,28 +131,28 @@ namespace Meltazo
                 {
                     case THXEffectControl.THXEffectMode.THXEffectBass:
                         ImageTHXEffectBassOver.Visibility = Visibility.Collapsed;
-                        ImageTHXEffectBassNormal.Visibility = VisibilityNormal;
-                        ImageTHXEffectBassDown.Visibility = VisibilityDown;
+                        ImageTHXEffectBassNormal.Visibility = SavedNormalVisibility;
+                        ImageTHXEffectBassDown.Visibility = SavedDownVisibility;
                         break;
                     case THXEffectControl.THXEffectMode.THXEffectCrystalizer:
                         ImageTHXEffectCrystalizerOver.Visibility = Visibility.Collapsed;
-                        ImageTHXEffectCrystalizerNormal.Visibility = VisibilityNormal;
-                        ImageTHXEffectCrystalizerDown.Visibility = VisibilityDown;
+                        ImageTHXEffectCrystalizerNormal.Visibility = SavedNormalVisibility;
+                        ImageTHXEffectCrystalizerDown.Visibility = SavedDownVisibility;
                         break;
                     case THXEffectControl.THXEffectMode.THXEffectDialogPlus:
                         ImageTHXEffectDialogPlusOver.Visibility = Visibility.Collapsed;
-                        ImageTHXEffectDialogPlusNormal.Visibility = VisibilityNormal;
-                        ImageTHXEffectDialogPlusDown.Visibility = VisibilityDown;
+                        ImageTHXEffectDialogPlusNormal.Visibility = SavedNormalVisibility;
+                        ImageTHXEffectDialogPlusDown.Visibility = SavedDownVisibility;
                         break;
                     case THXEffectControl.THXEffectMode.THXEffectSmartVolume:
                         ImageTHXEffectSmartVolumeOver.Visibility = Visibility.Collapsed;
-                        ImageTHXEffectSmartVolumeNormal.Visibility = VisibilityNormal;
-                        ImageTHXEffectSmartVolumeDown.Visibility = VisibilityDown;
+                        ImageTHXEffectSmartVolumeNormal.Visibility = SavedNormalVisibility;
+                        ImageTHXEffectSmartVolumeDown.Visibility = SavedDownVisibility;
                         break;
                     case THXEffectControl.THXEffectMode.THXEffectSurround:
                         ImageTHXEffectSurroundOver.Visibility = Visibility.Collapsed;
-                        ImageTHXEffectSurroundNormal.Visibility = VisibilityNormal;
-                        ImageTHXEffectSurroundDown.Visibility = VisibilityDown;
+                        ImageTHXEffectSurroundNormal.Visibility = SavedNormalVisibility;
+                        ImageTHXEffectSurroundDown.Visibility = SavedDownVisibility;
                         break;
                 }
             }
@@ -184,8 +184,8 @@ namespace Meltazo
             }
         }
 
-        private Visibility VisibilityNormal;
-        private Visibility VisibilityDown;
+        private Visibility SavedNormalVisibility;
+        private Visibility SavedDownVisibility;
 
         private void SetFocus(bool focus)
         {
@@ -201,8 +201,8 @@ namespace Meltazo
                 NormalVisibility = Visibility.Visible;
                 DownVisibility = Visibility.Collapsed;
             }
-            VisibilityNormal = NormalVisibility;     // what MouseLeave restores
-            VisibilityDown = DownVisibility;
+            SavedNormalVisibility = NormalVisibility;     // what MouseLeave restores
+            SavedDownVisibility = DownVisibility;
 
             switch (Mode)
             {

@@ -8,7 +8,7 @@ using System.Windows.Controls.Primitives;
 namespace Meltazo
 {
     /// <summary>
-    /// CustomMessageBox.xaml에 대한 상호 작용 논리
+    /// Interaction logic for CustomMessageBox.xaml
     /// </summary>
     public partial class CustomMessageBox : Window
     {
@@ -37,9 +37,9 @@ namespace Meltazo
         private void DefineWindowSize()
         {
             IntPtr handle = new WindowInteropHelper(this).Handle;
-            System.Windows.Forms.Screen VirtualScreen = System.Windows.Forms.Screen.FromHandle(handle);
+            System.Windows.Forms.Screen screen = System.Windows.Forms.Screen.FromHandle(handle);
 
-            this.MaxWidth = Math.Round(VirtualScreen.WorkingArea.Width * 0.25);
+            this.MaxWidth = Math.Round(screen.WorkingArea.Width * 0.25);
 
             double curWidth = System.Windows.Application.Current.MainWindow.ActualWidth;
             double ratio = curWidth / MeltazoUtil.GetResourceDouble("WindowWidth");
@@ -101,14 +101,14 @@ namespace Meltazo
 
         private void CreateControlButton(String AText, MessageBoxResult AMsgBoxResult, Boolean AIsDefault = false)
         {
-            Button tbtn = new Button();
-            tbtn.Style = GetLocalResourceStyle("MessageBoxButtonStyle");
+            Button button = new Button();
+            button.Style = GetLocalResourceStyle("MessageBoxButtonStyle");
 
-            tbtn.Content = AText;
-            tbtn.Tag = AMsgBoxResult;
-            tbtn.IsDefault = AIsDefault;
-            tbtn.Click += OnControlButtonClick;
-            gridButtons.Children.Add(tbtn);
+            button.Content = AText;
+            button.Tag = AMsgBoxResult;
+            button.IsDefault = AIsDefault;
+            button.Click += OnControlButtonClick;
+            gridButtons.Children.Add(button);
         }
 
         //when a button is pressed, we call the button that was pressed

@@ -11,15 +11,15 @@ namespace Meltazo
     /// </summary>
     public partial class RetaskDialog : Window
     {
-        uint AInitialInputID = 0;
+        uint InitialInputID = 0;
         public RetaskDialog()
         {
             InitializeComponent();
         }
 
-        public bool ShowGetRetaskID(MeltazoControl MalCtrl, out uint AIuputID)
+        public bool ShowGetRetaskID(MeltazoControl MalCtrl, out uint AInputID)
         {
-            AIuputID = 0;
+            AInputID = 0;
 
             if (MalCtrl != null)
             {
@@ -31,12 +31,12 @@ namespace Meltazo
                     {
                         if (((RadioButton)spnlRetaskCtrl.Children[i]).IsChecked == true)
                         {
-                            AIuputID = (uint)((RadioButton)spnlRetaskCtrl.Children[i]).Tag;
+                            AInputID = (uint)((RadioButton)spnlRetaskCtrl.Children[i]).Tag;
                             break;
                         }
                     }
 
-                    return (AInitialInputID != AIuputID);
+                    return (InitialInputID != AInputID);
                 }
                 else return false;
             }
@@ -57,12 +57,12 @@ namespace Meltazo
                 {
                     for (int i = 0; i < currentMultiplexInput.Count; i++)
                     {
-                        string tempString = MeltazoUtil.GetMultiplexInputsName(currentMultiplexInput[i].dwItem);
-                        if(tempString != ""){
-                            tmpRadioButton = AddRadioButton(spnlRetaskCtrl, currentMultiplexInput[i].dwItem, tempString);
+                        string inputName = MeltazoUtil.GetMultiplexInputsName(currentMultiplexInput[i].dwItem);
+                        if(inputName != ""){
+                            tmpRadioButton = AddRadioButton(spnlRetaskCtrl, currentMultiplexInput[i].dwItem, inputName);
                             if (currentMultiplexInput[i].dwItem == eMultiplexInput)
                             {
-                                AInitialInputID = eMultiplexInput;
+                                InitialInputID = eMultiplexInput;
                                 tmpRadioButton.IsChecked = true;
                             }
                         }

@@ -149,8 +149,7 @@ namespace Meltazo
             long lastCheckDateBinary = MeltazoUtil.GetCurrentUserRegistryKey("", RegKeyLastCheckAppUpdate, 0L);
             try
             {
-                DateTime temp = DateTime.FromBinary(lastCheckDateBinary);
-                return temp;
+                return DateTime.FromBinary(lastCheckDateBinary);
             }
             catch
             {

@@ -59,7 +59,7 @@ namespace Meltazo
         private bool boolControlExist;
         private ToggleButton BtnMiniMainPageApTHXOnOff;
 
-        public bool boolEnable = false;
+        public bool bFeatureStatusRead = false;
         public THXEffectControl.THXEffectMode CurrentMode = default(THXEffectControl.THXEffectMode);
         public THXEffectControl.THXEffectMode LastMode = default(THXEffectControl.THXEffectMode);
         public DispatcherTimer EQTimer = new DispatcherTimer();
@@ -70,7 +70,7 @@ namespace Meltazo
         private Grid myGridMasterSliderColor;
         private CTVolumeSlider myCtVolumeSliderMaster;
         private Image myImageMasterOpenCloseButton;
-        private MainWindow mymain;
+        private MainWindow mainWindow;
 
         public MiniviewSelectionPage(MeltazoControl aCtrl, MeltazoProfile profileMng, CTSpeakers ctSpeakersTemp, Grid gridMasterSliderColor, CTVolumeSlider ctVolumeSliderMaster, Image ImgMasterOpenCloseButton , MainWindow main)
         {
@@ -92,7 +92,7 @@ namespace Meltazo
             myGridMasterSliderColor = gridMasterSliderColor;
             myCtVolumeSliderMaster = ctVolumeSliderMaster;
             myImageMasterOpenCloseButton = ImgMasterOpenCloseButton;
-		    mymain = main;
+		    mainWindow = main;
         }
 
         public void ResetPage()
@@ -215,21 +215,21 @@ namespace Meltazo
                     ChangedSmartVolColor(MeltazoUtil.UpdateFeatureValue(MeltazoControlID.THXSmrtVolEnable, THXMiniApSmartVol));
                     break;
                 case MeltazoControlID.SpkSwfMgtEnable:
-                    if (malCtrl.GetParamBool(AID, out bool ena))
-                        mymain.speakerCalibrationPage.ckBassRedirection.IsChecked = ena;
+                    if (malCtrl.GetParamBool(AID, out bool bBassRedirectOn))
+                        mainWindow.speakerCalibrationPage.ckBassRedirection.IsChecked = bBassRedirectOn;
                     break;
                 case MeltazoControlID.SpkSwfBoostEnable:
-                    if (malCtrl.GetParamBool(AID, out bool ena2))
-                        mymain.speakerCalibrationPage.ckSubwooferGain.IsChecked = ena2;
+                    if (malCtrl.GetParamBool(AID, out bool bSwfBoostOn))
+                        mainWindow.speakerCalibrationPage.ckSubwooferGain.IsChecked = bSwfBoostOn;
                     break;
 
                 case MeltazoControlID.SpkSwfMgtFreqValue:
-                    if (malCtrl.GetParamDouble(AID, out double val))
-                        mymain.speakerCalibrationPage.sliderFreq.Value = val;
+                    if (malCtrl.GetParamDouble(AID, out double dSwfMgtFreq))
+                        mainWindow.speakerCalibrationPage.sliderFreq.Value = dSwfMgtFreq;
                     break;
                 case MeltazoControlID.THXBassFreqValue:
-                    if (malCtrl.GetParamDouble(AID, out double val3))
-                        mymain.speakerCalibrationPage.sliderFreq.Value = val3;
+                    if (malCtrl.GetParamDouble(AID, out double dTHXBassFreq))
+                        mainWindow.speakerCalibrationPage.sliderFreq.Value = dTHXBassFreq;
                     break;
 
                 //disatnce of speakers
@@ -240,7 +240,7 @@ namespace Meltazo
                 case MeltazoControlID.SideRightSpeakerDelay:
                 case MeltazoControlID.RearLeftSpeakerDelay:
                 case MeltazoControlID.RearRightSpeakerDelay:
-                    mymain.speakerCalibrationPage.GetAllSpeakerDistance();
+                    mainWindow.speakerCalibrationPage.GetAllSpeakerDistance();
                     break;
 
                 //level of speakers
@@ -252,12 +252,12 @@ namespace Meltazo
                 case MeltazoControlID.RearLeftSpeakerLevel:
                 case MeltazoControlID.RearRightSpeakerLevel:
                 case MeltazoControlID.SubWooferLevel:
-                    mymain.speakerCalibrationPage.GetAllSpeakerLevel();
+                    mainWindow.speakerCalibrationPage.GetAllSpeakerLevel();
                     break;
 
                 //restore default
                 case MeltazoControlID.SpkConfig:
-                    mymain.speakerCalibrationPage.ReloopSpeakerSelectionWhenRestoreDefault();
+                    mainWindow.speakerCalibrationPage.ReloopSpeakerSelectionWhenRestoreDefault();
                     break;
             }
         }
@@ -282,7 +282,7 @@ namespace Meltazo
 
             GetTHXFeatureStatus();
 
-            InitializeTHXFeatrueControls();
+            InitializeTHXFeatureControls();
         }
 
         private void DefaultToSelect()
@@ -297,41 +297,39 @@ namespace Meltazo
 
         private void GetTHXFeatureStatus()
         {
-            bool bol = false;
-
             //Get THX Surround status
-            bol = MeltazoUtil.ValidateFeature(MeltazoControlID.THXSurroundEnable);
+            MeltazoUtil.ValidateFeature(MeltazoControlID.THXSurroundEnable);
             MiniviewTHXPage.SetSurroundEnabledProperty(MiniTHXPage, MeltazoUtil.UpdateFeatureValue(MeltazoControlID.THXSurroundEnable, THXMiniApSurround));
-            THXMiniApSurround.IsChecked = Convert.ToBoolean(MiniviewTHXPage.GetSurroundEnabledProperty(MiniTHXPage));
-            boolEnable = true;
+            THXMiniApSurround.IsChecked = MiniviewTHXPage.GetSurroundEnabledProperty(MiniTHXPage);
+            bFeatureStatusRead = true;
 
             //Get THX Crystalizer status
-            bol = MeltazoUtil.ValidateFeature(MeltazoControlID.THXCrystalEnable);
+            MeltazoUtil.ValidateFeature(MeltazoControlID.THXCrystalEnable);
             MiniviewTHXPage.SetCrystalizerEnabledProperty(MiniTHXPage, MeltazoUtil.UpdateFeatureValue(MeltazoControlID.THXCrystalEnable, THXMiniApCrystalizer));
-            THXMiniApCrystalizer.IsChecked = Convert.ToBoolean(MiniviewTHXPage.GetCrystalizerEnabledProperty(MiniTHXPage));
-            boolEnable = true;
+            THXMiniApCrystalizer.IsChecked = MiniviewTHXPage.GetCrystalizerEnabledProperty(MiniTHXPage);
+            bFeatureStatusRead = true;
 
             //Get THX Bass status
-            bol = MeltazoUtil.ValidateFeature(MeltazoControlID.THXBassEnable);
+            MeltazoUtil.ValidateFeature(MeltazoControlID.THXBassEnable);
             MiniviewTHXPage.SetBassEnabledProperty(MiniTHXPage, MeltazoUtil.UpdateFeatureValue(MeltazoControlID.THXBassEnable, THXMiniApSpeaker));
-            THXMiniApSpeaker.IsChecked = Convert.ToBoolean(MiniviewTHXPage.GetBassEnabledProperty(MiniTHXPage));
-            boolEnable = true;
+            THXMiniApSpeaker.IsChecked = MiniviewTHXPage.GetBassEnabledProperty(MiniTHXPage);
+            bFeatureStatusRead = true;
 
             //Get THX DialogPlus status
-            bol = MeltazoUtil.ValidateFeature(MeltazoControlID.THXDlgPlusEnable);
+            MeltazoUtil.ValidateFeature(MeltazoControlID.THXDlgPlusEnable);
             MiniviewTHXPage.SetDialogPlusEnabledProperty(MiniTHXPage, MeltazoUtil.UpdateFeatureValue(MeltazoControlID.THXDlgPlusEnable, THXMiniApDialogPlus));
-            THXMiniApDialogPlus.IsChecked = Convert.ToBoolean(MiniviewTHXPage.GetDialogPlusEnabledProperty(MiniTHXPage));
-            boolEnable = true;
+            THXMiniApDialogPlus.IsChecked = MiniviewTHXPage.GetDialogPlusEnabledProperty(MiniTHXPage);
+            bFeatureStatusRead = true;
 
             //Get THX SmartVol status
-            bol = MeltazoUtil.ValidateFeature(MeltazoControlID.THXSmrtVolEnable);
+            MeltazoUtil.ValidateFeature(MeltazoControlID.THXSmrtVolEnable);
             MiniviewTHXPage.SetSmartVolEnabledProperty(MiniTHXPage, MeltazoUtil.UpdateFeatureValue(MeltazoControlID.THXSmrtVolEnable, THXMiniApSmartVol));
-            THXMiniApSmartVol.IsChecked = Convert.ToBoolean(MiniviewTHXPage.GetSmartVolEnabledProperty(MiniTHXPage));
-            boolEnable = true;
+            THXMiniApSmartVol.IsChecked = MiniviewTHXPage.GetSmartVolEnabledProperty(MiniTHXPage);
+            bFeatureStatusRead = true;
 
             if (!MeltazoUtil.IsInternalTest())
             {
-                UcEQ.ControlEnabled = boolEnable;
+                UcEQ.ControlEnabled = bFeatureStatusRead;
                 if (EventUpdateTHX != null)
                     EventUpdateTHX();
             }
@@ -386,12 +384,12 @@ namespace Meltazo
 
         private void BtnMiniTHXOnOffChecked()
         {
-            bool bol = malCtrl.SetParamBool(MeltazoControlID.THXMasterOnOff, true);
+            malCtrl.SetParamBool(MeltazoControlID.THXMasterOnOff, true);
         }
 
         private void BtnMiniTHXOnOffUnchecked()
         {
-            bool bol = malCtrl.SetParamBool(MeltazoControlID.THXMasterOnOff, false);
+            malCtrl.SetParamBool(MeltazoControlID.THXMasterOnOff, false);
         }
 
         private void ChangedTHXFeatureEnable(bool ena)
@@ -439,22 +437,22 @@ namespace Meltazo
 
         private void ChangedOneButtonColor()
         {
-            switch (System.Convert.ToInt16(MiniviewTHXPage.GetTHXTypeProperty(MiniTHXPage)))
+            switch (MiniviewTHXPage.GetTHXTypeProperty(MiniTHXPage))
             {
-                case 0:
-                    ChangedSurroundColor(System.Convert.ToBoolean(MiniviewTHXPage.GetSurroundEnabledProperty(MiniTHXPage)));
+                case MiniviewTHXSetting.Surround:
+                    ChangedSurroundColor(MiniviewTHXPage.GetSurroundEnabledProperty(MiniTHXPage));
                     break;
-                case 1:
-                    ChangedCrystalizerColor(System.Convert.ToBoolean(MiniviewTHXPage.GetCrystalizerEnabledProperty(MiniTHXPage)));
+                case MiniviewTHXSetting.Crystalizer:
+                    ChangedCrystalizerColor(MiniviewTHXPage.GetCrystalizerEnabledProperty(MiniTHXPage));
                     break;
-                case 2:
-                    ChangedSpeakerColor(System.Convert.ToBoolean(MiniviewTHXPage.GetBassEnabledProperty(MiniTHXPage)));
+                case MiniviewTHXSetting.Bass:
+                    ChangedSpeakerColor(MiniviewTHXPage.GetBassEnabledProperty(MiniTHXPage));
                     break;
-                case 3:
-                    ChangedSmartVolColor(System.Convert.ToBoolean(MiniviewTHXPage.GetSmartVolEnabledProperty(MiniTHXPage)));
+                case MiniviewTHXSetting.SmartVolume:
+                    ChangedSmartVolColor(MiniviewTHXPage.GetSmartVolEnabledProperty(MiniTHXPage));
                     break;
-                case 4:
-                    ChangedDialogPlusColor(System.Convert.ToBoolean(MiniviewTHXPage.GetDialogPlusEnabledProperty(MiniTHXPage)));
+                case MiniviewTHXSetting.DialogPlus:
+                    ChangedDialogPlusColor(MiniviewTHXPage.GetDialogPlusEnabledProperty(MiniTHXPage));
                     break;
             }
         }
@@ -569,7 +567,7 @@ namespace Meltazo
             BtnMiniApDialogPlus.Visibility = Visibility.Collapsed;
         }
 
-        private void InitializeTHXFeatrueControls()
+        private void InitializeTHXFeatureControls()
         {
             DisableTHXEffectButtonList();
 
@@ -643,7 +641,7 @@ namespace Meltazo
                 UcEQ.Visibility = Visibility.Visible;
                 UcEQ.StartStopPlaying(true);
 		
-		if (mymain.isSpeakerSettingMode == false)
+		if (mainWindow.isSpeakerSettingMode == false)
 		{
                     myCtVolumeSliderMaster.Visibility = Visibility.Hidden;
                     myGridMasterSliderColor.Visibility = Visibility.Hidden;
@@ -660,7 +658,7 @@ namespace Meltazo
 
         public void ShowFeature(THXEffectControl.THXEffectMode mode)
         {
-            if (!boolEnable)
+            if (!bFeatureStatusRead)
                 return;
 
             UcEQ.StartStopPlaying(false);
@@ -703,7 +701,7 @@ namespace Meltazo
 
         public void ShowEQOnTimer()
         {
-            if (!boolEnable)
+            if (!bFeatureStatusRead)
                 return;
 
             EQTimer.Tick -= new EventHandler(DispatcherTimer_Tick);
@@ -728,7 +726,7 @@ namespace Meltazo
             if (strEQMode != "")
             {
                 int iEQMode = Convert.ToInt32(strEQMode);
-                if (iEQMode > 5 || iEQMode < 1)
+                if (iEQMode > (int)THXEffectMode.THXEffectDialogPlus || iEQMode < (int)THXEffectMode.THXEffectSurround)
                     eqMode = THXEffectMode.THXEffectSurround;
                 else
                     eqMode = (THXEffectMode)iEQMode;

@@ -164,7 +164,7 @@ namespace Meltazo
 
 			switch (FeatureType)
 			{
-				case 0: // THX Surround
+				case (int)MiniviewTHXSetting.Surround: // THX Surround
 					explanation = MeltazoUtil.GetResourceString("resStrSurroundToolTip");
                     featureName = MeltazoUtil.GetResourceString("resStrTHXSurround");
 					
@@ -178,7 +178,7 @@ namespace Meltazo
 						false,
 						THXEffectControl.THXEffectMode.THXEffectSurround);
 					break;
-				case 1: // THX Crystalizer
+				case (int)MiniviewTHXSetting.Crystalizer: // THX Crystalizer
 					explanation = MeltazoUtil.GetResourceString("resStrCrystalizerToolTip");
                     featureName = MeltazoUtil.GetResourceString("resStrTHXCrystalizer");
 					
@@ -192,7 +192,7 @@ namespace Meltazo
 						false,
 						THXEffectControl.THXEffectMode.THXEffectCrystalizer);
 					break;
-				case 2: // THX Bass
+				case (int)MiniviewTHXSetting.Bass: // THX Bass
 					explanation = MeltazoUtil.GetResourceString("resStrXBassToolTip");
                     featureName = MeltazoUtil.GetResourceString("resStrTHXBass");
 					
@@ -206,7 +206,7 @@ namespace Meltazo
 						false,
 						THXEffectControl.THXEffectMode.THXEffectBass);
 					break;
-				case 3: // THX Smart Volume
+				case (int)MiniviewTHXSetting.SmartVolume: // THX Smart Volume
 					explanation = MeltazoUtil.GetResourceString("resStrSmartVolToolTip");
                     featureName = MeltazoUtil.GetResourceString("resStrTHXSmartVol");
 
@@ -220,7 +220,7 @@ namespace Meltazo
 						true,
 						THXEffectControl.THXEffectMode.THXEffectSmartVolume);
 					break;
-				case 4: // THX Dialog Plus
+				case (int)MiniviewTHXSetting.DialogPlus: // THX Dialog Plus
 					explanation = MeltazoUtil.GetResourceString("resStrDialogPlusToolTip");
                     featureName = MeltazoUtil.GetResourceString("resStrTHXDialogPlus");
 					
@@ -285,20 +285,20 @@ namespace Meltazo
 
 			switch (FeatureType)
 			{
-				case 0: // THX Surround
-					MiniTHXEffectCtrl.SurroundEnable = ChkBxTHXFeature.IsChecked == true ? true : false;
+				case (int)MiniviewTHXSetting.Surround: // THX Surround
+					MiniTHXEffectCtrl.SurroundEnable = ChkBxTHXFeature.IsChecked == true;
 					break;
-				case 1: // THX Crystalizer
-					MiniTHXEffectCtrl.CrystalizerEnable = ChkBxTHXFeature.IsChecked == true ? true : false;
+				case (int)MiniviewTHXSetting.Crystalizer: // THX Crystalizer
+					MiniTHXEffectCtrl.CrystalizerEnable = ChkBxTHXFeature.IsChecked == true;
 					break;
-				case 2: // THX Bass
-					MiniTHXEffectCtrl.XbassEnable = ChkBxTHXFeature.IsChecked == true ? true : false;
+				case (int)MiniviewTHXSetting.Bass: // THX Bass
+					MiniTHXEffectCtrl.XbassEnable = ChkBxTHXFeature.IsChecked == true;
 					break;
-				case 3: // THX Smart Volume
-					MiniTHXEffectCtrl.SmartVolumeEnable = ChkBxTHXFeature.IsChecked == true ? true : false;
+				case (int)MiniviewTHXSetting.SmartVolume: // THX Smart Volume
+					MiniTHXEffectCtrl.SmartVolumeEnable = ChkBxTHXFeature.IsChecked == true;
 					break;
-				case 4: // THX Dialog Plus
-					MiniTHXEffectCtrl.DialogPlusEnable = ChkBxTHXFeature.IsChecked == true ? true : false;
+				case (int)MiniviewTHXSetting.DialogPlus: // THX Dialog Plus
+					MiniTHXEffectCtrl.DialogPlusEnable = ChkBxTHXFeature.IsChecked == true;
 					break;
 				default:
 					break;
@@ -328,7 +328,7 @@ namespace Meltazo
 				MeltazoUtil.UpdateCheckboxValue(currentControlEnable, ChkBxTHXFeature);
 			}
 
-			CTSliderTHXFeature.IsEnabled = (ChkBxTHXFeature.IsChecked == true) ? true : false;
+			CTSliderTHXFeature.IsEnabled = ChkBxTHXFeature.IsChecked == true;
 
 			if (malCtr.GetParamDouble(currentControlValue, out paramDouble))
 				CTSliderTHXFeature.Value = paramDouble;
@@ -343,13 +343,13 @@ namespace Meltazo
 
 					switch (paramInt)
 					{
-						case 1: // Loud
+						case (uint)THX_DynamX_SVM_MODE.THX_DynamX_SVM_MODE_LOUD: // Loud
 							RBtnMiniTHXSVLoud.IsChecked = true;
 							break;
-						case 2: // Night
+						case (uint)THX_DynamX_SVM_MODE.THX_DynamX_SVM_MODE_NIGHT: // Night
 							RBtnMiniTHXSVNight.IsChecked = true;
 							break;
-						case 0: // Normal
+						case (uint)THX_DynamX_SVM_MODE.THX_DynamX_SVM_MODE_NORMAL: // Normal
 						default:
 							RBtnMiniTHXSVNormal.IsChecked = true;
 							break;
@@ -362,7 +362,7 @@ namespace Meltazo
 				if (ChkBxTHXFeature.IsChecked == true)
 				{
 					GridSmartVolOption.IsEnabled = true;
-					CTSliderTHXFeature.IsEnabled = RBtnMiniTHXSVNormal.IsChecked == true ? true : false;
+					CTSliderTHXFeature.IsEnabled = RBtnMiniTHXSVNormal.IsChecked == true;
 				}
 				else
 				{
@@ -377,19 +377,19 @@ namespace Meltazo
 
 			switch (FeatureType)
 			{
-				case 0: // THX Surround
+				case (int)MiniviewTHXSetting.Surround: // THX Surround
 					MiniTHXEffectCtrl.SurroundLevel = CTSliderTHXFeature.Value;
 					break;
-				case 1: // THX Crystalizer
+				case (int)MiniviewTHXSetting.Crystalizer: // THX Crystalizer
 					MiniTHXEffectCtrl.CrystalizerLevel = CTSliderTHXFeature.Value;
 					break;
-				case 2: // THX Bass
+				case (int)MiniviewTHXSetting.Bass: // THX Bass
 					MiniTHXEffectCtrl.XbassLevel = CTSliderTHXFeature.Value;
 					break;
-				case 3: // THX Smart Volume
+				case (int)MiniviewTHXSetting.SmartVolume: // THX Smart Volume
 					MiniTHXEffectCtrl.SmartVolumeLevel = CTSliderTHXFeature.Value;
 					break;
-				case 4: // THX Dialog Plus
+				case (int)MiniviewTHXSetting.DialogPlus: // THX Dialog Plus
 					MiniTHXEffectCtrl.DialogPlusLevel = CTSliderTHXFeature.Value;
 					break;
 				default:
@@ -405,27 +405,27 @@ namespace Meltazo
 
 			switch (FeatureType)
 			{
-				case 0: // THX Surround
+				case (int)MiniviewTHXSetting.Surround: // THX Surround
 					if (!boolUpdateUI)
 						malCtr.SetParamDouble(MeltazoControlID.THXSurroundValue, CTSliderTHXFeature.Value);
 					MiniTHXEffectCtrl.SurroundLevel = CTSliderTHXFeature.Value;
 					break;
-				case 1: // THX Crystalizer
+				case (int)MiniviewTHXSetting.Crystalizer: // THX Crystalizer
 					if (!boolUpdateUI)
 						malCtr.SetParamDouble(MeltazoControlID.THXCrystalValue, CTSliderTHXFeature.Value);
 					MiniTHXEffectCtrl.CrystalizerLevel = CTSliderTHXFeature.Value;
 					break;
-				case 2: // THX Bass
+				case (int)MiniviewTHXSetting.Bass: // THX Bass
 					if (!boolUpdateUI)
 						malCtr.SetParamDouble(MeltazoControlID.THXBassValue, CTSliderTHXFeature.Value);
 					MiniTHXEffectCtrl.XbassLevel = CTSliderTHXFeature.Value;
 					break;
-				case 3: // THX Smart Volume
+				case (int)MiniviewTHXSetting.SmartVolume: // THX Smart Volume
 					if (!boolUpdateUI)
 						malCtr.SetParamDouble(MeltazoControlID.THXSmrtVolValue, CTSliderTHXFeature.Value);
 					MiniTHXEffectCtrl.SmartVolumeLevel = CTSliderTHXFeature.Value;
 					break;
-				case 4: // THX Dialog Plus
+				case (int)MiniviewTHXSetting.DialogPlus: // THX Dialog Plus
 					if (!boolUpdateUI)
 						malCtr.SetParamDouble(MeltazoControlID.THXDlgPlusValue, CTSliderTHXFeature.Value);
 					MiniTHXEffectCtrl.DialogPlusLevel = CTSliderTHXFeature.Value;
@@ -439,32 +439,32 @@ namespace Meltazo
 		{
 			if (MeltazoUtil.IsInternalTest())
 			{
-				CTSliderTHXFeature.IsEnabled = (ChkBxTHXFeature.IsChecked == true) ? true : false;
+				CTSliderTHXFeature.IsEnabled = ChkBxTHXFeature.IsChecked == true;
 
-				GridSmartVolOption.IsEnabled = (ChkBxTHXFeature.IsChecked == true) ? true : false;
+				GridSmartVolOption.IsEnabled = ChkBxTHXFeature.IsChecked == true;
 			}
 
 			switch (FeatureType)
 			{
-				case 0: // THX Surround
-					malCtr.SetParamBool(MeltazoControlID.THXSurroundEnable, ChkBxTHXFeature.IsChecked == true ? true : false);
-					SetSurroundEnabledProperty(this, ChkBxTHXFeature.IsChecked == true ? true : false);
+				case (int)MiniviewTHXSetting.Surround: // THX Surround
+					malCtr.SetParamBool(MeltazoControlID.THXSurroundEnable, ChkBxTHXFeature.IsChecked == true);
+					SetSurroundEnabledProperty(this, ChkBxTHXFeature.IsChecked == true);
 					break;
-				case 1: // THX Crystalizer
-					malCtr.SetParamBool(MeltazoControlID.THXCrystalEnable, ChkBxTHXFeature.IsChecked == true ? true : false);
-					SetCrystalizerEnabledProperty(this, ChkBxTHXFeature.IsChecked == true ? true : false);
+				case (int)MiniviewTHXSetting.Crystalizer: // THX Crystalizer
+					malCtr.SetParamBool(MeltazoControlID.THXCrystalEnable, ChkBxTHXFeature.IsChecked == true);
+					SetCrystalizerEnabledProperty(this, ChkBxTHXFeature.IsChecked == true);
 					break;
-				case 2: // THX Bass
-					malCtr.SetParamBool(MeltazoControlID.THXBassEnable, ChkBxTHXFeature.IsChecked == true ? true : false);
-					SetBassEnabledProperty(this, ChkBxTHXFeature.IsChecked == true ? true : false);
+				case (int)MiniviewTHXSetting.Bass: // THX Bass
+					malCtr.SetParamBool(MeltazoControlID.THXBassEnable, ChkBxTHXFeature.IsChecked == true);
+					SetBassEnabledProperty(this, ChkBxTHXFeature.IsChecked == true);
 					break;
-				case 3: // THX Smart Volume
-					malCtr.SetParamBool(MeltazoControlID.THXSmrtVolEnable, ChkBxTHXFeature.IsChecked == true ? true : false);
-					SetSmartVolEnabledProperty(this, ChkBxTHXFeature.IsChecked == true ? true : false);
+				case (int)MiniviewTHXSetting.SmartVolume: // THX Smart Volume
+					malCtr.SetParamBool(MeltazoControlID.THXSmrtVolEnable, ChkBxTHXFeature.IsChecked == true);
+					SetSmartVolEnabledProperty(this, ChkBxTHXFeature.IsChecked == true);
 					break;
-				case 4: // THX Dialog Plus
-					malCtr.SetParamBool(MeltazoControlID.THXDlgPlusEnable, ChkBxTHXFeature.IsChecked == true ? true : false);
-					SetDialogPlusEnabledProperty(this, ChkBxTHXFeature.IsChecked == true ? true : false);
+				case (int)MiniviewTHXSetting.DialogPlus: // THX Dialog Plus
+					malCtr.SetParamBool(MeltazoControlID.THXDlgPlusEnable, ChkBxTHXFeature.IsChecked == true);
+					SetDialogPlusEnabledProperty(this, ChkBxTHXFeature.IsChecked == true);
 					break;
 			}
 		}
@@ -489,19 +489,19 @@ namespace Meltazo
 			switch (Mode)
 			{
 				case THXEffectControl.THXEffectMode.THXEffectSurround:
-					MiniTHXEffectCtrl.SurroundEnable = ChkBxTHXFeature.IsChecked == true ? true : false;
+					MiniTHXEffectCtrl.SurroundEnable = ChkBxTHXFeature.IsChecked == true;
 					break;
 				case THXEffectControl.THXEffectMode.THXEffectCrystalizer:
-					MiniTHXEffectCtrl.CrystalizerEnable = ChkBxTHXFeature.IsChecked == true ? true : false;
+					MiniTHXEffectCtrl.CrystalizerEnable = ChkBxTHXFeature.IsChecked == true;
 					break;
 				case THXEffectControl.THXEffectMode.THXEffectBass:
-					MiniTHXEffectCtrl.XbassEnable = ChkBxTHXFeature.IsChecked == true ? true : false;
+					MiniTHXEffectCtrl.XbassEnable = ChkBxTHXFeature.IsChecked == true;
 					break;
 				case THXEffectControl.THXEffectMode.THXEffectSmartVolume:
-					MiniTHXEffectCtrl.SmartVolumeEnable = ChkBxTHXFeature.IsChecked == true ? true : false;
+					MiniTHXEffectCtrl.SmartVolumeEnable = ChkBxTHXFeature.IsChecked == true;
 					break;
 				case THXEffectControl.THXEffectMode.THXEffectDialogPlus:
-					MiniTHXEffectCtrl.DialogPlusEnable = ChkBxTHXFeature.IsChecked == true ? true : false;
+					MiniTHXEffectCtrl.DialogPlusEnable = ChkBxTHXFeature.IsChecked == true;
 					break;
 				default:
 					break;
@@ -509,33 +509,33 @@ namespace Meltazo
 
 			if (MeltazoUtil.IsInternalTest())
 			{
-				CTSliderTHXFeature.IsEnabled = (IsChecked == true) ? true : false;
+				CTSliderTHXFeature.IsEnabled = IsChecked == true;
 
-				GridSmartVolOption.IsEnabled = (IsChecked == true) ? true : false;
+				GridSmartVolOption.IsEnabled = IsChecked == true;
 			}
 
 			// Set Enabled value
 			switch (Mode)
 			{
 				case THXEffectControl.THXEffectMode.THXEffectSurround: // THX Surround
-					malCtr.SetParamBool(MeltazoControlID.THXSurroundEnable, IsChecked == true ? true : false);
-					SetSurroundEnabledProperty(this, IsChecked == true ? true : false);
+					malCtr.SetParamBool(MeltazoControlID.THXSurroundEnable, IsChecked == true);
+					SetSurroundEnabledProperty(this, IsChecked == true);
 					break;
 				case THXEffectControl.THXEffectMode.THXEffectCrystalizer: // THX Crystalizer
-					malCtr.SetParamBool(MeltazoControlID.THXCrystalEnable, IsChecked == true ? true : false);
-					SetCrystalizerEnabledProperty(this, IsChecked == true ? true : false);
+					malCtr.SetParamBool(MeltazoControlID.THXCrystalEnable, IsChecked == true);
+					SetCrystalizerEnabledProperty(this, IsChecked == true);
 					break;
 				case THXEffectControl.THXEffectMode.THXEffectBass: // THX Bass
-					malCtr.SetParamBool(MeltazoControlID.THXBassEnable, IsChecked == true ? true : false);
-					SetBassEnabledProperty(this, IsChecked == true ? true : false);
+					malCtr.SetParamBool(MeltazoControlID.THXBassEnable, IsChecked == true);
+					SetBassEnabledProperty(this, IsChecked == true);
 					break;
 				case THXEffectControl.THXEffectMode.THXEffectSmartVolume: // THX Smart Volume
-					malCtr.SetParamBool(MeltazoControlID.THXSmrtVolEnable, IsChecked == true ? true : false);
-					SetSmartVolEnabledProperty(this, IsChecked == true ? true : false);
+					malCtr.SetParamBool(MeltazoControlID.THXSmrtVolEnable, IsChecked == true);
+					SetSmartVolEnabledProperty(this, IsChecked == true);
 					break;
 				case THXEffectControl.THXEffectMode.THXEffectDialogPlus: // THX Dialog Plus
-					malCtr.SetParamBool(MeltazoControlID.THXDlgPlusEnable, IsChecked == true ? true : false);
-					SetDialogPlusEnabledProperty(this, IsChecked == true ? true : false);
+					malCtr.SetParamBool(MeltazoControlID.THXDlgPlusEnable, IsChecked == true);
+					SetDialogPlusEnabledProperty(this, IsChecked == true);
 					break;
 				default:
 					break;
@@ -602,8 +602,7 @@ namespace Meltazo
 			}
 			else
 			{
-				PlayMusicUpdateImageDelegate pDelegate = new PlayMusicUpdateImageDelegate(PlayMusicUpdateImage);
-				imgPlayPause.Dispatcher.Invoke(pDelegate);
+				imgPlayPause.Dispatcher.Invoke(new PlayMusicUpdateImageDelegate(PlayMusicUpdateImage));
 			}
 		}
 

@@ -257,9 +257,9 @@ namespace Meltazo
                         rbtnCineEncDTSCine.IsChecked = true;
                     else
                         rbtnCineEncDTSMusic.IsChecked = true;
-                    double nLevel;
-                    if (MalCtrl.GetParamDouble(MeltazoControlID.CineEncDTSNeoPCLevel, out nLevel))
-                        sldrCineEncDTSMusic.Value = nLevel;
+                    double dLevel;
+                    if (MalCtrl.GetParamDouble(MeltazoControlID.CineEncDTSNeoPCLevel, out dLevel))
+                        sldrCineEncDTSMusic.Value = dLevel;
                 }
                 else
                 {

@@ -51,9 +51,7 @@ namespace Meltazo {
 
         private void UpdateLastCheckedInfo() {
             DateTime lastCheckTime = AppUpdateManager.GetLastCheckApplicationUpdateDate();
-            String   lastCheckString;
-
-            lastCheckString = (0 == lastCheckTime.Ticks) ? "-" : Util.GetShortDateTimeString(lastCheckTime);
+            String   lastCheckString = (0 == lastCheckTime.Ticks) ? "-" : Util.GetShortDateTimeString(lastCheckTime);
             lblLastChecked.Content = MeltazoUtil.GetResourceString("resStrLastChecked") + ": " + lastCheckString;
 
             ShowUpdateNotification();
@@ -62,14 +60,14 @@ namespace Meltazo {
         private void ShowUpdateNotification() {
             String  strDispVer;
             Version dispVer;
-            Version lastestVer;
+            Version latestVer;
 
             strDispVer = Util.GetSoftwareInstalledVersion(App.AppID);
             if (String.IsNullOrEmpty(strDispVer)) strDispVer = "0.0.0";
             dispVer = new Version(strDispVer);
 
-            lastestVer = new Version(AppUpdateManager.GetLatestSWVersion());
-            bool hasUpdate = (lastestVer.CompareTo(dispVer) > 0);
+            latestVer = new Version(AppUpdateManager.GetLatestSWVersion());
+            bool hasUpdate = (latestVer.CompareTo(dispVer) > 0);
 
             if (hasUpdate) {
                 imgUpdateBubble.Visibility = Visibility.Visible;
@@ -103,7 +101,7 @@ namespace Meltazo {
             List<String> availableLanguages = Util.MultiStringToList(langLCIDArray);
 
             if (isCodeOrderListedFirst) {
-                cboxLang.Items.Add(CreateLangComboBoxItem(MeltazoUtil.GetResourceString("resStrFollowWindowsDefault"), ""));
+                cboxLang.Items.Add(CreateComboBoxItem(MeltazoUtil.GetResourceString("resStrFollowWindowsDefault"), ""));
             }
 
             for (int i = 0; i < availableLanguages.Count; i++) {
@@ -115,9 +113,9 @@ namespace Meltazo {
                                                                                 ref nReturnedSize);             // pnReturnedSize
 
                 if (uStatus < 0) {
-                    cboxLang.Items.Add(CreateLangComboBoxItem(availableLanguages[i], availableLanguages[i]));
+                    cboxLang.Items.Add(CreateComboBoxItem(availableLanguages[i], availableLanguages[i]));
                 } else {
-                    cboxLang.Items.Add(CreateLangComboBoxItem(nativeLangName.ToString(), availableLanguages[i]));
+                    cboxLang.Items.Add(CreateComboBoxItem(nativeLangName.ToString(), availableLanguages[i]));
                 }
             }
 
@@ -138,7 +136,7 @@ namespace Meltazo {
             }
         }
 
-        private ComboBoxItem CreateLangComboBoxItem(String AContent, String ALang) {
+        private ComboBoxItem CreateComboBoxItem(String AContent, String ALang) {
             if (AContent != "") {
                 return new ComboBoxItem {
                     Content = AContent,
@@ -157,9 +155,7 @@ namespace Meltazo {
                     ComboBoxItem cboxItem = (ComboBoxItem)cboxLang.SelectedItem;
                     if (cboxItem != null) {
                         if ((cboxItem.Tag) is String) {
-                            String szSelectedLang = "";
-
-                            szSelectedLang = (String)cboxItem.Tag;
+                            String szSelectedLang = (String)cboxItem.Tag;
 
                             CTLoadRsLibrary.CTSetLastSelectedResourceLanguage(null, szSelectedLang);
                         }
@@ -199,9 +195,9 @@ namespace Meltazo {
             String lpwszBeforeSelectedAudioDeviceId;
 
             uStatus = MalLgcyLib.GetSupportedProducts(ProductInfo.GetSupportedSoftwareFlag(),
-                                                            (UInt64)0,
-                                                            (UInt64)0,
-                                                            (UInt64)0,
+                                                            0,
+                                                            0,
+                                                            0,
                                                             ref deSupportedProductIdInfoList);
 
             if (MeltazoLegacy.S_OK == uStatus) {
@@ -234,7 +230,7 @@ namespace Meltazo {
                                                                                                                             ref deSupportedProductIdInfoList,
                                                                                                                             ref audEndpointList))
                 {
-                    IntPtr mAudEndpointArray = audEndpointList.pCTAudEndpointArray;
+                    IntPtr pAudEndpoint = audEndpointList.pCTAudEndpointArray;
 
                     mSupportedEndpoints.Clear();
                     cboxDevice.Items.Clear();
@@ -244,12 +240,11 @@ namespace Meltazo {
                     defOption.FriendlyName      = "";
                     mSupportedEndpoints.Add(defOption);
 
-                    cboxDevice.Items.Add(CreateLangComboBoxItem(MeltazoUtil.GetResourceString("resStrFollowWindowsDefault"), ""));
+                    cboxDevice.Items.Add(CreateComboBoxItem(MeltazoUtil.GetResourceString("resStrFollowWindowsDefault"), ""));
 
                     MeltazoLegacy.CTAUDENDPOINT[] audListArray = new MeltazoLegacy.CTAUDENDPOINT[audEndpointList.dwCount];
                     for (int i = 0; i < audEndpointList.dwCount; i++) {
-                        audListArray[i] = new MeltazoLegacy.CTAUDENDPOINT();
-                        audListArray[i] = (MeltazoLegacy.CTAUDENDPOINT)Marshal.PtrToStructure(mAudEndpointArray, typeof(MeltazoLegacy.CTAUDENDPOINT));
+                        audListArray[i] = (MeltazoLegacy.CTAUDENDPOINT)Marshal.PtrToStructure(pAudEndpoint, typeof(MeltazoLegacy.CTAUDENDPOINT));
 
                         SupportedEndpoint option = new SupportedEndpoint();
                         option.EndpointId        = audListArray[i].lpwszID;
@@ -266,7 +261,7 @@ namespace Meltazo {
                             cboxDevice.SelectedIndex = i + 1;
                         }
 
-                        mAudEndpointArray = (IntPtr)((Int64)mAudEndpointArray + Marshal.SizeOf(audListArray[i]));
+                        pAudEndpoint = (IntPtr)((Int64)pAudEndpoint + Marshal.SizeOf(audListArray[i]));
                     }
 
                     MeltazoLegacy.CSCTReleaseAudioEndpointCollection(ref audEndpointList);

@@ -576,10 +576,10 @@ namespace Meltazo
         #region THX Effect Animation
         private void CheckboxGotFocus(object sender, RoutedEventArgs e)
         {
-            IInputElement Ctrl = Keyboard.FocusedElement;
+            IInputElement prevFocused = Keyboard.FocusedElement;
             ShowTHXEffect(sender, true);
-            if (Ctrl != Keyboard.FocusedElement && Ctrl != null)
-                Ctrl.Focus();
+            if (prevFocused != Keyboard.FocusedElement && prevFocused != null)
+                prevFocused.Focus();
         }
 
         private void CheckboxLostFocus(object sender, RoutedEventArgs e)
@@ -602,18 +602,18 @@ namespace Meltazo
                 }
             }
 
-            IInputElement Ctrl = Keyboard.FocusedElement;
+            IInputElement prevFocused = Keyboard.FocusedElement;
             ShowTHXEffect(sender, true);
-            if (Ctrl != Keyboard.FocusedElement && Ctrl != null)
-                Ctrl.Focus();
+            if (prevFocused != Keyboard.FocusedElement && prevFocused != null)
+                prevFocused.Focus();
         }
 
         private void CheckboxMouseLeave(object sender, MouseEventArgs e)
         {
-            IInputElement Ctrl = Keyboard.FocusedElement;
+            IInputElement prevFocused = Keyboard.FocusedElement;
             ShowTHXEffect(sender, false);
-            if (Ctrl != Keyboard.FocusedElement && Ctrl != null)
-                Ctrl.Focus();
+            if (prevFocused != Keyboard.FocusedElement && prevFocused != null)
+                prevFocused.Focus();
 
         }
 
