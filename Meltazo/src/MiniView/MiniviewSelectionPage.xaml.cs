@@ -298,31 +298,26 @@ namespace Meltazo
         private void GetTHXFeatureStatus()
         {
             //Get THX Surround status
-            MeltazoUtil.ValidateFeature(MeltazoControlID.THXSurroundEnable);
             MiniviewTHXPage.SetSurroundEnabledProperty(MiniTHXPage, MeltazoUtil.UpdateFeatureValue(MeltazoControlID.THXSurroundEnable, THXMiniApSurround));
             THXMiniApSurround.IsChecked = MiniviewTHXPage.GetSurroundEnabledProperty(MiniTHXPage);
             bFeatureStatusRead = true;
 
             //Get THX Crystalizer status
-            MeltazoUtil.ValidateFeature(MeltazoControlID.THXCrystalEnable);
             MiniviewTHXPage.SetCrystalizerEnabledProperty(MiniTHXPage, MeltazoUtil.UpdateFeatureValue(MeltazoControlID.THXCrystalEnable, THXMiniApCrystalizer));
             THXMiniApCrystalizer.IsChecked = MiniviewTHXPage.GetCrystalizerEnabledProperty(MiniTHXPage);
             bFeatureStatusRead = true;
 
             //Get THX Bass status
-            MeltazoUtil.ValidateFeature(MeltazoControlID.THXBassEnable);
             MiniviewTHXPage.SetBassEnabledProperty(MiniTHXPage, MeltazoUtil.UpdateFeatureValue(MeltazoControlID.THXBassEnable, THXMiniApSpeaker));
             THXMiniApSpeaker.IsChecked = MiniviewTHXPage.GetBassEnabledProperty(MiniTHXPage);
             bFeatureStatusRead = true;
 
             //Get THX DialogPlus status
-            MeltazoUtil.ValidateFeature(MeltazoControlID.THXDlgPlusEnable);
             MiniviewTHXPage.SetDialogPlusEnabledProperty(MiniTHXPage, MeltazoUtil.UpdateFeatureValue(MeltazoControlID.THXDlgPlusEnable, THXMiniApDialogPlus));
             THXMiniApDialogPlus.IsChecked = MiniviewTHXPage.GetDialogPlusEnabledProperty(MiniTHXPage);
             bFeatureStatusRead = true;
 
             //Get THX SmartVol status
-            MeltazoUtil.ValidateFeature(MeltazoControlID.THXSmrtVolEnable);
             MiniviewTHXPage.SetSmartVolEnabledProperty(MiniTHXPage, MeltazoUtil.UpdateFeatureValue(MeltazoControlID.THXSmrtVolEnable, THXMiniApSmartVol));
             THXMiniApSmartVol.IsChecked = MiniviewTHXPage.GetSmartVolEnabledProperty(MiniTHXPage);
             bFeatureStatusRead = true;
